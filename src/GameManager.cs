@@ -128,6 +128,19 @@ public class GameManager : MonoBehaviour
         dialog.GetComponent<TextMeshPro>().color = colorToShow;
     }
 
+    //Generate new floating text with damage prefab
+    public void ShowNewTextDamage(Transform objectPos, string textToShow, Color32 colorToShow, int fontSize,
+        bool isCritical = false)
+    {
+        // The text spawns on the object; its DamagePopup lifts it 0.8 units, lets it rise and
+        // destroys it after 2 s.
+        var damageText = Instantiate(damageTextPrefab, objectPos.position, Quaternion.identity);
+        damageText.GetComponent<TextMeshPro>().SetText(textToShow);
+        // A critical text is half as big again. No caller asks for one yet.
+        damageText.GetComponent<TextMeshPro>().fontSize = isCritical ? fontSize * 1.5f : fontSize;
+        damageText.GetComponent<TextMeshPro>().color = colorToShow;
+    }
+
     public void EndGame()
     {
         if (GameAsEnded)

@@ -1,6 +1,5 @@
 using System.Collections;
 using Rewired;
-using Sprites._Main_character.NewScriptsPosition.Scripts;
 using Sprites._Main_character.Scripts;
 using TMPro;
 using UnityEngine;

@@ -1,11 +1,8 @@
 using System.Collections;
 using Cinemachine;
-using Cameras;
-using Machines;
 using Sprites._Main_character.Scripts;
 using Sprites.Ennemies.Running_Blade;
 using UI_Elements;
-using UI_Elements.Dialogs;
 using UI_Elements.Loading;
 using UI_Elements.Quests;
 using UnityEngine;

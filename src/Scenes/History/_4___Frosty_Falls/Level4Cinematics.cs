@@ -4,7 +4,6 @@ using Musics;
 using Pathfinding;
 using Sprites.Ennemies;
 using Sprites._Frosty.Final_boss;
-using Sprites._Player;
 using UI_Elements.Loading;
 using UI_Elements.Quests;
 using UnityEngine;

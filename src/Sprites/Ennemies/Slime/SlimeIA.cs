@@ -203,7 +203,7 @@ namespace Sprites.Ennemies.Slime
 
             // It moves 3 units one way when that side has floor and no wall, else 3 units the
             // other way under the same test. Otherwise it reappears where it vanished.
-            switch (hitRight.collider)
+            switch ((bool)hitRight.collider)
             {
                 case true when !hitL.collider:
                     currentPosition = new Vector3(

@@ -2,7 +2,6 @@ using System.Collections;
 using Scenes.History._4___Frosty_Falls;
 using Sprites._Frosty.Gargoyle;
 using Sprites._Main_character.Scripts;
-using Sprites.Objects.Levers;
 using Sprites.Objects.Light_indicator;
 using UnityEngine;
 using UnityEngine.Events;

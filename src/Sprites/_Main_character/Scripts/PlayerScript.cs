@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Main_character.Scripts;
-using Huds;
-using Managers;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,510 @@
+// The scene builders: each creates the objects a scene's scripts look up, wired as the inspector would, and
+// nothing else. The scenes themselves are engine assets and are not here; tests reuse these builders.
+using System;
+using Cinemachine;
+using Cinemachine.PostFX;
+using Musics;
+using Rewired.Data;
+using Scenes.History._0___Beginning;
+using Scenes.History._1___Dusty_Desert;
+using Scenes.History._2___New_Jungle;
+using Scenes.History._3___Windy_Water;
+using Scenes.History._4___Frosty_Falls;
+using Scenes.Menu.Launch_Screen;
+using Scenes.Menu.Start_Menu;
+using Simple_Cheat_System.Scripts;
+using Sprites._Jungle._Boss;
+using Sprites._Main_character.Controller_scripts.Scripts.Player;
+using Sprites._Main_character.Scripts;
+using Sprites._Water.Boss;
+using TMPro;
+using UI_Elements.DamageText;
+using UI_Elements.HUD;
+using UI_Elements.Loading;
+using UI_Elements.Options;
+using UI_Elements.Pause;
+using UI_Elements.Quests;
+using UI_Elements.Stats;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.Experimental.Rendering.Universal;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.Universal;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static class SceneBuilders
+    {
+        public static readonly string[] Levels =
+            { "0 - Beginning", "1 - Dusty Desert", "2 - New Jungle", "3 - Windy Water", "4 - Frosty Falls" };
+
+        /// <summary>The Rewired actions of the game's input map.</summary>
+        public static readonly string[] Actions =
+            { "Jump", "Attack", "Bow", "Dash", "View", "Pause", "Ladder Vertical", "Horizontal Move" };
+
+        public static void Register()
+        {
+            EngineHost.RegisterScene("Launch Screen", BuildLaunchScreen);
+            EngineHost.RegisterScene("Start Menu", BuildStartMenu);
+            EngineHost.RegisterScene(Levels[0], () => BuildLevel0(Level()));
+            EngineHost.RegisterScene(Levels[1], () => BuildLevel1(Level()));
+            EngineHost.RegisterScene(Levels[2], () => BuildLevel2(Level()));
+            EngineHost.RegisterScene(Levels[3], () => BuildLevel3(Level()));
+            EngineHost.RegisterScene(Levels[4], () => BuildLevel4(Level()));
+        }
+
+        #region Pieces
+
+        public static GameObject Make(string name, Transform parent = null, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+
+            return go;
+        }
+
+        public static TextMeshProUGUI Text(string name, Transform parent, string text = "")
+        {
+            var t = Make(name, parent, typeof(TextMeshProUGUI), typeof(Animator)).GetComponent<TextMeshProUGUI>();
+            t.text = text;
+            return t;
+        }
+
+        public static GameObject Button(string name, Transform parent, string label, UnityAction onClick)
+        {
+            var go = Make(name, parent, typeof(Image), typeof(Button));
+            go.GetComponent<Button>().onClick.AddListener(onClick);
+            Text(name + " Label", go.transform, label);
+            return go;
+        }
+
+        private static GameObject Panel(string name, Transform parent, bool active)
+        {
+            var go = Make(name, parent, typeof(Image), typeof(Animator));
+            go.SetActive(active);
+            return go;
+        }
+
+        private static Slider Slider(string name, Transform parent)
+        {
+            var slider = Make(name, parent, typeof(Slider)).GetComponent<Slider>();
+            Make(name + " Fill", slider.transform, typeof(SpriteRenderer));
+            return slider;
+        }
+
+        private static Sprite[] Sprites(string name, int count)
+        {
+            var sprites = new Sprite[count];
+            for (var i = 0; i < count; i++)
+            {
+                sprites[i] = new Sprite(name + " " + i);
+            }
+
+            return sprites;
+        }
+
+        /// <summary>
+        /// The objects every scene has: GlobalVariables (with the music, XP system and control store),
+        /// GameManager with its LevelLoader and loading screen, and the event system.
+        /// </summary>
+        public static GameManager Managers()
+        {
+            var globals = Make("GlobalVariables", null, typeof(AudioSource), typeof(GlobalVariables),
+                typeof(BackgroundMusicScript), typeof(XpSystemScript), typeof(UserDataStorePlayerPrefs));
+            globals.GetComponent<AudioSource>().clip = new AudioClip("background music", 120f);
+            globals.GetComponent<AudioSource>().loop = true;
+            globals.GetComponent<GlobalVariables>().tipSprites = Sprites("tip", 21);
+            var xpMessage = EngineHost.Prefab("XP Message", typeof(TextMeshProUGUI));
+            globals.GetComponent<XpSystemScript>().xpMessagePrefab = xpMessage;
+
+            var manager = Make("GameManager", null, typeof(AudioSource), typeof(GameManager), typeof(LevelLoader));
+            var gameManager = manager.GetComponent<GameManager>();
+            gameManager.uiClickPlayer = Make("UI Click", manager.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+            gameManager.uiClickPlayer.clip = new AudioClip("click", 0.1f);
+            gameManager.dialogTextPrefab = EngineHost.Prefab("Dialog Text", typeof(TextMeshPro));
+            gameManager.damageTextPrefab = EngineHost.Prefab("Damage Text", typeof(MeshRenderer), typeof(TextMeshPro), typeof(DamagePopup));
+            gameManager.indicatorArrow = EngineHost.Prefab("Indicator Arrow", typeof(SpriteRenderer));
+            var quest = EngineHost.Prefab("Quest", typeof(Animator), typeof(QuestScript));
+            var questScript = quest.GetComponent<QuestScript>();
+            questScript.titleText = Text("Quest Title", quest.transform);
+            questScript.messageText = Text("Quest Message", quest.transform);
+            questScript.progressText = Text("Quest Progress", quest.transform);
+            EngineHost.MakePrefab(quest);
+            gameManager.defaultQuest = quest;
+
+            var loader = manager.GetComponent<LevelLoader>();
+            loader.loadingScreen = Panel("Loading Screen", null, false);
+            loader.slider = Slider("Loading Bar", loader.loadingScreen.transform);
+            loader.slider.gameObject.SetActive(false);
+            loader.progressText = Text("Loading Progress", loader.loadingScreen.transform);
+            loader.progressText.gameObject.SetActive(false);
+            loader.tipText = Text("Loading Tip", loader.loadingScreen.transform);
+
+            Make("EventSystem", null, typeof(EventSystem));
+            return gameManager;
+        }
+
+        #endregion
+
+        #region Menus
+
+        private static void BuildLaunchScreen()
+        {
+            Managers();
+            var canvas = Make("Launch Screen", null, typeof(Animator), typeof(LaunchScreenScript));
+            var launch = canvas.GetComponent<LaunchScreenScript>();
+            launch.animator = canvas.GetComponent<Animator>();
+            launch.startButton = Make("Start Button", canvas.transform, typeof(Image), typeof(Animator));
+            launch.gamepadImage = Make("Gamepad Image", canvas.transform, typeof(Image), typeof(Animator)).GetComponent<Animator>();
+            launch.disclaimerTitle = Text("Disclaimer Title", canvas.transform).gameObject;
+            launch.disclaimerText = Text("Disclaimer Text", canvas.transform).gameObject;
+            launch.pressText = Text("Press Text", canvas.transform);
+            launch.musicMixer = new AudioMixer("Music");
+            launch.effectMixer = new AudioMixer("Effects");
+            // The intro clip calls StartShowGui through an animation event at its end.
+            EngineHost.PlayState(launch.animator, "Intro");
+            EngineHost.AddAnimationEvent(launch.animator, "Intro", 1f, launch.StartShowGui);
+        }
+
+        private static void BuildStartMenu()
+        {
+            Managers();
+            var canvas = Make("Start Menu", null, typeof(MainMenuScript));
+            var menu = canvas.GetComponent<MainMenuScript>();
+
+            menu.mainPanel = Panel("Main Panel", canvas.transform, true);
+            menu.mainMenuUiMainButton = Button("Continue Button", menu.mainPanel.transform, " continue", menu.ShowContinueRestart);
+            Button("Options Button", menu.mainPanel.transform, " options", menu.ShowOptionsMenu);
+            Button("Stats Button", menu.mainPanel.transform, " stats", menu.ShowStatsMenu);
+            Button("Credits Button", menu.mainPanel.transform, " credits", menu.ShowCredits);
+            Button("Bug Report Button", menu.mainPanel.transform, " report a bug", menu.OpenBugReportUrl);
+            Button("Quit Button", menu.mainPanel.transform, " quit", menu.Quit);
+
+            menu.continueRestartPanel = Panel("Continue Restart Panel", canvas.transform, false);
+            menu.continueRestartUiMainButton = Button("Continue Game Button", menu.continueRestartPanel.transform, " continue", menu.ContinueGame);
+            Button("Restart Button", menu.continueRestartPanel.transform, " new game", menu.ShowNewGame);
+            Button("Continue Back Button", menu.continueRestartPanel.transform, " back", menu.HideContinueRestart);
+
+            menu.newGamePanel = Panel("New Game Panel", canvas.transform, false);
+            menu.newGameUiMainButton = Button("New Game Back Button", menu.newGamePanel.transform, " no, go back", menu.HideNewGame);
+            Button("Clear Data Button", menu.newGamePanel.transform, " yes, erase my game", () =>
+            {
+                menu.ClearPlayerData();
+                menu.ShowContinueRestart();
+            });
+
+            var stats = Make("Stats", canvas.transform, typeof(StatsScript)).GetComponent<StatsScript>();
+            menu.statsPanel = Panel("Stats Panel", stats.transform, false);
+            stats.titleText = Text("Stats Title", menu.statsPanel.transform);
+            stats.statsText = Text("Stats Text", menu.statsPanel.transform);
+            menu.statsMenuUiMainButton = Button("Stats Back Button", menu.statsPanel.transform, " back", menu.HideStatsMenu);
+            Button("General Stats Button", menu.statsPanel.transform, " general", () => stats.ChangeScreen("general"));
+            Button("Combat Stats Button", menu.statsPanel.transform, " combat", () => stats.ChangeScreen("combat"));
+            Button("Items Stats Button", menu.statsPanel.transform, " items", () => stats.ChangeScreen("items"));
+
+            menu.creditsPanel = Panel("Credits Panel", canvas.transform, false);
+            menu.creditsUiMainButton = Button("Credits Back Button", menu.creditsPanel.transform, " back", menu.HideCredits);
+
+            menu.optionsPanel = Panel("Options Panel", canvas.transform, false);
+            var options = Options(menu.optionsPanel.transform);
+            menu.optionsMenuUiMainButton = Button("Options Back Button", menu.optionsPanel.transform, " back", menu.HideOptionsMenu);
+            Button("Audio Button", menu.optionsPanel.transform, " audio", () => options.ChangeActivePanel("audio"));
+            Button("Graphics Button", menu.optionsPanel.transform, " graphics", () => options.ChangeActivePanel("graphics"));
+            Button("Controls Button", menu.optionsPanel.transform, " controls", () => options.ChangeActivePanel("controls"));
+        }
+
+        /// <summary>The options panels, under the options panel of the start menu or of the pause screen.</summary>
+        public static NewOptionsScript Options(Transform parent)
+        {
+            var go = Make("Options", parent, typeof(NewOptionsScript));
+            var options = go.GetComponent<NewOptionsScript>();
+            options.mainPanel = parent.gameObject;
+
+            options.audioPanel = Panel("Audio Panel", go.transform, false);
+            options.musicMixer = new AudioMixer("Music");
+            options.effectsMixer = new AudioMixer("Effects");
+            options.musicsSlider = Slider("Music Slider", options.audioPanel.transform);
+            options.musicsSlider.onValueChanged.AddListener(options.SetMusicsVolume);
+            options.audioMainButton = options.musicsSlider.gameObject;
+            options.musicSliderValue = Text("Music Volume", options.audioPanel.transform);
+            options.effectsSlider = Slider("Effects Slider", options.audioPanel.transform);
+            options.effectsSlider.onValueChanged.AddListener(options.SetEffectsVolume);
+            options.effectsSliderValue = Text("Effects Volume", options.audioPanel.transform);
+
+            options.graphicsPanel = Panel("Graphics Panel", go.transform, false);
+            options.defaultQualitySprite = new Sprite("quality");
+            options.setQualitySprite = new Sprite("quality set");
+            options.poorButton = Button("Poor Button", options.graphicsPanel.transform, "poor", () => options.SetQuality(0));
+            options.niceButton = Button("Nice Button", options.graphicsPanel.transform, "nice", () => options.SetQuality(1));
+            options.wonderfulButton = Button("Wonderful Button", options.graphicsPanel.transform, "wonderful", () => options.SetQuality(2));
+            options.graphicsMainButton = options.poorButton;
+            options.fullScreenToggle = Make("Fullscreen Toggle", options.graphicsPanel.transform, typeof(Toggle));
+            options.fullScreenToggle.GetComponent<Toggle>().onValueChanged.AddListener(options.SetFullScreen);
+            options.vsyncToggle = Make("VSync Toggle", options.graphicsPanel.transform, typeof(Toggle));
+            options.vsyncToggle.GetComponent<Toggle>().onValueChanged.AddListener(options.SetVSync);
+            options.resolutionText = Text("Resolution", options.graphicsPanel.transform);
+            Button("Previous Resolution Button", options.graphicsPanel.transform, "<", options.SetPreviousResolution);
+            Button("Next Resolution Button", options.graphicsPanel.transform, ">", options.SetNextResolution);
+            Button("Apply Button", options.graphicsPanel.transform, "apply", options.ApplyChanges);
+
+            options.controlsPanel = Panel("Controls Panel", go.transform, false);
+            options.controlsMainButton = Button("Remap Button", options.controlsPanel.transform, "change controls", options.ShowRemapMenu);
+            options.jumpText = Text("Jump Glyph", options.controlsPanel.transform);
+            options.attackText = Text("Attack Glyph", options.controlsPanel.transform);
+            options.bowText = Text("Bow Glyph", options.controlsPanel.transform);
+            options.pauseText = Text("Pause Glyph", options.controlsPanel.transform);
+            options.dashText = Text("Dash Glyph", options.controlsPanel.transform);
+            options.viewText = Text("View Glyph", options.controlsPanel.transform);
+            options.remapPanel = Panel("Remap Panel", parent.parent, false);
+            options.remapMainButton = Button("Remap Done Button", options.remapPanel.transform, "done", options.HideRemapMenu);
+            return options;
+        }
+
+        #endregion
+
+        #region Levels
+
+        /// <summary>The objects a level's cinematics script and its player need.</summary>
+        public sealed class LevelObjects
+        {
+            public GameManager GameManager;
+            public GameObject Player;
+            public CinemachineVirtualCamera VirtualCamera;
+            public Camera PlayerCamera;
+            public Light2D GlobalLight;
+            public GameObject Cinematics;
+        }
+
+        /// <summary>
+        /// What every level holds: managers, HUD, pause screen, game over panel, player, cameras, global
+        /// light, ground, and the object of the level's cinematics script (with its LevelLoader and ambiance).
+        /// </summary>
+        private static LevelObjects Level()
+        {
+            var level = new LevelObjects { GameManager = Managers() };
+            level.GameManager.gameObject.AddComponent<CheatFactory>();
+
+            level.GlobalLight = Make("Global Light", null, typeof(Light2D)).GetComponent<Light2D>();
+            var cameras = Make("Main Camera", null, typeof(Camera), typeof(AudioReverbFilter));
+            level.PlayerCamera = cameras.GetComponent<Camera>();
+            var virtualCamera = Make("CM Player Camera", null, typeof(CinemachineVirtualCamera),
+                typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineVolumeSettings));
+            level.VirtualCamera = virtualCamera.GetComponent<CinemachineVirtualCamera>();
+            level.VirtualCamera.m_Lens.FieldOfView = 100;
+            var profile = new VolumeProfile();
+            profile.Add<ColorAdjustments>();
+            profile.Add<ChromaticAberration>();
+            virtualCamera.GetComponent<CinemachineVolumeSettings>().m_Profile = profile;
+
+            var ground = Make("Ground", null, typeof(BoxCollider2D));
+            ground.tag = "Foreground";
+            ground.layer = LayerMask.NameToLayer("Foreground");
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            ground.GetComponent<BoxCollider2D>().size = new Vector2(4000, 1);
+
+            Hud();
+            var gameOver = Panel("Game Over Panel", null, false);
+            Button("Game Over Retry Button", gameOver.transform, "retry", () =>
+                level.GameManager.GetComponent<LevelLoader>().LoadLevel(PlayerPrefs.GetString("CurrentFloor", Levels[0])));
+            level.GameManager.gameOverPanel = gameOver;
+
+            var pause = Make("Pause", null, typeof(PauseScript)).GetComponent<PauseScript>();
+            pause.pauseScreen = Panel("Pause Screen", pause.transform, false);
+            pause.pauseMainButton = Button("Resume Button", pause.pauseScreen.transform, "resume", pause.Resume);
+            Button("Respawn Point Button", pause.pauseScreen.transform, "back to the last respawn point", pause.BackToRespawnPoint);
+            var optionsPanel = Panel("Pause Options Panel", pause.pauseScreen.transform, false);
+            pause.optionsScript = Options(optionsPanel.transform);
+            Button("Pause Options Button", pause.pauseScreen.transform, "options", () => optionsPanel.SetActive(true));
+
+            level.Player = Player(level);
+            level.Cinematics = Make("Cinematics", null, typeof(AudioSource), typeof(LevelLoader));
+            var ambiance = level.Cinematics.GetComponent<AudioSource>();
+            ambiance.clip = new AudioClip("ambiance", 60f);
+            ambiance.loop = true;
+            var loader = level.Cinematics.GetComponent<LevelLoader>();
+            var ownLoader = level.GameManager.GetComponent<LevelLoader>();
+            loader.loadingScreen = ownLoader.loadingScreen;
+            loader.slider = ownLoader.slider;
+            loader.progressText = ownLoader.progressText;
+            loader.tipText = ownLoader.tipText;
+            return level;
+        }
+
+        private static void Hud()
+        {
+            var hudObject = Make("HUD", null, typeof(AudioSource), typeof(HudScript));
+            var hud = hudObject.GetComponent<HudScript>();
+            var t = hudObject.transform;
+            hudObject.GetComponent<AudioSource>().clip = new AudioClip("low life alarm", 1f);
+            hud.healthbar = Make("Health Bar", t, typeof(Animator));
+            hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
+            hud.healthbarText = Text("Health Text", hud.healthbar.transform);
+            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator)).GetComponent<Animator>();
+            hud.shieldbar = Make("Shield Bar", t, typeof(Animator));
+            hud.shieldbarSlider = Slider("Shield Slider", hud.shieldbar.transform);
+            hud.shieldbarText = Text("Shield Text", hud.shieldbar.transform);
+            hud.timeText = Text("Time Text", t);
+            hud.arrowsPanel = Make("Arrows Panel", t, typeof(Image));
+            hud.currentArrowsText = Text("Arrows Text", hud.arrowsPanel.transform);
+            hud.maxArrowsText = Text("Max Arrows Text", hud.arrowsPanel.transform);
+            hud.levelText = Text("Level Text", t);
+            hud.savingText = Text("Saving Text", t, "saving...").GetComponent<Animator>();
+            hud.questStartPosition = Make("Quests", t).transform;
+            hud.xpMessageLocation = Make("XP Messages", t).transform;
+            hud.xpLevelText = Text("XP Level Text", t);
+            hud.xpCurrentText = Text("XP Text", t);
+            hud.xpSlider = Slider("XP Slider", t);
+            hud.newLevelText = Text("New Level Text", t, "new level !").gameObject;
+            hud.newLevelText.SetActive(false);
+            hud.stonePanel = Make("Stone Panel", t, typeof(Animator));
+            hud.stoneText = Text("Stone Text", hud.stonePanel.transform);
+            hud.stoneTimeText = Text("Stone Time Text", hud.stonePanel.transform);
+            hud.stoneImage = Make("Stone Image", hud.stonePanel.transform, typeof(Image)).GetComponent<Image>();
+            hud.tipPanel = Make("Tip Panel", t, typeof(Animator));
+            hud.tipTitle = Text("Tip Title", hud.tipPanel.transform);
+            hud.tipText = Text("Tip Text", hud.tipPanel.transform);
+            hud.tipImage = Make("Tip Image", hud.tipPanel.transform, typeof(Image)).GetComponent<Image>();
+            hud.messageBox = Text("Message Box", t).gameObject;
+            hud.helpObject = Text("Help", t).gameObject;
+            hud.overviewObject = Text("Overview Help", t);
+        }
+
+        private static GameObject Player(LevelObjects level)
+        {
+            var player = Make("Player", null, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator),
+                typeof(AudioSource), typeof(CharacterController2D), typeof(PlayerMovement), typeof(PlayerScript),
+                typeof(StoneSystem), typeof(PlayerSystem));
+            player.tag = "Player";
+            player.transform.position = new Vector3(0, 1, 0);
+            player.GetComponent<BoxCollider2D>().size = new Vector2(1, 2);
+            player.GetComponent<Rigidbody2D>().gravityScale = 4;
+            player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            player.GetComponent<CharacterController2D>().groundCheck = Make("Ground Check", player.transform).transform;
+            player.GetComponent<CharacterController2D>().groundCheck.localPosition = new Vector3(0, -1, 0);
+
+            var system = player.GetComponent<PlayerSystem>();
+            system.maxHealth = 100;
+            system.maxShield = 100;
+            system.virtualCamera = level.VirtualCamera;
+            system.bowSpawn = Make("Bow Spawn", player.transform).transform;
+            system.bowSpawn.localPosition = new Vector3(1, 0.2f, 0);
+            system.attackPos = Make("Attack Position", player.transform).transform;
+            system.attackPos.localPosition = new Vector3(1, 0, 0);
+            system.attackRange = 1.5f;
+            system.startTimeBetweenAttack = 0.3f;
+            system.whatIsEnnemy = LayerMask.GetMask("Ennemy");
+            system.currentWeaponDamage = 20;
+            system.hitEffect = EngineHost.Prefab("Hit Effect", typeof(ParticleSystem));
+            system.arrow = EngineHost.Prefab("Arrow", typeof(Rigidbody2D), typeof(BoxCollider2D),
+                typeof(SpriteRenderer), typeof(Sprites._Main_character.Bow.Arrow.ArrowScript));
+
+            var script = player.GetComponent<PlayerScript>();
+            script.overviewScreen = Panel("Overview Screen", null, false);
+            script.overviewPanel = Panel("Overview Panel", script.overviewScreen.transform, true);
+
+            var stones = player.GetComponent<StoneSystem>();
+            stones.globalLight = level.GlobalLight;
+            stones.cvs = level.VirtualCamera.GetComponent<CinemachineVolumeSettings>();
+            return player;
+        }
+
+        private static GameObject Prop(string name, params Type[] components) => Make(name, null, components);
+
+        private static void BuildLevel0(LevelObjects level)
+        {
+            var cinematics = level.Cinematics.AddComponent<Level0Cinematics>();
+            cinematics.virtualCamera = level.VirtualCamera;
+            cinematics.playerCamera = level.PlayerCamera;
+            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera)).GetComponent<Camera>();
+            cinematics.cmCamera1.enabled = false;
+            cinematics.cmCamera1Target = Prop("CM Intro Target", typeof(Animator)).GetComponent<Animator>();
+            cinematics.xpParticles = new[] { Prop("XP Particles", typeof(ParticleSystem)) };
+            cinematics.beginCinematicScreen = Panel("Begin Cinematic Screen", null, false);
+            cinematics.imageCinematicScreen = Panel("Begin Cinematic Image", cinematics.beginCinematicScreen.transform, true);
+            cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
+            cinematics.teleportSound = new AudioClip("teleport", 2f);
+            cinematics.firstBoss = Prop("Running Blade", typeof(Animator));
+            cinematics.pressurePlate1 = Prop("Pressure Plate 1", typeof(Animator));
+            cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator));
+            cinematics.pressurePlate3 = Prop("Pressure Plate 3", typeof(Animator));
+            cinematics.robitSbire1 = Prop("Robit", typeof(Animator));
+            cinematics.harpieSbire1 = Prop("Harpie", typeof(Animator));
+            cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
+            cinematics.globalLight = level.GlobalLight;
+            cinematics.teleportEffect = Prop("Teleport Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        }
+
+        private static void BuildLevel1(LevelObjects level)
+        {
+            var cinematics = level.Cinematics.AddComponent<Level1Cinematics>();
+            cinematics.virtualCamera = level.VirtualCamera;
+            cinematics.globalLight = level.GlobalLight;
+            cinematics.teleportSound = new AudioClip("teleport", 2f);
+            cinematics.trapdoor1 = Prop("Trapdoor 1", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.secondFloorStart = Prop("Second Floor Start").transform;
+            cinematics.firstBoss = Prop("Giant Worm", typeof(Animator));
+            cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
+            cinematics.teleportEffect2 = Prop("Teleport Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        }
+
+        private static void BuildLevel2(LevelObjects level)
+        {
+            var cinematics = level.Cinematics.AddComponent<Level2Cinematics>();
+            cinematics.virtualCamera = level.VirtualCamera;
+            cinematics.globalLight = level.GlobalLight;
+            cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
+            cinematics.teleportSound = new AudioClip("teleport", 2f);
+            cinematics.playerStartPosition = Prop("Player Start").transform;
+            cinematics.trapdoor1 = Prop("Trapdoor 1", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
+            cinematics.floorBoss = Prop("Jungle Boss", typeof(Rigidbody2D), typeof(Animator), typeof(JungleBossIa));
+            cinematics.sbire1 = Prop("Minion 1", typeof(Animator));
+            cinematics.sbire2 = Prop("Minion 2", typeof(Animator));
+            cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
+            cinematics.teleportEffect2 = Prop("Teleport Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        }
+
+        private static void BuildLevel3(LevelObjects level)
+        {
+            var cinematics = level.Cinematics.AddComponent<Level3Cinematics>();
+            cinematics.virtualCamera = level.VirtualCamera;
+            cinematics.globalLight = level.GlobalLight;
+            cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
+            cinematics.playerStartPosition = Prop("Player Start").transform;
+            var boss = Prop("Water Boss", typeof(Animator), typeof(WaterBossScript));
+            boss.GetComponent<WaterBossScript>().smallTentacle = Prop("Tentacle", typeof(Animator), typeof(SmallTentacleScript));
+            cinematics.waterBoss = boss;
+            cinematics.bossAmbianceMusic = new AudioClip("boss ambiance", 120f);
+        }
+
+        private static void BuildLevel4(LevelObjects level)
+        {
+            var cinematics = level.Cinematics.AddComponent<Level4Cinematics>();
+            cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
+            cinematics.playerStartPosition = Prop("Player Start").transform;
+            cinematics.globalLight = level.GlobalLight;
+            cinematics.bossMusicTheme = new AudioClip("boss theme", 120f);
+            cinematics.finalBoss = Prop("Final Boss", typeof(Animator));
+            cinematics.tvBreakSound = new AudioClip("tv break", 2f);
+            cinematics.bossTv = Prop("Boss TV", typeof(Animator));
+            cinematics.tfpCanvas = Panel("End Canvas", null, false);
+            cinematics.virtualCamera = level.VirtualCamera;
+            cinematics.creditsMusic = new AudioClip("credits music", 97f);
+            cinematics.creditsHud = Panel("Credits", null, false);
+        }
+
+        #endregion
+    }
+}
