@@ -460,7 +460,7 @@ namespace UnityEngine
                         field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
                     }
                     else if (!typeof(Object).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && !fieldType.IsInterface &&
-                             (fieldType.IsSerializable || typeof(Events.UnityEventBase).IsAssignableFrom(fieldType) ||
+                             (Attribute.IsDefined(fieldType, typeof(SerializableAttribute)) || typeof(Events.UnityEventBase).IsAssignableFrom(fieldType) ||
                               fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) &&
                              fieldType.GetConstructor(Type.EmptyTypes) != null && !fieldType.IsSubclassOf(typeof(Delegate)))
                     {

@@ -14,6 +14,8 @@ namespace Sprites._Main_character.Controller_scripts.Scripts.Player
 
         // Radius of the circle under the feet that looks for the ground.
         private const float GroundedRadius = 0.2f;
+        // Part of the way to the target speed the body goes each physics step.
+        private const float MovementSmoothing = 0.2f;
         private const float DashTime = 0.1f;
         private const float DashCooldown = 0.5f;
 
@@ -70,8 +72,9 @@ namespace Sprites._Main_character.Controller_scripts.Scripts.Player
 
         /// <summary>
         /// One physics step of movement. move is the distance PlayerMovement gives for the step
-        /// (runSpeed x input x 0.02 s), and the body runs at ten times it per second. Hazards knock
-        /// the player back with Move(10 or -10, true, false): 100 units per second and a jump.
+        /// (runSpeed x input x 0.02 s), and the body runs toward ten times it per second. Hazards
+        /// knock the player back with Move(10 or -10, true, false): a shove of about 20 units per
+        /// second, and a jump.
         /// </summary>
         public void Move(float move, bool jump, bool dash)
         {
@@ -87,7 +90,10 @@ namespace Sprites._Main_character.Controller_scripts.Scripts.Player
                 return;
             }
 
-            _rigidbody2D.velocity = new Vector2(move * 10f, _rigidbody2D.velocity.y);
+            // The body goes a fifth of the way to the target speed each step, so running starts
+            // and stops smoothly and a knock-back fades out.
+            var targetVelocity = new Vector2(move * 10f, _rigidbody2D.velocity.y);
+            _rigidbody2D.velocity = Vector3.Lerp(_rigidbody2D.velocity, targetVelocity, MovementSmoothing);
 
             if (!jump)
             {
@@ -120,6 +126,8 @@ namespace Sprites._Main_character.Controller_scripts.Scripts.Player
             _isDashing = true;
             _animator.SetBool(IsDashing, true);
             yield return new WaitForSeconds(DashTime);
+            // The dash stops dead, so the player does not slide on at dash speed.
+            _rigidbody2D.velocity = new Vector2(0, _rigidbody2D.velocity.y);
             _isDashing = false;
             _animator.SetBool(IsDashing, false);
             // A new dash only after this pause.
