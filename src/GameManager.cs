@@ -129,6 +129,7 @@ public class GameManager : MonoBehaviour
     }
 
     //Generate new floating text with damage prefab
+    // Every caller that passes the last flag passes false; nothing reads it.
     public void ShowNewTextDamage(Transform objectPos, string textToShow, Color32 colorToShow, int fontSize,
         bool isCritical = false)
     {
@@ -136,8 +137,7 @@ public class GameManager : MonoBehaviour
         // destroys it after 2 s.
         var damageText = Instantiate(damageTextPrefab, objectPos.position, Quaternion.identity);
         damageText.GetComponent<TextMeshPro>().SetText(textToShow);
-        // A critical text is half as big again. No caller asks for one yet.
-        damageText.GetComponent<TextMeshPro>().fontSize = isCritical ? fontSize * 1.5f : fontSize;
+        damageText.GetComponent<TextMeshPro>().fontSize = fontSize;
         damageText.GetComponent<TextMeshPro>().color = colorToShow;
     }
 
