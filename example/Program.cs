@@ -29,6 +29,7 @@ namespace Example
             Console.Write(Screen());
             string line;
             var logged = EngineHost.Log.Count;
+            var opened = 0;
             while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 line = line.Trim();
@@ -56,6 +57,12 @@ namespace Example
                 }
 
                 logged = EngineHost.Log.Count;
+                foreach (var url in EngineHost.OpenedUrls.Skip(opened))
+                {
+                    Console.WriteLine("opened URL: " + url);
+                }
+
+                opened = EngineHost.OpenedUrls.Count;
             }
 
             return 0;

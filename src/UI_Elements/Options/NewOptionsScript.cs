@@ -164,14 +164,14 @@ namespace UI_Elements.Options
         public void SetMusicsVolume(float level)
         {
             PlayerPrefs.SetFloat("musicVolume", level);
-            musicMixer.SetFloat("volume", Mathf.Log(level) * 20);
+            musicMixer.SetFloat("volume", Mathf.Log10(level) * 20);
             musicSliderValue.text = (int)(level * 100) + "%";
         }
 
         public void SetEffectsVolume(float level)
         {
             PlayerPrefs.SetFloat("effectVolume", level);
-            effectsMixer.SetFloat("volume", Mathf.Log(level) * 20);
+            effectsMixer.SetFloat("volume", Mathf.Log10(level) * 20);
             effectsSliderValue.text = (int)(level * 100) + "%";
         }
 

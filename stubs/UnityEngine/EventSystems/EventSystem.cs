@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.EventSystems' EventSystem (current system, selected object, submit): plain code, not the engine.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -7,7 +8,8 @@ namespace UnityEngine.EventSystems
     /// <summary>
     /// Keeps the selected UI object. current is the most recently enabled event system still enabled (null when
     /// none is). On its first frame after being enabled it selects firstSelectedGameObject if nothing is
-    /// selected, as Unity's input module does when it activates.
+    /// selected, as Unity's input module does when it activates. Each frame the current one also does the input
+    /// module's move (see Move).
     /// </summary>
     public class EventSystem : MonoBehaviour
     {
@@ -62,6 +64,11 @@ namespace UnityEngine.EventSystems
 
         private void Update()
         {
+            if (current == this)
+            {
+                Move();
+            }
+
             if (_moduleActive || current != this)
             {
                 return;
@@ -71,6 +78,35 @@ namespace UnityEngine.EventSystems
             if (_currentSelected == null && _firstSelected != null)
             {
                 SetSelectedGameObject(_firstSelected);
+            }
+        }
+
+        /// <summary>
+        /// The input module's move, with plain navigation in place of Unity's layout-based one: the Up/Down arrows
+        /// select the previous/next active, interactable control in the scene's order (the first one when none is
+        /// selected); the Left/Right arrows step a selected slider by a tenth of its range, as Slider.OnMove does.
+        /// </summary>
+        private void Move()
+        {
+            var slider = _currentSelected == null ? null : _currentSelected.GetComponent<Slider>();
+            var sideways = Input.GetKeyDown(KeyCode.RightArrow) ? 1 : Input.GetKeyDown(KeyCode.LeftArrow) ? -1 : 0;
+            if (slider != null && slider.IsInteractable() && sideways != 0)
+            {
+                slider.value += sideways * (slider.maxValue - slider.minValue) * 0.1f;
+            }
+
+            var step = Input.GetKeyDown(KeyCode.DownArrow) ? 1 : Input.GetKeyDown(KeyCode.UpArrow) ? -1 : 0;
+            if (step == 0)
+            {
+                return;
+            }
+
+            var controls = FindObjectsOfType<Selectable>().Where(s => s.IsInteractable()).ToList();
+            var index = controls.FindIndex(s => s.gameObject == _currentSelected);
+            var next = index < 0 ? 0 : index + step;
+            if (next >= 0 && next < controls.Count)
+            {
+                SetSelectedGameObject(controls[next].gameObject);
             }
         }
 
