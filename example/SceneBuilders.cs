@@ -345,7 +345,7 @@ namespace Example
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
             hud.healthbarText = Text("Health Text", hud.healthbar.transform);
-            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator)).GetComponent<Animator>();
+            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator), typeof(Image)).GetComponent<Animator>();
             hud.shieldbar = Make("Shield Bar", t, typeof(Animator));
             hud.shieldbarSlider = Slider("Shield Slider", hud.shieldbar.transform);
             hud.shieldbarText = Text("Shield Text", hud.shieldbar.transform);
@@ -403,6 +403,11 @@ namespace Example
             system.hitEffect = EngineHost.Prefab("Hit Effect", typeof(ParticleSystem));
             system.arrow = EngineHost.Prefab("Arrow", typeof(Rigidbody2D), typeof(BoxCollider2D),
                 typeof(SpriteRenderer), typeof(Sprites._Main_character.Bow.Arrow.ArrowScript));
+            system.arrow.GetComponent<Rigidbody2D>().gravityScale = 0;
+            system.arrow.GetComponent<BoxCollider2D>().isTrigger = true;
+            system.arrow.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.2f);
+            system.arrow.GetComponent<Sprites._Main_character.Bow.Arrow.ArrowScript>().explosionParticle =
+                EngineHost.Prefab("Arrow Explosion", typeof(ParticleSystem));
 
             var script = player.GetComponent<PlayerScript>();
             script.overviewScreen = Panel("Overview Screen", null, false);
@@ -421,7 +426,7 @@ namespace Example
             var cinematics = level.Cinematics.AddComponent<Level0Cinematics>();
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.playerCamera = level.PlayerCamera;
-            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera)).GetComponent<Camera>();
+            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera), typeof(CinemachineVirtualCamera)).GetComponent<Camera>();
             cinematics.cmCamera1.enabled = false;
             cinematics.cmCamera1Target = Prop("CM Intro Target", typeof(Animator)).GetComponent<Animator>();
             cinematics.xpParticles = new[] { Prop("XP Particles", typeof(ParticleSystem)) };

@@ -245,11 +245,7 @@ namespace Sprites._Main_character.Scripts {
                 var numberOfColliders = Physics2D.OverlapCircleNonAlloc(attackPos.position, attackRange, _enemiesToDamage, whatIsEnnemy);
                 if (numberOfColliders > 0 && _enemiesToDamage != null && _enemiesToDamage.Length != 0)
                 {
-                    // The loop starts at index 1, so the collider OverlapCircleNonAlloc writes
-                    // into slot 0 is never hit; slots past numberOfColliders may still hold
-                    // colliders from an earlier overlap, since the buffer is reused and only null
-                    // slots are skipped.
-                    for(var i = 1; i < _enemiesToDamage.Length; i++) {
+                    for(var i = 0; i < numberOfColliders; i++) {
                         if (_enemiesToDamage[i] == null) continue;
                         if (_enemiesToDamage[i].GetComponent<EnnemySystem>().IsDead == false) {
                             _enemiesToDamage[i].GetComponent<EnnemySystem>().TakeDamage(0);
@@ -291,10 +287,7 @@ namespace Sprites._Main_character.Scripts {
                     var numberOfColliders = Physics2D.OverlapCircleNonAlloc(attackPos.position, attackRange, _enemiesToDamage, whatIsEnnemy);
                     if (numberOfColliders > 0 && _enemiesToDamage != null && _enemiesToDamage.Length != 0)
                     {
-                        // Same scan as the dash hit: index 0 is skipped, and stale entries beyond
-                        // numberOfColliders from a previous query can be damaged again, each
-                        // adding to DamageGiven.
-                        for(var i = 1; i < _enemiesToDamage.Length; i++) {
+                        for(var i = 0; i < numberOfColliders; i++) {
                             if (_enemiesToDamage[i] == null) continue;
                             if (_enemiesToDamage[i].GetComponent<EnnemySystem>().IsDead == false) {
                                 _enemiesToDamage[i].GetComponent<EnnemySystem>().TakeDamage(damage);
@@ -347,10 +340,9 @@ namespace Sprites._Main_character.Scripts {
                 GlobalVariables.GetHud().ShieldHurt();
             }
             else {
-                // Reaching exactly zero counts as lethal here, so health never settles at a
-                // positive value below one hit; the lethal branch zeroes both pools without a hit
-                // effect or HUD hurt animation.
-                if (_currentHealth - damageAmount > 0) {
+                // Health and shield together reaching exactly zero counts as lethal here; the
+                // lethal branch zeroes both pools without a hit effect or HUD hurt animation.
+                if (_currentHealth + _currentShield - damageAmount > 0) {
                     Instantiate(hitEffect, transform.position, Quaternion.identity);
                     if (_currentShield <= 0) {
                         GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "-" + damageAmount,
