@@ -53,7 +53,7 @@ namespace Sprites.Ennemies
             var hit = Physics2D.Raycast(new Vector2(trPos.x, trPos.y - 1), Vector2.right * (isMovingRight ? 1 : -1),
                 2.5f,
                 LayerMask.GetMask("Foreground"));
-            var hit2 = Physics2D.Raycast(new Vector2(trPos.x, trPos.y - 1), Vector2.right * (isMovingRight ? 1 : -1),
+            var hit2 = Physics2D.Raycast(new Vector2(trPos.x, trPos.y + 1), Vector2.right * (isMovingRight ? 1 : -1),
                 2.5f,
                 LayerMask.GetMask("Foreground"));
 

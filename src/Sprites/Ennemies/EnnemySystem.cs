@@ -249,7 +249,7 @@ namespace Sprites.Ennemies
             {
                 if (ennemyName.Contains("Robit"))
                 {
-                    Destroy(GetComponentInChildren<Transform>().gameObject, 0f);
+                    Destroy(transform.GetChild(0).gameObject, 0f);
                 }
 
                 StartCoroutine(Dead());
