@@ -345,7 +345,7 @@ namespace Example
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
             hud.healthbarText = Text("Health Text", hud.healthbar.transform);
-            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator)).GetComponent<Animator>();
+            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Image), typeof(Animator)).GetComponent<Animator>();
             hud.shieldbar = Make("Shield Bar", t, typeof(Animator));
             hud.shieldbarSlider = Slider("Shield Slider", hud.shieldbar.transform);
             hud.shieldbarText = Text("Shield Text", hud.shieldbar.transform);
@@ -362,7 +362,7 @@ namespace Example
             hud.xpSlider = Slider("XP Slider", t);
             hud.newLevelText = Text("New Level Text", t, "new level !").gameObject;
             hud.newLevelText.SetActive(false);
-            hud.stonePanel = Make("Stone Panel", t, typeof(Animator));
+            hud.stonePanel = Make("Stone Panel", t, typeof(Image), typeof(Animator));
             hud.stoneText = Text("Stone Text", hud.stonePanel.transform);
             hud.stoneTimeText = Text("Stone Time Text", hud.stonePanel.transform);
             hud.stoneImage = Make("Stone Image", hud.stonePanel.transform, typeof(Image)).GetComponent<Image>();
@@ -421,7 +421,7 @@ namespace Example
             var cinematics = level.Cinematics.AddComponent<Level0Cinematics>();
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.playerCamera = level.PlayerCamera;
-            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera)).GetComponent<Camera>();
+            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera), typeof(CinemachineVirtualCamera)).GetComponent<Camera>();
             cinematics.cmCamera1.enabled = false;
             cinematics.cmCamera1Target = Prop("CM Intro Target", typeof(Animator)).GetComponent<Animator>();
             cinematics.xpParticles = new[] { Prop("XP Particles", typeof(ParticleSystem)) };

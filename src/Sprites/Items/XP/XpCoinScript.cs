@@ -67,7 +67,7 @@ namespace Sprites.Items.XP
             _audioSource.Play();
 
             globalVariables.GetXpSystem().NewXpMessage(15, "XP Coin collected");
-            if (PlayerPrefs.GetInt("XpCoinCollected", 0) >= 0)
+            if (PlayerPrefs.GetInt("XpCoinsCollected", 0) >= 0)
                 PlayerPrefs.SetInt("XpCoinsCollected", PlayerPrefs.GetInt("XpCoinsCollected") + 1);
             else
                 PlayerPrefs.SetInt("XpCoinsCollected", 0);
