@@ -171,6 +171,8 @@ namespace Tests
             Assert.Equal(("level 3", "0/500 xp"), (hud.xpLevelText.text, hud.xpCurrentText.text));
             Assert.Equal((120, 120, 7), (player.maxHealth, player.maxShield, player.MaxArrows));
             Assert.Equal("100/120", hud.healthbarText.text);
+            EngineHost.Step();
+            Assert.Equal("/7", hud.maxArrowsText.text);
             Find<GameManager>().SaveInfo(0, 1, "0 - Beginning");
 
             Load("0 - Beginning");
