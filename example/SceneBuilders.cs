@@ -362,7 +362,7 @@ namespace Example
             hud.xpSlider = Slider("XP Slider", t);
             hud.newLevelText = Text("New Level Text", t, "new level !").gameObject;
             hud.newLevelText.SetActive(false);
-            hud.stonePanel = Make("Stone Panel", t, typeof(Animator));
+            hud.stonePanel = Make("Stone Panel", t, typeof(Image), typeof(Animator));
             hud.stoneText = Text("Stone Text", hud.stonePanel.transform);
             hud.stoneTimeText = Text("Stone Time Text", hud.stonePanel.transform);
             hud.stoneImage = Make("Stone Image", hud.stonePanel.transform, typeof(Image)).GetComponent<Image>();
