@@ -345,7 +345,7 @@ namespace Example
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
             hud.healthbarText = Text("Health Text", hud.healthbar.transform);
-            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator)).GetComponent<Animator>();
+            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Image), typeof(Animator)).GetComponent<Animator>();
             hud.shieldbar = Make("Shield Bar", t, typeof(Animator));
             hud.shieldbarSlider = Slider("Shield Slider", hud.shieldbar.transform);
             hud.shieldbarText = Text("Shield Text", hud.shieldbar.transform);

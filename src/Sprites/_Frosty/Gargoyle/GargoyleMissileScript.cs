@@ -6,8 +6,7 @@ namespace Sprites._Frosty.Gargoyle
 {
     /// <summary>
     /// Missile that travels in a straight line along one axis, toward the side of its spawn point
-    /// where the GlobalVariables object lies, and is destroyed on its first hit or after 12
-    /// seconds.
+    /// where the player lies, and is destroyed on its first hit or after 12 seconds.
     /// </summary>
     public class GargoyleMissileScript : MonoBehaviour
     {
@@ -28,8 +27,8 @@ namespace Sprites._Frosty.Gargoyle
             // Direction is fixed once at spawn, so the missile never homes. Horizontal missiles
             // compare x and vertical missiles compare y; an exactly equal coordinate counts as
             // right or up.
-            if (!isVertical) _facingRight = !(_globalVariables.transform.position.x < transform.position.x);
-            else _facingRight = !(_globalVariables.transform.position.y < transform.position.y);
+            if (!isVertical) _facingRight = !(_globalVariables.GetPlayerGameObject().transform.position.x < transform.position.x);
+            else _facingRight = !(_globalVariables.GetPlayerGameObject().transform.position.y < transform.position.y);
 
             // Movement accumulates in _pos rather than reading transform.position each frame, so
             // the missile ignores outside position changes and keeps its own track.

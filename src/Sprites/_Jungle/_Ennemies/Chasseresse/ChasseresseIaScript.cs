@@ -192,9 +192,7 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
                 {
                     // We check if there is no walls behind it, if there is, it doesn't attack
                     var transform1 = transform;
-                    // The third argument is a layer index passed where a layer mask is expected,
-                    // so the filter is not the Foreground layer mask.
-                    var hit = Physics2D.Raycast(transform1.position, transform1.right * (((_aiPath.velocity.x > 0f ? -1: 1)) * 3),LayerMask.NameToLayer("Foreground"));
+                    var hit = Physics2D.Raycast(transform1.position, transform1.right * (((_aiPath.velocity.x > 0f ? -1: 1)) * 3), 3, LayerMask.GetMask("Foreground"));
                     if (hit.collider)
                     {
                         return;
@@ -208,7 +206,7 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
                     // We check if there is no walls in front of it, if there is, it doesn't attack
                     var transform1 = transform;
                     var position = transform1.position;
-                    var hit = Physics2D.Raycast(new Vector2(position.x, position.y - 1), transform1.right * (((_aiPath.velocity.x > 0f ? -1 : 1)) * 5), LayerMask.NameToLayer("Foreground"));
+                    var hit = Physics2D.Raycast(new Vector2(position.x, position.y - 1), transform1.right * (((_aiPath.velocity.x > 0f ? -1 : 1)) * 5), 5, LayerMask.GetMask("Foreground"));
                     if (hit.collider)
                     {
                         return;

@@ -1,0 +1,476 @@
+using System;
+using System.Linq;
+using Example;
+using Pathfinding;
+using Sprites._Frosty.Gargoyle;
+using Sprites._Frosty.Statue;
+using Sprites._Frosty.Valkyrie;
+using Sprites._Frosty.Warrior;
+using Sprites._Jungle._Ennemies.Carnivore;
+using Sprites._Jungle._Ennemies.Chasseresse;
+using Sprites._Jungle._Ennemies.Scale_bird;
+using Sprites._Jungle._Ennemies.Trapped_plant;
+using Sprites._Main_character.Scripts;
+using Sprites.Ennemies;
+using Sprites.Ennemies.Compi;
+using Sprites.Ennemies.Compi.attack.bullet;
+using Sprites.Ennemies.Compi.attack.bullet_impact;
+using Sprites.Ennemies.Harpie;
+using Sprites.Ennemies.Harpie.Attack.Bomb;
+using Sprites.Ennemies.Worm;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Experimental.Rendering.Universal;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>E12-E23: the harpie to the statue, each placed in a level next to the player.</summary>
+    public class FrostAndJungleEnemyTests : GameTest
+    {
+        // The player stands here, away from the props the level builders leave at the origin.
+        private const float X = 100;
+
+        private static readonly Type[] Walker =
+            { typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(AIPath), typeof(AIDestinationSetter), typeof(PatrolScript), typeof(EnnemySystem) };
+
+        private static readonly Type[] Flyer =
+            { typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(AIPath), typeof(AIDestinationSetter), typeof(AirPatrolScript), typeof(EnnemySystem) };
+
+        /// <summary>Loads a level past its intro (a saved game) with the player standing at (X, 1).</summary>
+        private static PlayerSystem Level(string scene)
+        {
+            PlayerPrefs.SetInt("hasGame", 1);
+            PlayerPrefs.SetFloat("PlayerY", 2400);
+            Load(scene);
+            var player = Find<PlayerSystem>();
+            player.transform.position = new Vector3(X, 1, 0);
+            EngineHost.Wait(0.5f);
+            return player;
+        }
+
+        /// <summary>
+        /// An enemy as its prefab holds it: tag and layer Ennemy, 100 health, the given speed, and for a walker a
+        /// ground checker and a body that keeps its height; <paramref name="wire"/> sets the rest before Awake.
+        /// </summary>
+        private static GameObject Enemy(string name, float x, float y, float speed, Action<GameObject> wire, params Type[] scripts)
+        {
+            GameObject go = null;
+            EngineHost.Build(() =>
+            {
+                go = SceneBuilders.Make(name, null, new[] { typeof(Animator), typeof(AudioSource) }.Concat(scripts).ToArray());
+                go.tag = "Ennemy";
+                go.layer = LayerMask.NameToLayer("Ennemy");
+                go.transform.position = new Vector3(X + x, y, 0);
+                if (go.GetComponent<EnnemySystem>() is { } system)
+                {
+                    system.maxHealth = 100;
+                    system.ennemyName = name;
+                    system.bloodEffect = EngineHost.Prefab("Blood", typeof(ParticleSystem));
+                }
+
+                if (go.GetComponent<PatrolScript>() is { } patrol)
+                {
+                    patrol.groundCheckerPosition = Child(go, "Ground Checker", 0.6f, -0.9f);
+                    go.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
+                }
+
+                if (go.GetComponent<AIPath>() is { } path)
+                {
+                    path.maxSpeed = speed;
+                }
+
+                wire?.Invoke(go);
+            });
+            return go;
+        }
+
+        private static Transform Child(GameObject parent, string name, float x, float y, params Type[] components)
+        {
+            var t = SceneBuilders.Make(name, parent.transform, components).transform;
+            t.localPosition = new Vector3(x, y, 0);
+            return t;
+        }
+
+        /// <summary>A trigger box under the object: the hitbox its trigger messages come from.</summary>
+        private static void Hitbox(GameObject go, float width, float height)
+        {
+            var box = Child(go, "Hitbox", 0, 0, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(width, height);
+        }
+
+        private static GameObject Wall(float x, float y, float height = 4)
+        {
+            var wall = SceneBuilders.Make("Wall", null, typeof(BoxCollider2D));
+            wall.tag = "Foreground";
+            wall.layer = LayerMask.NameToLayer("Foreground");
+            wall.transform.position = new Vector3(X + x, y, 0);
+            wall.GetComponent<BoxCollider2D>().size = new Vector2(1, height);
+            return wall;
+        }
+
+        /// <summary>A moving prefab with a trigger circle (bullets, bombs, missiles).</summary>
+        private static GameObject Shot(string name, params Type[] scripts)
+        {
+            var shot = EngineHost.Prefab(name, new[] { typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(AudioSource) }.Concat(scripts).ToArray());
+            shot.GetComponent<Rigidbody2D>().gravityScale = 0;
+            shot.GetComponent<CircleCollider2D>().isTrigger = true;
+            shot.GetComponent<CircleCollider2D>().radius = 0.25f;
+            return shot;
+        }
+
+        private static GameObject Effect() => EngineHost.Prefab("Impact", typeof(ParticleSystem));
+
+        private static string[] Texts() => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Select(t => t.text).ToArray();
+
+        private static int Clones(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
+
+        private static int Triggers(GameObject go, string name) => EngineHost.TriggerCount(go.GetComponent<Animator>(), name);
+
+        private static GameObject Harpie(GameObject bomb, float x) => Enemy("Harpie", x, 6, 8, go =>
+        {
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            go.GetComponent<HarpieIa>().bulletSprite = bomb;
+            go.GetComponent<HarpieIa>().bulletPosition = Child(go, "Bomb Position", 0, -1);
+        }, Flyer.Append(typeof(HarpieIa)).ToArray());
+
+        private static GameObject Bomb()
+        {
+            var bomb = Shot("Bomb", typeof(HarpieBombScript));
+            var script = bomb.GetComponent<HarpieBombScript>();
+            script.damage = 20;
+            script.impactEffect = script.playerImpactEffect = Effect();
+            script.impactTransform = bomb.transform;
+            return bomb;
+        }
+
+        // E12: the harpie flies to 5 above the player and drops a bomb on them.
+        [Fact]
+        public void HarpieHoversOverThePlayerAndItsBombHurts()
+        {
+            var player = Level("0 - Beginning");
+            var harpie = Harpie(Bomb(), 20);
+            EngineHost.Wait(3);
+            Assert.Equal(new Vector3(X, 6, 0), harpie.transform.position);
+            Assert.True(harpie.GetComponent<Animator>().GetBool("Attack"));
+
+            EngineHost.Wait(1);
+            Assert.Equal(80, player.WhatIsCurrentHealth());
+        }
+
+        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a dead harpie falls and is gone.
+        [Fact]
+        public void BombArmsBeforeHurtingEnemiesAndADeadHarpieFalls()
+        {
+            Level("0 - Beginning");
+            var target = Enemy("Target", -10, 1, 0, null, typeof(BoxCollider2D), typeof(EnnemySystem));
+            var bomb = Bomb();
+            var unarmed = UnityEngine.Object.Instantiate(bomb, new Vector3(X - 10, 2, 0), Quaternion.identity);
+            UnityEngine.Object.Instantiate(bomb, new Vector3(X - 10, 25, 0), Quaternion.identity);
+            EngineHost.Wait(3);
+            Assert.Equal(75, target.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
+            Assert.False(unarmed);
+
+            var harpie = Harpie(Bomb(), 60);
+            harpie.GetComponent<CircleCollider2D>().isTrigger = true;
+            harpie.GetComponent<EnnemySystem>().TakeDamage(100);
+            EngineHost.Wait(0.4f);
+            Assert.True(harpie.transform.position.y < 3);
+            EngineHost.Wait(0.4f);
+            Assert.False(harpie);
+            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
+        }
+
+        // E13: the compi shoots on sight; the bullet hurts and leaves an impact that ends after one loop.
+        [Fact]
+        public void CompiBulletHurtsThePlayerAndLeavesAnImpact()
+        {
+            var player = Level("1 - Dusty Desert");
+            var impact = EngineHost.Prefab("Impact", typeof(Animator), typeof(BulletImpactScript));
+            Child(impact, "Impact Light", 0, 0, typeof(Light2D));
+            var bullet = Shot("Bullet", typeof(BulletScript));
+            bullet.GetComponent<BulletScript>().damage = 15;
+            bullet.GetComponent<BulletScript>().impactEffect = impact;
+            var compi = Enemy("Compi", 10, 1, 3, go =>
+            {
+                go.GetComponent<CompiIa>().startTimeBetweenAttack = 3;
+                go.GetComponent<CompiIa>().bulletSprite = bullet;
+                go.GetComponent<CompiIa>().bulletTransform = Child(go, "Gun", 0.5f, 0);
+            }, Walker.Append(typeof(CompiIa)).ToArray());
+            EngineHost.Wait(1.5f);
+            Assert.Equal(1, Triggers(compi, "isAttacking"));
+            Assert.Equal(85, player.WhatIsCurrentHealth());
+            Assert.Equal((0, 1), (Clones("Bullet"), Clones("Impact")));
+
+            EngineHost.Wait(1);
+            Assert.Equal(0, Clones("Impact"));
+        }
+
+        // E13: out of sight the compi holds fire, then after 10 s shows "?" and patrols; beyond 100 it does nothing.
+        [Fact]
+        public void CompiOutOfSightPatrolsAndFarAwayStaysStill()
+        {
+            Level("1 - Dusty Desert");
+            Wall(5, 2);
+            Type[] compi = Walker.Append(typeof(CompiIa)).ToArray();
+            var hidden = Enemy("Compi", 10, 1, 3, go => go.GetComponent<CompiIa>().bulletTransform = go.transform, compi);
+            var far = Enemy("Far Compi", -120, 1, 3, go => go.GetComponent<CompiIa>().bulletTransform = go.transform, compi);
+            EngineHost.Wait(9.5f);
+            Assert.False(hidden.GetComponent<PatrolScript>().enabled);
+
+            EngineHost.Wait(1);
+            Assert.Contains("?", Texts());
+            Assert.True(hidden.GetComponent<PatrolScript>().enabled);
+            Assert.Equal(0, Triggers(hidden, "isAttacking") + Triggers(far, "isAttacking"));
+            Assert.Equal(X - 120, far.transform.position.x);
+        }
+
+        // E14: the worm's segments trail its head, and its lunge bites the player.
+        [Fact]
+        public void WormSegmentsTrailAndItsLungeBites()
+        {
+            var player = Level("1 - Dusty Desert");
+            var worm = Enemy("Worm", 7, 1, 1, go =>
+            {
+                go.GetComponent<CircleCollider2D>().isTrigger = true;
+                var ia = go.GetComponent<WormIa>();
+                ia.parent = SceneBuilders.Make("Worm Parent", null);
+                ia.parent.transform.position = go.transform.position;
+                ia.body = Child(ia.parent, "Worm Body", 1, 0, typeof(Light2D)).gameObject;
+                ia.rear = Child(ia.parent, "Worm Rear", 2, 0, typeof(Light2D)).gameObject;
+            }, typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(Light2D), typeof(AIPath), typeof(AIDestinationSetter),
+                typeof(EnnemySystem), typeof(WormIa));
+            var ia = worm.GetComponent<WormIa>();
+            EngineHost.Wait(5);
+            Assert.True(worm.transform.position.x < ia.body.transform.position.x);
+            Assert.True(ia.body.transform.position.x < ia.rear.transform.position.x);
+
+            EngineHost.Wait(0.5f);
+            Assert.Equal(75, player.WhatIsCurrentHealth());
+        }
+
+        // E15: the sleepy enemy wakes near the player, bites once, and sleeps for 3 s.
+        [Fact]
+        public void SleepyEnemyWakesBitesAndSleeps()
+        {
+            var player = Level("1 - Dusty Desert");
+            var sleepy = Enemy("Sleepy", 7, 1, 3, go => go.GetComponent<BoxCollider2D>().isTrigger = true,
+                typeof(CircleCollider2D), typeof(BoxCollider2D), typeof(AIPath), typeof(AIDestinationSetter), typeof(Sleepy_IA));
+            var animator = sleepy.GetComponent<Animator>();
+            EngineHost.Wait(1.5f);
+            Assert.True(animator.GetBool("Wake"));
+            Assert.False(sleepy.GetComponent<CircleCollider2D>().isTrigger);
+            Assert.True(sleepy.transform.position.x < X + 7);
+
+            EngineHost.Wait(0.5f);
+            Assert.Equal(70, player.WhatIsCurrentHealth());
+            Assert.False(animator.GetBool("Wake"));
+            EngineHost.Wait(2.5f);
+            Assert.False(animator.GetBool("Wake"));
+            EngineHost.Wait(0.5f);
+            Assert.True(animator.GetBool("Wake"));
+        }
+
+        // E16: the scale bird follows 5 above the player and shoots; killed, it falls to the ground and counts.
+        [Fact]
+        public void ScaleBirdShootsThenFallsWhenKilled()
+        {
+            Level("2 - New Jungle");
+            var bird = Enemy("Scale bird", 20, 8, 8, go =>
+            {
+                go.GetComponent<Rigidbody2D>().gravityScale = 0;
+                go.GetComponent<CircleCollider2D>().isTrigger = true;
+                go.GetComponent<ScaleBirdIa>().bulletSprite = EngineHost.Prefab("Scale", typeof(SpriteRenderer));
+                go.GetComponent<ScaleBirdIa>().bulletPosition = go.transform;
+            }, Flyer.Append(typeof(ScaleBirdIa)).ToArray());
+            EngineHost.Wait(1.5f);
+            Assert.True(bird.GetComponent<Animator>().GetBool("Attack"));
+            EngineHost.Wait(1.5f);
+            Assert.Equal(new Vector3(X, 6, 0), bird.transform.position);
+            Assert.Equal(1, Clones("Scale"));
+
+            bird.GetComponent<EnnemySystem>().TakeDamage(100);
+            EngineHost.Wait(1);
+            Assert.False(bird);
+            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
+        }
+
+        private static GameObject Huntress() => Enemy("Huntress", 10, 1, 5, go =>
+        {
+            go.GetComponent<BoxCollider2D>().size = new Vector2(1, 2);
+            go.GetComponent<Rigidbody2D>().mass = 2;
+            Hitbox(go, 1.8f, 1.8f);
+        }, Walker.Append(typeof(ChasseresseIaScript)).ToArray());
+
+        // E17: the huntress chases the player, then her backflip lands on them.
+        [Fact]
+        public void HuntressChasesThenBackflipsOntoThePlayer()
+        {
+            var player = Level("2 - New Jungle");
+            var huntress = Huntress();
+            EngineHost.Wait(2.5f);
+            Assert.Equal(new Vector3(X, 1, 0), huntress.transform.position);
+
+            EngineHost.Wait(7);
+            Assert.Equal(1, Triggers(huntress, "Backflip"));
+            Assert.Equal(77, player.WhatIsCurrentHealth());
+        }
+
+        // E17: a wall within 3 behind her stops the backflip, one further does not; while attacking she takes no damage.
+        [Fact]
+        public void HuntressBackflipNeedsThreeClearUnitsAndSheIsUnhurtMeanwhile()
+        {
+            Level("2 - New Jungle");
+            var wall = Wall(-3, 2);
+            var huntress = Huntress();
+            EngineHost.Wait(20);
+            Assert.Equal(0, Triggers(huntress, "Jump"));
+
+            wall.transform.position = new Vector3(X - 4, 2, 0);
+            while (Triggers(huntress, "Jump") == 0 && Time.time < 60)
+            {
+                EngineHost.Step();
+            }
+
+            Assert.Equal(1, Triggers(huntress, "Jump"));
+            huntress.GetComponent<EnnemySystem>().TakeDamage(30);
+            Assert.Equal(100, huntress.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
+        }
+
+        // E18: the carnivore faces the player, bites after its cooldown and poisons a close player.
+        [Fact]
+        public void CarnivoreFacesBitesAndPoisons()
+        {
+            var player = Level("2 - New Jungle");
+            var plant = Enemy("Carnivore", -4, 1, 0, null, typeof(EnnemySystem), typeof(CarnivoreIa));
+            EngineHost.Wait(4.5f);
+            Assert.True(plant.transform.localScale.x < 0);
+            Assert.Equal(1, Triggers(plant, "Attack"));
+            Assert.Equal(94, player.WhatIsCurrentHealth());
+        }
+
+        // E19: the trapped plant opens, the player inside takes 200, and it closes 2 s later.
+        [Fact]
+        public void TrappedPlantOpensOnThePlayerAndCloses()
+        {
+            var player = Level("2 - New Jungle");
+            var plant = Enemy("Trapped Plant", 0, 1, 0, go =>
+            {
+                go.GetComponent<TrappedPlantIa>().mainCollider = go.GetComponent<BoxCollider2D>();
+                go.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
+            }, typeof(BoxCollider2D), typeof(TrappedPlantIa));
+            EngineHost.Wait(3.5f);
+            Assert.Equal(1, Triggers(plant, "Open"));
+            Assert.True(plant.GetComponent<BoxCollider2D>().isTrigger);
+            Assert.Equal(0, player.WhatIsCurrentHealth());
+
+            // The player's death slows time to 0.3: the 2 s bite lasts longer.
+            EngineHost.Wait(7);
+            Assert.Equal(1, Triggers(plant, "Close"));
+            Assert.False(plant.GetComponent<BoxCollider2D>().isTrigger);
+        }
+
+        private static GameObject Valkyrie(float x) => Enemy("Valkyrie", x, 1, 5, go =>
+        {
+            Hitbox(go, 2, 2);
+            go.GetComponent<ValkyrieIa>().arrowsCheckerPos = go.transform;
+            go.GetComponent<ValkyrieIa>().arrowsLayer = LayerMask.GetMask("Arrow");
+        }, Walker.Append(typeof(ValkyrieIa)).ToArray());
+
+        // E20: the valkyrie shows "!" on sight, chases and strikes for 27.
+        [Fact]
+        public void ValkyrieSpotsChasesAndStrikes()
+        {
+            var player = Level("4 - Frosty Falls");
+            var valkyrie = Valkyrie(10);
+            EngineHost.Wait(0.5f);
+            Assert.Contains("!", Texts());
+            Assert.Equal(1, Triggers(valkyrie, "Attack"));
+
+            EngineHost.Wait(5);
+            Assert.Equal(73, player.WhatIsCurrentHealth());
+        }
+
+        // E20: with an arrow within 4 she raises her shield and a hit shows "!" only; without, it hurts.
+        [Fact]
+        public void ValkyrieShieldStopsHitsWhileArrowsAreNear()
+        {
+            Level("4 - Frosty Falls");
+            var arrow = SceneBuilders.Make("Arrow", null, typeof(BoxCollider2D));
+            arrow.layer = LayerMask.NameToLayer("Arrow");
+            arrow.transform.position = new Vector3(X, 3, 0);
+            var system = Valkyrie(3).GetComponent<EnnemySystem>();
+            EngineHost.Wait(1.5f);
+            Assert.True(system.GetComponent<Animator>().GetBool("Protect"));
+            system.TakeDamage(30);
+            Assert.Equal(100, system.WhatIsCurrentHealth());
+            EngineHost.Step();
+            Assert.Contains("!", Texts());
+
+            UnityEngine.Object.Destroy(arrow);
+            EngineHost.Step(2);
+            Assert.False(system.GetComponent<Animator>().GetBool("Protect"));
+            system.TakeDamage(30);
+            Assert.Equal(70, system.WhatIsCurrentHealth());
+        }
+
+        // E21: the gargoyle fires at its reload time, with a sound, and the missile flies to the player and hurts.
+        [Fact]
+        public void GargoyleMissileFliesToThePlayerAndHurts()
+        {
+            var player = Level("4 - Frosty Falls");
+            var missile = Shot("Missile", typeof(GargoyleMissileScript));
+            missile.GetComponent<GargoyleMissileScript>().impactEffect = Effect();
+            var gargoyle = Enemy("Gargoyle", -10, 1, 0, go =>
+            {
+                go.GetComponent<AudioSource>().clip = new AudioClip("shot", 2);
+                go.GetComponent<GargoyleIa>().missile = missile;
+                go.GetComponent<GargoyleIa>().missilePos = Child(go, "Missile Position", 1, 0);
+                go.GetComponent<GargoyleIa>().reloadTime = 3;
+            }, typeof(EnnemySystem), typeof(GargoyleIa));
+            EngineHost.Wait(3.1f);
+            Assert.Equal(1, Clones("Missile"));
+            Assert.True(gargoyle.GetComponent<AudioSource>().isPlaying);
+
+            EngineHost.Wait(0.8f);
+            Assert.Equal(79, player.WhatIsCurrentHealth());
+            Assert.Equal(0, Clones("Missile"));
+        }
+
+        // E22: the warrior spots the player, strikes for 24 and throws them.
+        [Fact]
+        public void WarriorStrikesAndGrabsThePlayer()
+        {
+            var player = Level("4 - Frosty Falls");
+            var warrior = Enemy("Warrior", 10, 1, 5, go => Hitbox(go, 2, 2), Walker.Append(typeof(WarriorIa)).ToArray());
+            EngineHost.Wait(0.5f);
+            Assert.Contains("!", Texts());
+            Assert.False(warrior.GetComponent<PatrolScript>().enabled);
+
+            EngineHost.Wait(5);
+            Assert.Equal(76, player.WhatIsCurrentHealth());
+            Assert.True(player.IsGrabbed);
+        }
+
+        // E23: the statue wakes with "!" when the player comes within 10, and its missile hurts.
+        [Fact]
+        public void StatueWakesAndItsMissileHurts()
+        {
+            var player = Level("4 - Frosty Falls");
+            var missile = Shot("Statue Missile", typeof(Light2D), typeof(StatueMissileScript));
+            missile.GetComponent<StatueMissileScript>().impactEffect = Effect();
+            var statue = Enemy("Statue", 8, 1, 3, go =>
+            {
+                go.GetComponent<StatueIa>().missileSprite = missile;
+                go.GetComponent<StatueIa>().missileTransform = Child(go, "Missile Position", 0.5f, 0);
+            }, Walker.Append(typeof(StatueIa)).ToArray());
+            EngineHost.Wait(0.5f);
+            Assert.Equal(1, Triggers(statue, "Activate"));
+            Assert.Contains("!", Texts());
+
+            EngineHost.Wait(1);
+            Assert.Equal(75, player.WhatIsCurrentHealth());
+        }
+    }
+}
