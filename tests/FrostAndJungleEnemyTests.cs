@@ -438,6 +438,23 @@ namespace Tests
             Assert.Equal(0, Clones("Missile"));
         }
 
+        // E21: a gargoyle missile gives an enemy half its damage and ends on a wall, short of the player.
+        [Fact]
+        public void GargoyleMissileHalvesOnEnemiesAndEndsOnWalls()
+        {
+            var player = Level("4 - Frosty Falls");
+            var missile = Shot("Missile", typeof(GargoyleMissileScript));
+            missile.GetComponent<GargoyleMissileScript>().impactEffect = Effect();
+            var target = Enemy("Target", 6, 1, 0, null, typeof(BoxCollider2D), typeof(EnnemySystem));
+            Wall(-6, 1);
+            UnityEngine.Object.Instantiate(missile, new Vector3(X + 10, 1, 0), Quaternion.identity);
+            UnityEngine.Object.Instantiate(missile, new Vector3(X - 10, 1, 0), Quaternion.identity);
+            EngineHost.Wait(1);
+            Assert.Equal(90, target.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
+            Assert.Equal(0, Clones("Missile"));
+            Assert.Equal(100, player.WhatIsCurrentHealth());
+        }
+
         // E22: the warrior spots the player, strikes for 24 and throws them.
         [Fact]
         public void WarriorStrikesAndGrabsThePlayer()
