@@ -20,6 +20,7 @@ using Sprites._Water.Boss;
 using TMPro;
 using UI_Elements.DamageText;
 using UI_Elements.HUD;
+using UI_Elements.Indicators;
 using UI_Elements.Loading;
 using UI_Elements.Options;
 using UI_Elements.Pause;
@@ -129,7 +130,11 @@ namespace Example
             gameManager.uiClickPlayer.clip = new AudioClip("click", 0.1f);
             gameManager.dialogTextPrefab = EngineHost.Prefab("Dialog Text", typeof(TextMeshPro));
             gameManager.damageTextPrefab = EngineHost.Prefab("Damage Text", typeof(MeshRenderer), typeof(TextMeshPro), typeof(DamagePopup));
-            gameManager.indicatorArrow = EngineHost.Prefab("Indicator Arrow", typeof(SpriteRenderer));
+            // The arrow points at a far door; its child picks its sprite by where it is from the player.
+            var arrow = EngineHost.Prefab("Indicator Arrow", typeof(Animator));
+            Make("Indicator", arrow.transform, typeof(SpriteRenderer), typeof(IndicatorScript))
+                .GetComponent<IndicatorScript>().indicatorSprites = Sprites("indicator", 5);
+            gameManager.indicatorArrow = EngineHost.MakePrefab(arrow);
             var quest = EngineHost.Prefab("Quest", typeof(Animator), typeof(QuestScript));
             var questScript = quest.GetComponent<QuestScript>();
             questScript.titleText = Text("Quest Title", quest.transform);
@@ -288,6 +293,7 @@ namespace Example
         private static LevelObjects Level()
         {
             var level = new LevelObjects { GameManager = Managers() };
+            level.GameManager.GetComponent<AudioSource>().clip = new AudioClip("ambiance music", 60f);
             level.GameManager.gameObject.AddComponent<CheatFactory>();
 
             level.GlobalLight = Make("Global Light", null, typeof(Light2D)).GetComponent<Light2D>();
@@ -345,7 +351,7 @@ namespace Example
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
             hud.healthbarText = Text("Health Text", hud.healthbar.transform);
-            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator)).GetComponent<Animator>();
+            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Image), typeof(Animator)).GetComponent<Animator>();
             hud.shieldbar = Make("Shield Bar", t, typeof(Animator));
             hud.shieldbarSlider = Slider("Shield Slider", hud.shieldbar.transform);
             hud.shieldbarText = Text("Shield Text", hud.shieldbar.transform);

@@ -7,7 +7,7 @@ namespace UnityEngine
     /// <summary>
     /// An animator without controller assets: the current state is what Play last set (the default state is
     /// "Idle"), its normalizedTime grows by speed x scaled time (a clip lasts 1 s), and parameters are kept by
-    /// hash. Triggers stay set until ResetTrigger, as no transition consumes them.
+    /// hash. Triggers stay set until ResetTrigger, or until a transition the host added uses them up.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -29,6 +29,7 @@ namespace UnityEngine
         // What the controller asset would hold: copied to clones.
         private List<StateBehaviourEntry> _stateBehaviours = new List<StateBehaviourEntry>();
         private List<AnimationEventEntry> _events = new List<AnimationEventEntry>();
+        private Dictionary<int, string> _transitions = new Dictionary<int, string>();
 
         public float speed
         {
@@ -167,6 +168,9 @@ namespace UnityEngine
             _stateBehaviours.Add(new StateBehaviourEntry(state ?? "", behaviour));
         }
 
+        /// <summary>A transition of the controller (stand-in only): once the trigger is set, the next step plays the state.</summary>
+        internal void AddTransition(string trigger, string state) => _transitions[StringToHash(trigger)] = state ?? "";
+
         /// <summary>
         /// Adds an animation event (stand-in only): the call runs once each time the state's normalizedTime
         /// crosses the given time.
@@ -210,6 +214,17 @@ namespace UnityEngine
         /// <summary>Advances this animator's state time and fires the events whose time it crosses.</summary>
         internal void Step(float dt)
         {
+            // As a controller's transition does, a set trigger is used up and its state played.
+            foreach (var transition in _transitions)
+            {
+                if (GetBool(transition.Key))
+                {
+                    ResetTrigger(transition.Key);
+                    Play(transition.Value);
+                    break;
+                }
+            }
+
             var from = _normalizedTime;
             var to = from + _speed * dt;
             _normalizedTime = to;

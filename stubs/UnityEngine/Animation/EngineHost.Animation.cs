@@ -20,6 +20,13 @@ namespace UnityEngine
         public static void AttachStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour) =>
             animator.AddStateBehaviour(state, behaviour);
 
+        /// <summary>
+        /// Adds a transition of the controller asset: once a script sets the trigger, the animator's next step plays
+        /// the state (its tag is its name) and uses the trigger up.
+        /// </summary>
+        public static void AddTransition(Animator animator, string trigger, string state) =>
+            animator.AddTransition(trigger, state);
+
         /// <summary>Adds an animation event: the call runs each time the state's normalizedTime crosses the time.</summary>
         public static void AddAnimationEvent(Animator animator, string state, float normalizedTime, Action call) =>
             animator.AddEvent(state, normalizedTime, call);

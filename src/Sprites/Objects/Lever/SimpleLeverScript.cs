@@ -41,7 +41,7 @@ namespace Sprites.Objects.Lever
 
         private void OnTriggerEnter2D(Collider2D other)
         {
-            if (!other.CompareTag("Player") || !_isAlreadyActive) return;
+            if (!other.CompareTag("Player") || _isAlreadyActive) return;
             other.GetComponent<PlayerSystem>().GlobalVariables.GetHud().ToggleInteractHelp(true, "lever");
         }
 
@@ -97,7 +97,7 @@ namespace Sprites.Objects.Lever
 
         private void OnTriggerExit2D(Collider2D other)
         {
-            if (!other.CompareTag("Player") || !_isAlreadyActive) return;
+            if (!other.CompareTag("Player") || _isAlreadyActive) return;
             other.GetComponent<PlayerSystem>().GlobalVariables.GetHud().ToggleInteractHelp(false, "lever");
         }
 

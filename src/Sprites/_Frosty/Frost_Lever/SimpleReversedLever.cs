@@ -47,9 +47,9 @@ namespace Sprites._Frosty.Frost_Lever
 
         private void OnTriggerEnter2D(Collider2D other)
         {
-            // The help prompt is shown only while _isAlreadyActive is true, that is, while the
-            // lever is in use.
-            if (!other.CompareTag("Player") || !_isAlreadyActive) return;
+            // The help prompt is shown only while _isAlreadyActive is false, that is, while the
+            // lever can be used.
+            if (!other.CompareTag("Player") || _isAlreadyActive) return;
             other.GetComponent<PlayerSystem>().GlobalVariables.GetHud().ToggleInteractHelp(true, "lever");
         }
         
@@ -118,7 +118,7 @@ namespace Sprites._Frosty.Frost_Lever
 
         private void OnTriggerExit2D(Collider2D other)
         {
-            if (!other.CompareTag("Player") || !_isAlreadyActive) return;
+            if (!other.CompareTag("Player") || _isAlreadyActive) return;
             other.GetComponent<PlayerSystem>().GlobalVariables.GetHud().ToggleInteractHelp(false, "lever");
         }
 
