@@ -25,6 +25,7 @@ namespace UnityEngine
         [NonSerialized] private float _normalizedTime;
         [NonSerialized] private float _speed = 1f;
         [NonSerialized] private int _playCount;
+        [NonSerialized] private List<int> _setTriggers = new List<int>();
 
         // What the controller asset would hold: copied to clones.
         private List<StateBehaviourEntry> _stateBehaviours = new List<StateBehaviourEntry>();
@@ -103,6 +104,8 @@ namespace UnityEngine
         {
             _bools[id] = true;
             _triggerCounts[id] = TriggerCount(id) + 1;
+            _setTriggers.Remove(id);
+            _setTriggers.Add(id);
         }
 
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
@@ -214,15 +217,22 @@ namespace UnityEngine
         /// <summary>Advances this animator's state time and fires the events whose time it crosses.</summary>
         internal void Step(float dt)
         {
-            // As a controller's transition does, a set trigger is used up and its state played.
-            foreach (var transition in _transitions)
+            // As a controller's transitions do, the triggers set since the last step are used up; the state of the
+            // last one set is played.
+            string next = null;
+            foreach (var id in _setTriggers)
             {
-                if (GetBool(transition.Key))
+                if (GetBool(id) && _transitions.TryGetValue(id, out var target))
                 {
-                    ResetTrigger(transition.Key);
-                    Play(transition.Value);
-                    break;
+                    ResetTrigger(id);
+                    next = target;
                 }
+            }
+
+            _setTriggers.Clear();
+            if (next != null && next != _state)
+            {
+                Play(next);
             }
 
             var from = _normalizedTime;

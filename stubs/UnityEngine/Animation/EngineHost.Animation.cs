@@ -21,8 +21,8 @@ namespace UnityEngine
             animator.AddStateBehaviour(state, behaviour);
 
         /// <summary>
-        /// Adds a transition of the controller asset: once a script sets the trigger, the animator's next step plays
-        /// the state (its tag is its name) and uses the trigger up.
+        /// Adds a transition of the controller asset: once a script sets the trigger, the animator's next step uses
+        /// it up and plays the state (its tag is its name); of several set in one frame, the last one set wins.
         /// </summary>
         public static void AddTransition(Animator animator, string trigger, string state) =>
             animator.AddTransition(trigger, state);
