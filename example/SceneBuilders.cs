@@ -131,7 +131,7 @@ namespace Example
             gameManager.dialogTextPrefab = EngineHost.Prefab("Dialog Text", typeof(TextMeshPro));
             gameManager.damageTextPrefab = EngineHost.Prefab("Damage Text", typeof(MeshRenderer), typeof(TextMeshPro), typeof(DamagePopup));
             // The arrow points at a far door; its child picks its sprite by where it is from the player.
-            var arrow = EngineHost.Prefab("Indicator Arrow", typeof(Animator));
+            var arrow = EngineHost.Prefab("Indicator Arrow");
             Make("Indicator", arrow.transform, typeof(SpriteRenderer), typeof(IndicatorScript))
                 .GetComponent<IndicatorScript>().indicatorSprites = Sprites("indicator", 5);
             gameManager.indicatorArrow = EngineHost.MakePrefab(arrow);
