@@ -7,7 +7,7 @@ namespace UnityEngine
     /// <summary>
     /// An animator without controller assets: the current state is what Play last set (the default state is
     /// "Idle"), its normalizedTime grows by speed x scaled time (a clip lasts 1 s), and parameters are kept by
-    /// hash. Triggers stay set until ResetTrigger, as no transition consumes them.
+    /// hash. Triggers stay set until ResetTrigger, or until a transition the host added uses them up.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -25,10 +25,12 @@ namespace UnityEngine
         [NonSerialized] private float _normalizedTime;
         [NonSerialized] private float _speed = 1f;
         [NonSerialized] private int _playCount;
+        [NonSerialized] private List<int> _setTriggers = new List<int>();
 
         // What the controller asset would hold: copied to clones.
         private List<StateBehaviourEntry> _stateBehaviours = new List<StateBehaviourEntry>();
         private List<AnimationEventEntry> _events = new List<AnimationEventEntry>();
+        private Dictionary<int, string> _transitions = new Dictionary<int, string>();
 
         public float speed
         {
@@ -102,6 +104,8 @@ namespace UnityEngine
         {
             _bools[id] = true;
             _triggerCounts[id] = TriggerCount(id) + 1;
+            _setTriggers.Remove(id);
+            _setTriggers.Add(id);
         }
 
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
@@ -167,6 +171,9 @@ namespace UnityEngine
             _stateBehaviours.Add(new StateBehaviourEntry(state ?? "", behaviour));
         }
 
+        /// <summary>A transition of the controller (stand-in only): once the trigger is set, the next step plays the state.</summary>
+        internal void AddTransition(string trigger, string state) => _transitions[StringToHash(trigger)] = state ?? "";
+
         /// <summary>
         /// Adds an animation event (stand-in only): the call runs once each time the state's normalizedTime
         /// crosses the given time.
@@ -210,6 +217,24 @@ namespace UnityEngine
         /// <summary>Advances this animator's state time and fires the events whose time it crosses.</summary>
         internal void Step(float dt)
         {
+            // As a controller's transitions do, the triggers set since the last step are used up; the state of the
+            // last one set is played.
+            string next = null;
+            foreach (var id in _setTriggers)
+            {
+                if (GetBool(id) && _transitions.TryGetValue(id, out var target))
+                {
+                    ResetTrigger(id);
+                    next = target;
+                }
+            }
+
+            _setTriggers.Clear();
+            if (next != null && next != _state)
+            {
+                Play(next);
+            }
+
             var from = _normalizedTime;
             var to = from + _speed * dt;
             _normalizedTime = to;
