@@ -64,13 +64,6 @@ namespace Tests
             return go;
         }
 
-        private static Transform Child(GameObject parent, string name, float x, float y, params Type[] components)
-        {
-            var child = SceneBuilders.Make(name, parent.transform, components).transform;
-            child.localPosition = new Vector3(x, y, 0);
-            return child;
-        }
-
         private static GameObject Box(string name, string tag, float x, float y, float w, float h, bool trigger, params Type[] scripts)
         {
             var go = SceneBuilders.Make(name, null, new[] { typeof(BoxCollider2D) }.Concat(scripts).ToArray());
@@ -96,8 +89,6 @@ namespace Tests
 
         private static int Count(string name) =>
             UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == name);
-
-        private static int Triggers(GameObject go, string name) => EngineHost.TriggerCount(go.GetComponent<Animator>(), name);
 
         // E1: a hit shows "-N", bleeds and plays "Hit"; the lethal one gives 35 XP, "Dead", the kill after 1.5 s, then the enemy goes.
         [Fact]

@@ -85,13 +85,6 @@ namespace Tests
             return go;
         }
 
-        private static Transform Child(GameObject parent, string name, float x, float y, params Type[] components)
-        {
-            var t = SceneBuilders.Make(name, parent.transform, components).transform;
-            t.localPosition = new Vector3(x, y, 0);
-            return t;
-        }
-
         /// <summary>A trigger box under the object: the hitbox its trigger messages come from.</summary>
         private static void Hitbox(GameObject go, float width, float height)
         {
@@ -125,8 +118,6 @@ namespace Tests
         private static string[] Texts() => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Select(t => t.text).ToArray();
 
         private static int Clones(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
-
-        private static int Triggers(GameObject go, string name) => EngineHost.TriggerCount(go.GetComponent<Animator>(), name);
 
         private static GameObject Harpie(GameObject bomb, float x) => Enemy("Harpie", x, 6, 8, go =>
         {

@@ -36,6 +36,16 @@ namespace Tests
         protected static GameObject FindObject(string name) =>
             UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
 
+        protected static int Triggers(GameObject go, string name) => EngineHost.TriggerCount(go.GetComponent<Animator>(), name);
+
+        /// <summary>A child object at a local position, as a prefab holds it.</summary>
+        protected static Transform Child(GameObject parent, string name, float x, float y, params Type[] components)
+        {
+            var child = SceneBuilders.Make(name, parent.transform, components).transform;
+            child.localPosition = new Vector3(x, y, 0);
+            return child;
+        }
+
         /// <summary>Loads a scene through its builder and runs its first frame (Start).</summary>
         protected static void Load(string scene)
         {

@@ -44,8 +44,6 @@ namespace Tests
         private static string State(GameObject go) =>
             new[] { "Open", "Closed", "Idle" }.First(go.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName);
 
-        private static int Triggers(GameObject go, string name) => EngineHost.TriggerCount(go.GetComponent<Animator>(), name);
-
         private static bool Solid(GameObject go) => go.GetComponent<BoxCollider2D>().enabled;
 
         /// <summary>Loads a level with the player standing at (0, 1), past the level start overview.</summary>
