@@ -4,6 +4,7 @@ using System;
 using Cinemachine;
 using Cinemachine.PostFX;
 using Musics;
+using Pathfinding;
 using Rewired.Data;
 using Scenes.History._0___Beginning;
 using Scenes.History._1___Dusty_Desert;
@@ -13,6 +14,19 @@ using Scenes.History._4___Frosty_Falls;
 using Scenes.Menu.Launch_Screen;
 using Scenes.Menu.Start_Menu;
 using Simple_Cheat_System.Scripts;
+using Sprites.Ennemies;
+using Sprites.Ennemies.Compi;
+using Sprites.Ennemies.Compi.attack.bullet;
+using Sprites.Ennemies.Compi.attack.bullet_impact;
+using Sprites.Ennemies.Enemy_life_indicator;
+using Sprites.Ennemies.Giant_Worm;
+using Sprites.Ennemies.Giant_Worm.digging;
+using Sprites.Ennemies.Running_Blade;
+using Sprites.Ennemies.Running_Blade.gpeffe;
+using Sprites.Ennemies.Running_Blade.proj;
+using Sprites.Ennemies.Worm;
+using Sprites._Frosty.Final_boss;
+using Sprites._Frosty.Final_boss.laser;
 using Sprites._Jungle._Boss;
 using Sprites._Main_character.Controller_scripts.Scripts.Player;
 using Sprites._Main_character.Scripts;
@@ -378,8 +392,8 @@ namespace Example
         private static GameObject Player(LevelObjects level)
         {
             var player = Make("Player", null, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator),
-                typeof(AudioSource), typeof(CharacterController2D), typeof(PlayerMovement), typeof(PlayerScript),
-                typeof(StoneSystem), typeof(PlayerSystem));
+                typeof(AudioSource), typeof(SpriteRenderer), typeof(CharacterController2D), typeof(PlayerMovement),
+                typeof(PlayerScript), typeof(StoneSystem), typeof(PlayerSystem));
             player.tag = "Player";
             player.transform.position = new Vector3(0, 1, 0);
             player.GetComponent<BoxCollider2D>().size = new Vector2(1, 2);
@@ -421,7 +435,7 @@ namespace Example
             var cinematics = level.Cinematics.AddComponent<Level0Cinematics>();
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.playerCamera = level.PlayerCamera;
-            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera)).GetComponent<Camera>();
+            cinematics.cmCamera1 = Prop("CM Intro Camera", typeof(Camera), typeof(CinemachineVirtualCamera)).GetComponent<Camera>();
             cinematics.cmCamera1.enabled = false;
             cinematics.cmCamera1Target = Prop("CM Intro Target", typeof(Animator)).GetComponent<Animator>();
             cinematics.xpParticles = new[] { Prop("XP Particles", typeof(ParticleSystem)) };
@@ -429,10 +443,14 @@ namespace Example
             cinematics.imageCinematicScreen = Panel("Begin Cinematic Image", cinematics.beginCinematicScreen.transform, true);
             cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
             cinematics.teleportSound = new AudioClip("teleport", 2f);
-            cinematics.firstBoss = Prop("Running Blade", typeof(Animator));
-            cinematics.pressurePlate1 = Prop("Pressure Plate 1", typeof(Animator));
-            cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator));
-            cinematics.pressurePlate3 = Prop("Pressure Plate 3", typeof(Animator));
+            cinematics.firstBoss = RunningBlade("[BOSS] Running Blade", new Vector3(1010, 1, 0));
+            cinematics.firstBoss.GetComponent<RunningBladeIa>().isBoss = true;
+            cinematics.firstBoss.GetComponent<RunningBladeIa>().onBossDie.AddListener(cinematics.KillBoss);
+            Trigger("Boss Trigger", 960, cinematics.StartFirstBossCinematic);
+            Trigger("Exit Trigger", 1035, cinematics.StartFirstBossEndCinematic);
+            cinematics.pressurePlate1 = Prop("Pressure Plate 1", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator), typeof(BoxCollider2D));
+            cinematics.pressurePlate3 = Prop("Pressure Plate 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.robitSbire1 = Prop("Robit", typeof(Animator));
             cinematics.harpieSbire1 = Prop("Harpie", typeof(Animator));
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
@@ -451,7 +469,12 @@ namespace Example
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
             cinematics.secondFloorStart = Prop("Second Floor Start").transform;
-            cinematics.firstBoss = Prop("Giant Worm", typeof(Animator));
+            cinematics.secondFloorStart.position = new Vector3(930, 1, 0);
+            cinematics.firstBoss = GiantWorm(new Vector3(1030, 6, 0));
+            cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent.AddListener(cinematics.KillBoss);
+            cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent.AddListener(cinematics.StartSecondBossEndCinematic1);
+            Trigger("Boss Trigger", 990, cinematics.StartSecondBossCinematic);
+            Trigger("Exit Trigger", 1110, cinematics.StartSecondBossEndCinematic2);
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
             cinematics.teleportEffect2 = Prop("Teleport Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
@@ -464,12 +487,24 @@ namespace Example
             cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
             cinematics.teleportSound = new AudioClip("teleport", 2f);
             cinematics.playerStartPosition = Prop("Player Start").transform;
+            cinematics.playerStartPosition.position = new Vector3(883, 1, 0);
             cinematics.trapdoor1 = Prop("Trapdoor 1", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
-            cinematics.floorBoss = Prop("Jungle Boss", typeof(Rigidbody2D), typeof(Animator), typeof(JungleBossIa));
+            // The boss waits above the arena's right side, turned toward the player (x scale -1).
+            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 300, new Vector3(1262, 10, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
+            cinematics.floorBoss.transform.localScale = new Vector3(-1, 1, 1);
+            cinematics.floorBoss.GetComponent<BoxCollider2D>().size = new Vector2(3, 3);
+            cinematics.floorBoss.GetComponent<BoxCollider2D>().isTrigger = false;
+            cinematics.floorBoss.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            cinematics.floorBoss.GetComponent<JungleBossIa>().dieEvent.AddListener(cinematics.EndBossCinematic);
+            var label = Make("Life Indicator", cinematics.floorBoss.transform, typeof(TextMeshPro), typeof(Animator), typeof(EnemyLifeIndicatorScript));
+            label.transform.localPosition = new Vector3(0, 2.5f, 0);
+            label.GetComponent<EnemyLifeIndicatorScript>().ennemySystem = cinematics.floorBoss.GetComponent<EnnemySystem>();
+            Trigger("Boss Trigger", 1200, cinematics.StartBoss);
+            Trigger("Exit Trigger", 1345, cinematics.StartFloorEndCinematic);
             cinematics.sbire1 = Prop("Minion 1", typeof(Animator));
             cinematics.sbire2 = Prop("Minion 2", typeof(Animator));
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
@@ -483,9 +518,13 @@ namespace Example
             cinematics.globalLight = level.GlobalLight;
             cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
             cinematics.playerStartPosition = Prop("Player Start").transform;
-            var boss = Prop("Water Boss", typeof(Animator), typeof(WaterBossScript));
-            boss.GetComponent<WaterBossScript>().smallTentacle = Prop("Tentacle", typeof(Animator), typeof(SmallTentacleScript));
+            cinematics.playerStartPosition.position = new Vector3(-149, 1990, 0);
+            var boss = LevelEnemy("Water Boss", "Water Boss", 300, new Vector3(1384, 4, 0), typeof(WaterBossScript));
+            boss.GetComponent<BoxCollider2D>().size = new Vector2(4, 8);
+            boss.GetComponent<WaterBossScript>().dieEvent.AddListener(cinematics.EndBoss);
+            boss.GetComponent<WaterBossScript>().smallTentacle = LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 1, 0), typeof(SmallTentacleScript));
             cinematics.waterBoss = boss;
+            Trigger("Boss Trigger", 1370, cinematics.StartBoss);
             cinematics.bossAmbianceMusic = new AudioClip("boss ambiance", 120f);
         }
 
@@ -494,15 +533,166 @@ namespace Example
             var cinematics = level.Cinematics.AddComponent<Level4Cinematics>();
             cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
             cinematics.playerStartPosition = Prop("Player Start").transform;
+            cinematics.playerStartPosition.position = new Vector3(68, 2483, 0);
             cinematics.globalLight = level.GlobalLight;
             cinematics.bossMusicTheme = new AudioClip("boss theme", 120f);
-            cinematics.finalBoss = Prop("Final Boss", typeof(Animator));
+            cinematics.finalBoss = FinalBoss(new Vector3(1680, 2, 0));
             cinematics.tvBreakSound = new AudioClip("tv break", 2f);
             cinematics.bossTv = Prop("Boss TV", typeof(Animator));
+            cinematics.bossTv.transform.position = new Vector3(1700, 8, 0);
+            Trigger("Boss Trigger", 1640, cinematics.StartBossCinematic_EditorOnly);
             cinematics.tfpCanvas = Panel("End Canvas", null, false);
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.creditsMusic = new AudioClip("credits music", 97f);
             cinematics.creditsHud = Panel("Credits", null, false);
+        }
+
+        /// <summary>A trigger box of the level across its whole height at x: the player passing it starts a cinematic.</summary>
+        private static void Trigger(string name, float x, UnityAction action)
+        {
+            var trigger = Prop(name, typeof(BoxCollider2D), typeof(TriggerBoxScript));
+            trigger.transform.position = new Vector3(x, 0, 0);
+            trigger.GetComponent<BoxCollider2D>().isTrigger = true;
+            trigger.GetComponent<BoxCollider2D>().size = new Vector2(1, 6000);
+            trigger.GetComponent<TriggerBoxScript>().whatToDo.AddListener(action);
+        }
+
+        private static Transform Spot(string name, Transform parent, float x, float y)
+        {
+            var spot = Make(name, parent).transform;
+            spot.localPosition = new Vector3(x, y, 0);
+            return spot;
+        }
+
+        /// <summary>
+        /// An enemy of a level as the scene holds it: on the "Ennemy" layer with a trigger body, its EnnemySystem
+        /// (name, health, blood), animator and sound, and its own scripts.
+        /// </summary>
+        public static GameObject LevelEnemy(string name, string ennemyName, int maxHealth, Vector3 position, params Type[] components)
+        {
+            var enemy = Make(name, null, typeof(BoxCollider2D), typeof(Animator), typeof(AudioSource), typeof(EnnemySystem));
+            foreach (var type in components)
+            {
+                enemy.AddComponent(type);
+            }
+
+            enemy.tag = "Ennemy";
+            enemy.layer = LayerMask.NameToLayer("Ennemy");
+            enemy.transform.position = position;
+            enemy.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
+            enemy.GetComponent<BoxCollider2D>().isTrigger = true;
+            var system = enemy.GetComponent<EnnemySystem>();
+            system.ennemyName = ennemyName;
+            system.maxHealth = maxHealth;
+            system.bloodEffect = EngineHost.Prefab(ennemyName + " Blood", typeof(ParticleSystem));
+            return enemy;
+        }
+
+        private static GameObject Shot(string name, params Type[] components)
+        {
+            var shot = EngineHost.Prefab(name, components);
+            shot.GetComponent<Rigidbody2D>().gravityScale = 0;
+            shot.GetComponent<BoxCollider2D>().isTrigger = true;
+            return shot;
+        }
+
+        /// <summary>The Running Blade: a boss of level 0, the miniboss of level 1 and an arena wave (as "[BOSS] ...").</summary>
+        public static GameObject RunningBlade(string name, Vector3 position)
+        {
+            var blade = LevelEnemy(name, "Running Blade", 200, position, typeof(Rigidbody2D), typeof(AIPath),
+                typeof(AIDestinationSetter), typeof(RunningBladeIa));
+            blade.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
+            blade.GetComponent<AIPath>().maxSpeed = 10;
+            var ia = blade.GetComponent<RunningBladeIa>();
+            ia.projectileObject = Shot("Running Blade Projectile", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(ProjRnbScript));
+            ia.projectileObject.GetComponent<ProjRnbScript>().particleEffect = EngineHost.Prefab("Projectile Impact", typeof(ParticleSystem));
+            ia.jumpObject = Shot("Ground Pound Left", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(GpEffectScript));
+            ia.jumpObject.GetComponent<GpEffectScript>().dir = -1;
+            ia.jumpObject2 = Shot("Ground Pound Right", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(GpEffectScript));
+            ia.jumpTransform = Spot("Jump Position", blade.transform, -1.5f, -0.9f);
+            ia.jumpTransform2 = Spot("Jump Position 2", blade.transform, 1.5f, -0.9f);
+            return blade;
+        }
+
+        /// <summary>The Giant Worm of level 1: its head (the boss) and four trailing segments under one parent.</summary>
+        private static GameObject GiantWorm(Vector3 position)
+        {
+            var parent = Make("Giant Worm", null);
+            var head = LevelEnemy("Giant Worm Head", "Giant Worm", 300, position, typeof(Rigidbody2D), typeof(SpriteRenderer),
+                typeof(AIPath), typeof(AIDestinationSetter), typeof(GiantWormIa));
+            head.transform.SetParent(parent.transform);
+            head.GetComponent<Rigidbody2D>().gravityScale = 0;
+            head.GetComponent<AIPath>().maxSpeed = 10;
+            var worm = head.GetComponent<GiantWormIa>();
+            worm.parent = parent;
+            worm.body1 = Make("Giant Worm Body 1", parent.transform, typeof(SpriteRenderer));
+            worm.body2 = Make("Giant Worm Body 2", parent.transform, typeof(SpriteRenderer));
+            worm.body3 = Make("Giant Worm Body 3", parent.transform, typeof(SpriteRenderer));
+            worm.rear = Make("Giant Worm Rear", parent.transform, typeof(SpriteRenderer));
+            worm.body1.transform.position = worm.body2.transform.position = worm.body3.transform.position =
+                worm.rear.transform.position = position;
+            worm.digHole = EngineHost.Prefab("Dig Hole", typeof(Animator), typeof(DigScript));
+            worm.wormPrefabParticle = EngineHost.Prefab("Worm Summon Particles", typeof(ParticleSystem));
+            worm.idleMat = new Material("giant worm idle");
+            worm.attackMat = new Material("giant worm attack");
+
+            // The worm it summons: a head with its body and rear under one parent.
+            var small = Make("Worm", null);
+            var smallHead = LevelEnemy("Worm Head", "Worm", 40, Vector3.zero, typeof(SpriteRenderer), typeof(Light2D),
+                typeof(AIPath), typeof(AIDestinationSetter), typeof(WormIa));
+            smallHead.transform.SetParent(small.transform);
+            var wormIa = smallHead.GetComponent<WormIa>();
+            wormIa.parent = small;
+            wormIa.body = Make("Worm Body", small.transform, typeof(SpriteRenderer), typeof(Light2D));
+            wormIa.rear = Make("Worm Rear", small.transform, typeof(SpriteRenderer), typeof(Light2D));
+            wormIa.idleMaterial = new Material("worm idle");
+            wormIa.attackMaterial = new Material("worm attack");
+            worm.wormPrefab = EngineHost.MakePrefab(small);
+            return head;
+        }
+
+        /// <summary>The final boss of level 4 with its colliders, summoned Compi, lasers and their paths.</summary>
+        private static GameObject FinalBoss(Vector3 position)
+        {
+            var boss = LevelEnemy("Final Boss", "Final Boss", 400, position, typeof(Rigidbody2D), typeof(AIPath),
+                typeof(AIDestinationSetter), typeof(FinalBossScript));
+            boss.GetComponent<BoxCollider2D>().size = new Vector2(3, 4);
+            boss.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
+            boss.GetComponent<AIPath>().maxSpeed = 8;
+            var script = boss.GetComponent<FinalBossScript>();
+            script.jumpCollider = Make("Body", boss.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            script.jumpCollider.size = new Vector2(3, 4);
+            script.jumpCollider.isTrigger = true;
+            script.hatPlatformCollider = Make("Hat Platform", boss.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            script.hatPlatformCollider.offset = new Vector2(0, 2.2f);
+            script.hatPlatformCollider.size = new Vector2(2, 0.4f);
+            script.ennemySpawnParticle = EngineHost.Prefab("Compi Summon Particles", typeof(ParticleSystem));
+            script.ennemySpawnTransform = Spot("Compi Spawn", boss.transform, -3, 0);
+            script.ennemySpawnParticleTransform = Spot("Compi Summon Spot", boss.transform, -3, 0);
+            script.laserSpawn = Spot("Laser Spawn", boss.transform, -1, 3);
+            script.laserSpawn2 = Spot("Laser Spawn 2", boss.transform, 1, 3);
+            script.laserObject = EngineHost.Prefab("Final Boss Laser", typeof(BoxCollider2D), typeof(FinalBossLaserScript));
+            script.laserObject.GetComponent<BoxCollider2D>().isTrigger = true;
+            var paths = Make("Laser Paths", null).transform;
+            script.laserPaths = new[] { Spot("Laser Path Left", paths, position.x - 10, 12), Spot("Laser Path Right", paths, position.x + 10, 12) };
+            script.movementPathLeft = new[] { Spot("Laser Sweep Left 1", paths, position.x - 20, 1), Spot("Laser Sweep Left 2", paths, position.x - 50, 1) };
+            script.movementPathRight = new[] { Spot("Laser Sweep Right 1", paths, position.x + 20, 1), Spot("Laser Sweep Right 2", paths, position.x + 50, 1) };
+
+            var compi = LevelEnemy("Compi", "Compi", 60, Vector3.zero, typeof(Rigidbody2D), typeof(AIPath),
+                typeof(AIDestinationSetter), typeof(PatrolScript), typeof(CompiIa));
+            compi.GetComponent<BoxCollider2D>().isTrigger = false;
+            compi.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+            compi.GetComponent<AIPath>().maxSpeed = 6;
+            compi.GetComponent<PatrolScript>().groundCheckerPosition = Spot("Ground Checker", compi.transform, 1, -1);
+            var compiIa = compi.GetComponent<CompiIa>();
+            compiIa.startTimeBetweenAttack = 3;
+            compiIa.bulletTransform = Spot("Bullet Position", compi.transform, 1, 0);
+            compiIa.bulletSprite = Shot("Compi Bullet", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(BulletScript));
+            compiIa.bulletSprite.GetComponent<BulletScript>().damage = 10;
+            compiIa.bulletSprite.GetComponent<BulletScript>().impactEffect =
+                EngineHost.Prefab("Bullet Impact", typeof(Animator), typeof(Light2D), typeof(BulletImpactScript));
+            script.ennemySpawnObject = EngineHost.MakePrefab(compi);
+            return boss;
         }
 
         #endregion

@@ -14,8 +14,8 @@ namespace Scenes.History._0___Beginning
     public class Level0Cinematics : MonoBehaviour
     {
         private static readonly int Speed = Animator.StringToHash("Speed");
-        private static readonly int IsDashing = Animator.StringToHash("isDashing");
-        private static readonly int IsJumping = Animator.StringToHash("isJumping");
+        private static readonly int IsDashing = Animator.StringToHash("IsDashing");
+        private static readonly int IsJumping = Animator.StringToHash("IsJumping");
         private static readonly int Open = Animator.StringToHash("Open");
         private static readonly int Sleep = Animator.StringToHash("Sleep");
         private static readonly int Show = Animator.StringToHash("Show");

@@ -16,10 +16,10 @@ namespace Scenes.History._1___Dusty_Desert
     {
         private static readonly int Sleep = Animator.StringToHash("Sleep");
         private static readonly int Close = Animator.StringToHash("Closing");
-        private static readonly int IsJumping = Animator.StringToHash("isJumping");
+        private static readonly int IsJumping = Animator.StringToHash("IsJumping");
         private static readonly int Open = Animator.StringToHash("Open");
         private static readonly int Speed = Animator.StringToHash("Speed");
-        private static readonly int IsDashing = Animator.StringToHash("isDashing");
+        private static readonly int IsDashing = Animator.StringToHash("IsDashing");
         
         private GlobalVariables _globalVariables;
         public CinemachineVirtualCamera virtualCamera;

@@ -57,7 +57,7 @@ namespace Scenes.Menu.Start_Menu
             // next menu load. Clearing hasGame makes the next start a fresh game.
             PlayerPrefs.SetInt("hasFinishedGame", 2);
             PlayerPrefs.SetInt("hasGame", 0);
-            mainMenuUiMainButton.GetComponentInChildren<TextMeshProUGUI>().text = " new game";
+            mainMenuUiMainButton.GetComponentInChildren<TextMeshProUGUI>(true).text = " new game";
             yield return null;
         }
 

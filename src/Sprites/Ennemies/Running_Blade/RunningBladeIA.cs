@@ -130,7 +130,7 @@ namespace Sprites.Ennemies.Running_Blade
                     var t = transform;
                     var hit = Physics2D.Raycast(t.position,
                         t.right * (2 * Unity.Mathematics.math.sign(transform.eulerAngles.y)),
-                        LayerMask.GetMask("Foreground"));
+                        2, LayerMask.GetMask("Foreground"));
 
                     // If the jump is blocked, the timer stays expired and a new roll happens next
                     // frame.
