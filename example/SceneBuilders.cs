@@ -359,7 +359,7 @@ namespace Example
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
             hud.healthbarText = Text("Health Text", hud.healthbar.transform);
-            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator)).GetComponent<Animator>();
+            hud.fillHealthSlider = Make("Health Fill", hud.healthbar.transform, typeof(Animator), typeof(Image)).GetComponent<Animator>();
             hud.shieldbar = Make("Shield Bar", t, typeof(Animator));
             hud.shieldbarSlider = Slider("Shield Slider", hud.shieldbar.transform);
             hud.shieldbarText = Text("Shield Text", hud.shieldbar.transform);
@@ -446,7 +446,7 @@ namespace Example
             cinematics.firstBoss = RunningBlade("[BOSS] Running Blade", new Vector3(1010, 1, 0));
             cinematics.firstBoss.GetComponent<RunningBladeIa>().isBoss = true;
             cinematics.firstBoss.GetComponent<RunningBladeIa>().onBossDie.AddListener(cinematics.KillBoss);
-            Trigger("Boss Trigger", 960, cinematics.StartFirstBossCinematic);
+            Trigger("Boss Trigger", 940, cinematics.StartFirstBossCinematic);
             Trigger("Exit Trigger", 1035, cinematics.StartFirstBossEndCinematic);
             cinematics.pressurePlate1 = Prop("Pressure Plate 1", typeof(Animator), typeof(BoxCollider2D));
             cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator), typeof(BoxCollider2D));
@@ -493,8 +493,10 @@ namespace Example
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
-            // The boss waits above the arena's right side, turned toward the player (x scale -1).
-            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 300, new Vector3(1262, 10, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
+            // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
+            // player (x scale -1).
+            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 300, new Vector3(1262, 11.5f, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
+            cinematics.floorBoss.GetComponent<Rigidbody2D>().gravityScale = 0;
             cinematics.floorBoss.transform.localScale = new Vector3(-1, 1, 1);
             cinematics.floorBoss.GetComponent<BoxCollider2D>().size = new Vector2(3, 3);
             cinematics.floorBoss.GetComponent<BoxCollider2D>().isTrigger = false;

@@ -9,6 +9,7 @@ using Scenes.History._2___New_Jungle;
 using Scenes.History._3___Windy_Water;
 using Scenes.History._4___Frosty_Falls;
 using Sprites.Ennemies;
+using Sprites.Ennemies.Compi;
 using Sprites.Ennemies.Giant_Worm;
 using Sprites.Ennemies.Running_Blade;
 using Sprites.Ennemies.Running_Blade.gpeffe;
@@ -74,7 +75,7 @@ namespace Tests
             Assert.Equal("explore the place", Find<HudScript>().tipTitle.text);
             Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
 
-            RunTo(961);
+            RunTo(941);
             WaitUntil(() => Quest("floor boss") != null, 10);
             Assert.True(Player.transform.position.x >= 985);
             Assert.False(cinematics.pressurePlate2.GetComponent<BoxCollider2D>().enabled);
@@ -95,6 +96,431 @@ namespace Tests
             Assert.Equal(850, PlayerPrefs.GetInt("XP")); // 800 for the boss, 50 for the first kill
             Assert.True(PlayerPrefs.GetInt("PlayerHealth") >= 50);
             Assert.Equal(20, PlayerPrefs.GetInt("cacDamage"));
+        }
+
+        // L0, L1, L2, L3, L4: a saved game resumes each level at its saved position, without the intro.
+        [Fact]
+        public void SavedGameResumesEachLevelAtItsSavedPosition()
+        {
+            PlayerPrefs.SetInt("hasGame", 1);
+            PlayerPrefs.SetFloat("PlayerX", 500);
+            PlayerPrefs.SetFloat("PlayerY", 2600);
+            foreach (var level in SceneBuilders.Levels)
+            {
+                Load(level);
+                Assert.Equal(500, Player.transform.position.x);
+                Assert.Equal(2600, Player.transform.position.y, 0);
+                Assert.Equal(1f, Time.timeScale);
+            }
+        }
+
+        // L1: from level 0's last spot the player rises through the trapdoors; the worm fight, the miniboss quest and
+        // the exit lead to level 2.
+        [Fact]
+        public void Level1RisesThroughTrapdoorsThenBossAndExitLeadToLevel2()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 931);
+            PlayerPrefs.SetFloat("PlayerY", -144);
+            Load(SceneBuilders.Levels[1]);
+            var cinematics = Find<Level1Cinematics>();
+            Assert.Equal(930, Player.transform.position.x);
+            EngineHost.Wait(2);
+            Assert.False(cinematics.trapdoor1.GetComponent<BoxCollider2D>().enabled);
+            Assert.True(PlayerAnimator.GetBool("IsJumping"));
+            EngineHost.Wait(1.5f);
+            Assert.True(cinematics.trapdoor4.GetComponent<BoxCollider2D>().enabled);
+            Assert.True(Player.transform.position.y > 50);
+
+            // A dash into the arena: the cinematic takes control and ends the dash at once.
+            EngineHost.Wait(15);
+            Player.transform.position = new Vector3(987, 1, 0);
+            EngineHost.PressAction("Dash");
+            WaitUntil(() => !Player.GetComponent<PlayerMovement>().isPlayerAlive, 1);
+            Assert.False(PlayerAnimator.GetBool("IsDashing"));
+            WaitUntil(() => Quest("floor boss") != null, 10);
+            Assert.Equal("kill giant worm", Quest("floor boss").messageText.text);
+
+            GameObject miniboss = null;
+            EngineHost.Build(() =>
+            {
+                miniboss = SceneBuilders.RunningBlade("[BOSS] Running Blade", new Vector3(900, 1, 0));
+                miniboss.GetComponent<RunningBladeIa>().isBoss = true;
+                miniboss.GetComponent<RunningBladeIa>().onBossDie.AddListener(cinematics.KillMiniboss);
+            });
+            cinematics.StartMiniboss();
+            Assert.Equal("eliminate running blade", Quest("local quest").messageText.text);
+            Kill(miniboss);
+            Assert.Equal("completed", Quest("local quest").progressText.text);
+
+            Kill(cinematics.firstBoss);
+            WaitUntil(() => Player.transform.position.x >= 1103, 20);
+            EngineHost.Wait(2.1f);
+            Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
+            RunTo(1111);
+            WaitUntil(() => PlayerAnimator.GetBool("IsJumping"), 5);
+            Assert.Equal(1118.07f, Player.transform.position.x, 0);
+            WaitUntil(() => ActiveScene == SceneBuilders.Levels[2], 10);
+            Assert.Equal(SceneBuilders.Levels[2], ActiveScene);
+            Assert.Equal(1850, PlayerPrefs.GetInt("XP")); // 800 + 1000 for the bosses, 50 for the first kill
+        }
+
+        // L2: from level 1's last spot the player rises into level 2; the jungle boss fight and the exit lead to level 3.
+        [Fact]
+        public void Level2RisesThenBossAndExitLeadToLevel3()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 883);
+            PlayerPrefs.SetFloat("PlayerY", 507);
+            Load(SceneBuilders.Levels[2]);
+            var cinematics = Find<Level2Cinematics>();
+            Assert.Equal(new Vector3(883, 1, 0), Player.transform.position);
+            Assert.Equal(0, cinematics.globalLight.intensity);
+            EngineHost.Wait(2.5f);
+            Assert.False(cinematics.trapdoor3.GetComponent<BoxCollider2D>().enabled);
+            Assert.True(Player.transform.position.y > 20);
+            Assert.Equal(0.6f, cinematics.globalLight.intensity, 3);
+
+            EngineHost.Wait(10);
+            RunTo(1201);
+            WaitUntil(() => Quest("floor boss") != null, 20);
+            Assert.Equal("defeat jungle boss", Quest("floor boss").messageText.text);
+            Assert.True(Player.transform.position.x >= 1239);
+            EngineHost.Wait(1);
+            Assert.True(cinematics.sbire1.activeSelf && cinematics.sbire2.activeSelf);
+
+            Kill(cinematics.floorBoss);
+            EngineHost.Wait(3);
+            Assert.Equal("completed", Quest("floor boss").progressText.text);
+            Assert.False(cinematics.sbire2.activeSelf);
+            Assert.True(Player.transform.position.x <= 1241);
+            RunTo(1346);
+            WaitUntil(() => ActiveScene == SceneBuilders.Levels[3], 10);
+            Assert.Equal(SceneBuilders.Levels[3], ActiveScene);
+            Assert.Equal(1050, PlayerPrefs.GetInt("XP")); // 1000 for the boss, 50 for the first kill
+        }
+
+        // L2: the arena sends three waves, each until all its enemies are killed, then wins with 500 XP.
+        [Fact]
+        public void ArenaSendsThreeWavesThenWins()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 600);
+            PlayerPrefs.SetFloat("PlayerY", 1);
+            Load(SceneBuilders.Levels[2]);
+            EngineHost.Wait(3);
+            Level2Arena1Script arena = null;
+            var won = false;
+            EngineHost.Build(() =>
+            {
+                var blade = EngineHost.MakePrefab(SceneBuilders.RunningBlade("Running Blade", Vector3.zero));
+                GameObject Spawner(params GameObject[] enemies)
+                {
+                    var spawner = new GameObject("Spawner", typeof(EnemySpawner));
+                    spawner.transform.position = new Vector3(620, 1, 0);
+                    spawner.GetComponent<EnemySpawner>().enemiesToSpawn = enemies;
+                    return spawner;
+                }
+
+                arena = new GameObject("Arena", typeof(Level2Arena1Script)).GetComponent<Level2Arena1Script>();
+                arena.spawns = new[] { Spawner(blade, blade, blade), Spawner(blade, EngineHost.Prefab("Default Object"), null) };
+                arena.onWin.AddListener(() => won = true);
+            });
+            arena.StartArena();
+            foreach (var (count, progress) in new[] { (2, "0/3"), (1, "1/3"), (1, "2/3") })
+            {
+                var wave = UnityEngine.Object.FindObjectsOfType<RunningBladeIa>();
+                Assert.Equal(count, wave.Length);
+                Assert.All(wave, blade => Assert.StartsWith("[BOSS] ", blade.name));
+                foreach (var blade in wave)
+                {
+                    Assert.Equal(progress, Quest("arena").progressText.text);
+                    Assert.False(won);
+                    Kill(blade.gameObject);
+                    EngineHost.Wait(2.6f);
+                }
+            }
+
+            Assert.True(won);
+            Assert.True(arena == null);
+            Assert.Equal(550, Player.CurrentXp); // 500 for the arena, 50 for the first kill
+        }
+
+        // L3: arriving from below the player rises to y 2000; the water boss's end saves the stats, throws the player
+        // up and loads level 4.
+        [Fact]
+        public void Level3RisesThenWaterBossEndLeadsToLevel4()
+        {
+            Load(SceneBuilders.Levels[3]);
+            var cinematics = Find<Level3Cinematics>();
+            Assert.Equal(0, cinematics.globalLight.intensity);
+            WaitUntil(() => Player.transform.position.y >= 2000, 5);
+            EngineHost.Step();
+            Assert.True(cinematics.startTrapdoors[0].GetComponent<BoxCollider2D>().enabled);
+            Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
+
+            RunTo(1371);
+            WaitUntil(() => Quest("floor boss") != null, 5);
+            Assert.Equal("defeat water boss", Quest("floor boss").messageText.text);
+            EngineHost.Wait(3);
+            Kill(cinematics.waterBoss);
+            EngineHost.Step();
+            Assert.Equal("completed", Quest("floor boss").progressText.text);
+            WaitUntil(() => PlayerAnimator.GetBool("Thrown"), 10);
+            Assert.Equal(1000, PlayerPrefs.GetInt("XP"));
+            WaitUntil(() => ActiveScene == SceneBuilders.Levels[4], 5);
+            Assert.Equal(SceneBuilders.Levels[4], ActiveScene);
+        }
+
+        // L4: arriving from below the player rises to y 2493; the final boss's death plays the credits and, 97 s
+        // later, the start menu shows the stats.
+        [Fact]
+        public void FinalBossDeathPlaysCreditsThenStartMenuShowsStats()
+        {
+            Load(SceneBuilders.Levels[4]);
+            var cinematics = Find<Level4Cinematics>();
+            WaitUntil(() => Player.transform.position.y >= 2493, 5);
+            EngineHost.Step();
+            Assert.True(cinematics.startTrapdoors[0].GetComponent<BoxCollider2D>().enabled);
+
+            RunTo(1641);
+            WaitUntil(() => Quest("the end ?") != null, 5);
+            Assert.Equal("defeat final boss", Quest("the end ?").messageText.text);
+            EngineHost.Wait(1.6f);
+            Assert.True(cinematics.finalBoss.GetComponent<FinalBossScript>().HasBossStarted);
+
+            var (hud, quest) = (Find<HudScript>(), Quest("the end ?"));
+            Kill(cinematics.finalBoss);
+            WaitUntil(() => cinematics.tfpCanvas.activeSelf, 20);
+            Assert.False(hud.gameObject.activeSelf);
+            Assert.Equal("completed", quest.progressText.text);
+            Assert.Equal(1, EngineHost.TriggerCount(cinematics.bossTv.GetComponent<Animator>(), "Break"));
+            Assert.Null(Find<PlayerSystem>());
+            WaitUntil(() => cinematics.creditsHud.activeSelf, 5);
+            Assert.Equal(1, PlayerPrefs.GetInt("hasFinishedGame"));
+            Assert.Equal("credits music", cinematics.GetComponent<AudioSource>().clip.name);
+
+            WaitUntil(() => ActiveScene == "Start Menu", 100);
+            EngineHost.Wait(1);
+            Assert.Equal("general", Find<StatsScript>().titleText.text);
+            Assert.Contains("enemies killed: 1", Find<StatsScript>().statsText.text);
+            Assert.Equal(2, PlayerPrefs.GetInt("hasFinishedGame"));
+        }
+
+        // L5: the music stops for the level 0 intro, plays again after its screen, and fades out at 0.4/s for the boss,
+        // as the cinematic's own sound does.
+        [Fact]
+        public void MusicStopsForIntroPlaysAfterItAndFadesOutForBoss()
+        {
+            Load(SceneBuilders.Levels[0]);
+            var music = Find<BackgroundMusicScript>().GetComponent<AudioSource>();
+            var cinematics = Find<Level0Cinematics>();
+            var own = cinematics.GetComponent<AudioSource>();
+            Assert.False(music.isPlaying);
+            WaitUntil(() => !cinematics.beginCinematicScreen.activeSelf, 10);
+            Assert.True(music.isPlaying);
+            Assert.Equal(1f, music.volume);
+
+            EngineHost.Wait(25);
+            RunTo(941);
+            var (musicVolume, ownVolume) = (music.volume, own.volume);
+            EngineHost.Wait(1);
+            Assert.Equal(0.4f, musicVolume - music.volume, 2);
+            Assert.Equal(0.4f, ownVolume - own.volume, 2);
+            EngineHost.Wait(1.5f);
+            Assert.False(music.isPlaying);
+            Assert.Equal(1f, music.volume);
+            Assert.False(own.isPlaying);
+            WaitUntil(() => own.isPlaying, 3);
+            Assert.Equal("boss music", own.clip.name);
+            Assert.Equal(0.2f, own.volume);
+        }
+
+        // B1: started by its cinematic the Giant Worm chases with its segments, sweeps into the player (15), summons a
+        // worm, rises and is stunned when hit, and dies with its segments through dieEvent; its dig hole lasts one loop.
+        [Fact]
+        public void GiantWormAttacksThenDiesWithItsSegments()
+        {
+            Load(SceneBuilders.Levels[1]);
+            var worm = Find<Level1Cinematics>().firstBoss.GetComponent<GiantWormIa>();
+            var (digHole, body) = (worm.digHole, worm.body1);
+            RunTo(991);
+            WaitUntil(() => worm.GetComponent<SpriteRenderer>().material == worm.attackMat, 15);
+            Assert.True(Vector3.Distance(body.transform.position, worm.transform.position) < 2);
+            // The player steps away, then into the attacking worm.
+            Player.transform.position = new Vector3(worm.transform.position.x + 10, 1, 0);
+            EngineHost.Step();
+            Player.transform.position = new Vector3(worm.transform.position.x, 1, 0);
+            EngineHost.Step();
+            Assert.Equal(85, Player.WhatIsCurrentHealth());
+            WaitUntil(() => Find<WormIa>() != null, 15);
+            Assert.NotNull(Find<WormIa>());
+
+            var system = worm.GetComponent<EnnemySystem>();
+            var y = worm.transform.position.y;
+            system.TakeDamage(20);
+            system.TakeDamage(20);
+            EngineHost.Wait(0.5f);
+            Assert.Equal(280, system.WhatIsCurrentHealth());
+            Assert.True(worm.transform.position.y > y + 3);
+            EngineHost.Wait(0.6f);
+            Kill(worm.gameObject);
+            EngineHost.Step();
+            Assert.True(body == null);
+            Assert.Equal(1000, Player.CurrentXp);
+            Assert.Equal("completed", Quest("floor boss").progressText.text);
+            EngineHost.Wait(2);
+            Assert.Null(FindObject("Giant Worm"));
+
+            var hole = UnityEngine.Object.Instantiate(digHole);
+            EngineHost.Wait(0.9f);
+            Assert.False(hole == null);
+            EngineHost.Wait(0.2f);
+            Assert.True(hole == null);
+        }
+
+        // B2: spawned as a wave, the Running Blade wakes near the player, shoots (35) and slams the ground with two
+        // shockwaves (25, 0.8 s); as a [BOSS] it dies through onBossDie with 800 XP.
+        [Fact]
+        public void RunningBladeShootsSlamsAndDiesAsBoss()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 600);
+            PlayerPrefs.SetFloat("PlayerY", 1);
+            Load(SceneBuilders.Levels[2]);
+            EnemySpawner spawner = null;
+            EngineHost.Build(() =>
+            {
+                spawner = new GameObject("Spawner", typeof(EnemySpawner)).GetComponent<EnemySpawner>();
+                spawner.transform.position = new Vector3(630, 1, 0);
+                spawner.enemiesToSpawn = new[] { EngineHost.MakePrefab(SceneBuilders.RunningBlade("Running Blade", Vector3.zero)) };
+                spawner.enemiesToSpawn[0].GetComponent<RunningBladeIa>().isBoss = true;
+            });
+            spawner.InstantiateEnemy(0);
+            var blade = Find<RunningBladeIa>();
+            var died = 0;
+            blade.onBossDie.AddListener(() => died++);
+            EngineHost.Wait(1);
+            Assert.True(blade.GetComponent<Animator>().GetBool("Wake"));
+
+            WaitUntil(() => Find<ProjRnbScript>() != null, 10);
+            EngineHost.Wait(1);
+            Assert.Equal(65, Player.WhatIsCurrentHealth());
+            WaitUntil(() => blade.GetComponent<Animator>().GetBool("Jumping"), 15);
+            WaitUntil(() => Find<GpEffectScript>() != null, 2);
+            var waves = UnityEngine.Object.FindObjectsOfType<GpEffectScript>();
+            Player.transform.position = blade.transform.position + new Vector3(4, 0, 0);
+            EngineHost.Wait(0.3f);
+            Assert.Equal(2, waves.Length);
+            Assert.Equal(40, Player.WhatIsCurrentHealth());
+            EngineHost.Wait(0.6f);
+            Assert.All(waves, wave => Assert.True(wave == null));
+
+            Kill(blade.gameObject);
+            Kill(blade.gameObject);
+            Assert.Equal(1, died);
+            Assert.Equal(800, Player.CurrentXp);
+        }
+
+        // B3: the jungle boss is pushed in for 2 s before it starts; hits stun it 1 s; its death fires dieEvent with
+        // 1000 XP; its life label reads mirrored.
+        [Fact]
+        public void JungleBossDropsInThenStunsAndDiesThroughItsEvent()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 1190);
+            PlayerPrefs.SetFloat("PlayerY", 1);
+            Load(SceneBuilders.Levels[2]);
+            var boss = Find<JungleBossIa>();
+            var system = boss.GetComponent<EnnemySystem>();
+            RunTo(1201);
+            WaitUntil(() => boss.GetComponent<Rigidbody2D>().velocity.x < 0, 10);
+            var pushedAt = Time.time;
+            WaitUntil(() => boss.HasBossStarted, 5);
+            Assert.Equal(2, Time.time - pushedAt, 1);
+            Assert.Equal(1250, boss.transform.position.x, 0);
+            Assert.Equal("300/300 \\", boss.GetComponentInChildren<TextMeshPro>().text);
+
+            system.TakeDamage(20);
+            system.TakeDamage(20);
+            EngineHost.Wait(1.1f);
+            system.TakeDamage(20);
+            EngineHost.Step();
+            Assert.Equal("260/300 \\", boss.GetComponentInChildren<TextMeshPro>().text);
+            EngineHost.Wait(1.1f);
+            Kill(boss.gameObject);
+            Assert.Equal(1000, Player.CurrentXp);
+            EngineHost.Wait(2);
+            Assert.Equal("completed", Quest("floor boss").progressText.text);
+        }
+
+        // B4: the water boss starts 2.7 s after its anger; its tentacle bleeds 4 lower without "Hit"; the boss's death
+        // fires dieEvent with 1000 XP, it stays for its 30 s, and the end makes the tentacle strike.
+        [Fact]
+        public void WaterBossStartsAfterAngerAndItsEndMakesTentacleStrike()
+        {
+            Load(SceneBuilders.Levels[3]);
+            EngineHost.Wait(2.5f);
+            var boss = Find<WaterBossScript>();
+            var tentacle = boss.smallTentacle;
+            RunTo(1371);
+            WaitUntil(() => boss.GetComponent<Animator>().GetBool("Angry"), 5);
+            var angryAt = Time.time;
+            WaitUntil(() => boss.HasBossStarted, 5);
+            Assert.Equal(2.7f, Time.time - angryAt, 1);
+            Assert.False(boss.GetComponent<Animator>().GetBool("Angry"));
+
+            tentacle.GetComponent<EnnemySystem>().TakeDamage(20);
+            Assert.Equal(80, tentacle.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
+            Assert.Equal(0, EngineHost.TriggerCount(tentacle.GetComponent<Animator>(), "Hit"));
+            Assert.Equal(tentacle.transform.position.y - 4, FindObject("Tentacle Blood(Clone)").transform.position.y);
+
+            Kill(boss.gameObject);
+            Assert.Equal(1000, Player.CurrentXp);
+            EngineHost.Wait(2);
+            Assert.True(boss.GetComponent<Animator>().GetBool("Angry"));
+            Assert.Equal(1, EngineHost.TriggerCount(tentacle.GetComponent<Animator>(), "Attack"));
+            EngineHost.Wait(2);
+            Assert.False(boss == null);
+        }
+
+        // B5: silent until level 4 starts it, the final boss warns with "!" and attacks: a jump, a Compi summon, a rush
+        // that throws the player (20) and two lasers lasting 2 s; its death launches the credits.
+        [Fact]
+        public void FinalBossWarnsThenJumpsSummonsRushesAndFiresLasers()
+        {
+            PlayerPrefs.SetInt("hasGame", 1);
+            PlayerPrefs.SetInt("PlayerHealth", 1000);
+            Load(SceneBuilders.Levels[4]);
+            EngineHost.Wait(2.5f);
+            var boss = Find<FinalBossScript>();
+            var animator = boss.GetComponent<Animator>();
+            Assert.Equal(0, boss.GetComponent<AudioSource>().volume);
+            RunTo(1641);
+            WaitUntil(() => boss.HasBossStarted, 5);
+            WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Any(t => t.text == "!"), 5);
+
+            bool jumped = false, thrown = false;
+            FinalBossLaserScript[] lasers = null;
+            for (var t = 0f; t < 60 && !(jumped && thrown && lasers != null && Find<CompiIa>() != null); t += EngineHost.FrameTime)
+            {
+                var health = Player.WhatIsCurrentHealth();
+                EngineHost.Step();
+                jumped |= animator.GetBool("Attack_Jump");
+                if (!thrown && PlayerAnimator.GetBool("Thrown"))
+                {
+                    thrown = true;
+                    Assert.Equal(health - 20, Player.WhatIsCurrentHealth());
+                }
+
+                var shot = UnityEngine.Object.FindObjectsOfType<FinalBossLaserScript>();
+                lasers ??= shot.Length == 2 ? shot : null;
+            }
+
+            Assert.True(jumped && thrown);
+            Assert.True(Find<CompiIa>().IsSbire);
+            Assert.NotNull(lasers);
+            EngineHost.Wait(2);
+            Assert.All(lasers, laser => Assert.True(laser == null));
+
+            Kill(boss.gameObject);
+            EngineHost.Wait(1.6f);
+            Assert.False(boss.enabled);
         }
     }
 }
