@@ -451,6 +451,10 @@ namespace Example
             cinematics.pressurePlate1 = Prop("Pressure Plate 1", typeof(Animator), typeof(BoxCollider2D));
             cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.pressurePlate3 = Prop("Pressure Plate 3", typeof(Animator), typeof(BoxCollider2D));
+            // The plates hold the minions above the boss's arena.
+            cinematics.pressurePlate1.transform.position = new Vector3(995, 12, 0);
+            cinematics.pressurePlate2.transform.position = new Vector3(1000, 12, 0);
+            cinematics.pressurePlate3.transform.position = new Vector3(1005, 12, 0);
             cinematics.robitSbire1 = Prop("Robit", typeof(Animator));
             cinematics.harpieSbire1 = Prop("Harpie", typeof(Animator));
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
@@ -495,7 +499,7 @@ namespace Example
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
             // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
             // player (x scale -1).
-            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 300, new Vector3(1262, 11.5f, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
+            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1262, 11.5f, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
             cinematics.floorBoss.GetComponent<Rigidbody2D>().gravityScale = 0;
             cinematics.floorBoss.transform.localScale = new Vector3(-1, 1, 1);
             cinematics.floorBoss.GetComponent<BoxCollider2D>().size = new Vector2(3, 3);
@@ -521,7 +525,7 @@ namespace Example
             cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
             cinematics.playerStartPosition = Prop("Player Start").transform;
             cinematics.playerStartPosition.position = new Vector3(-149, 1990, 0);
-            var boss = LevelEnemy("Water Boss", "Water Boss", 300, new Vector3(1384, 4, 0), typeof(WaterBossScript));
+            var boss = LevelEnemy("Water Boss", "Water Boss", 200, new Vector3(1384, 4, 0), typeof(WaterBossScript));
             boss.GetComponent<BoxCollider2D>().size = new Vector2(4, 8);
             boss.GetComponent<WaterBossScript>().dieEvent.AddListener(cinematics.EndBoss);
             boss.GetComponent<WaterBossScript>().smallTentacle = LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 1, 0), typeof(SmallTentacleScript));
@@ -601,7 +605,7 @@ namespace Example
         /// <summary>The Running Blade: a boss of level 0, the miniboss of level 1 and an arena wave (as "[BOSS] ...").</summary>
         public static GameObject RunningBlade(string name, Vector3 position)
         {
-            var blade = LevelEnemy(name, "Running Blade", 200, position, typeof(Rigidbody2D), typeof(AIPath),
+            var blade = LevelEnemy(name, "Running Blade", 100, position, typeof(Rigidbody2D), typeof(AIPath),
                 typeof(AIDestinationSetter), typeof(RunningBladeIa));
             blade.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
             blade.GetComponent<AIPath>().maxSpeed = 10;
@@ -620,7 +624,7 @@ namespace Example
         private static GameObject GiantWorm(Vector3 position)
         {
             var parent = Make("Giant Worm", null);
-            var head = LevelEnemy("Giant Worm Head", "Giant Worm", 300, position, typeof(Rigidbody2D), typeof(SpriteRenderer),
+            var head = LevelEnemy("Giant Worm Head", "Giant Worm", 200, position, typeof(Rigidbody2D), typeof(SpriteRenderer),
                 typeof(AIPath), typeof(AIDestinationSetter), typeof(GiantWormIa));
             head.transform.SetParent(parent.transform);
             head.GetComponent<Rigidbody2D>().gravityScale = 0;
@@ -656,7 +660,7 @@ namespace Example
         /// <summary>The final boss of level 4 with its colliders, summoned Compi, lasers and their paths.</summary>
         private static GameObject FinalBoss(Vector3 position)
         {
-            var boss = LevelEnemy("Final Boss", "Final Boss", 400, position, typeof(Rigidbody2D), typeof(AIPath),
+            var boss = LevelEnemy("Final Boss", "Final Boss", 200, position, typeof(Rigidbody2D), typeof(AIPath),
                 typeof(AIDestinationSetter), typeof(FinalBossScript));
             boss.GetComponent<BoxCollider2D>().size = new Vector2(3, 4);
             boss.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;

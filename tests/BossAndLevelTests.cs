@@ -358,7 +358,7 @@ namespace Tests
             system.TakeDamage(20);
             system.TakeDamage(20);
             EngineHost.Wait(0.5f);
-            Assert.Equal(280, system.WhatIsCurrentHealth());
+            Assert.Equal(180, system.WhatIsCurrentHealth());
             Assert.True(worm.transform.position.y > y + 3);
             EngineHost.Wait(0.6f);
             Kill(worm.gameObject);
@@ -434,14 +434,14 @@ namespace Tests
             WaitUntil(() => boss.HasBossStarted, 5);
             Assert.Equal(2, Time.time - pushedAt, 1);
             Assert.Equal(1250, boss.transform.position.x, 0);
-            Assert.Equal("300/300 \\", boss.GetComponentInChildren<TextMeshPro>().text);
+            Assert.Equal("200/200 \\", boss.GetComponentInChildren<TextMeshPro>().text);
 
             system.TakeDamage(20);
             system.TakeDamage(20);
             EngineHost.Wait(1.1f);
             system.TakeDamage(20);
             EngineHost.Step();
-            Assert.Equal("260/300 \\", boss.GetComponentInChildren<TextMeshPro>().text);
+            Assert.Equal("160/200 \\", boss.GetComponentInChildren<TextMeshPro>().text);
             EngineHost.Wait(1.1f);
             Kill(boss.gameObject);
             Assert.Equal(1000, Player.CurrentXp);
