@@ -499,7 +499,7 @@ namespace Example
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
             // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
             // player (x scale -1).
-            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1262, 11.5f, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
+            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1280, 11.5f, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
             cinematics.floorBoss.GetComponent<Rigidbody2D>().gravityScale = 0;
             cinematics.floorBoss.transform.localScale = new Vector3(-1, 1, 1);
             cinematics.floorBoss.GetComponent<BoxCollider2D>().size = new Vector2(3, 3);

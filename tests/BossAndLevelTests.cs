@@ -433,7 +433,7 @@ namespace Tests
             var pushedAt = Time.time;
             WaitUntil(() => boss.HasBossStarted, 5);
             Assert.Equal(2, Time.time - pushedAt, 1);
-            Assert.Equal(1250, boss.transform.position.x, 0);
+            Assert.Equal(1268, boss.transform.position.x, 0);
             Assert.Equal("200/200 \\", boss.GetComponentInChildren<TextMeshPro>().text);
 
             system.TakeDamage(20);
