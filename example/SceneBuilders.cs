@@ -527,6 +527,7 @@ namespace Example
             cinematics.playerStartPosition.position = new Vector3(-149, 1990, 0);
             var boss = LevelEnemy("Water Boss", "Water Boss", 200, new Vector3(1384, 4, 0), typeof(WaterBossScript));
             boss.GetComponent<BoxCollider2D>().size = new Vector2(4, 8);
+            boss.GetComponent<BoxCollider2D>().isTrigger = false;
             boss.GetComponent<WaterBossScript>().dieEvent.AddListener(cinematics.EndBoss);
             boss.GetComponent<WaterBossScript>().smallTentacle = LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 1, 0), typeof(SmallTentacleScript));
             cinematics.waterBoss = boss;
