@@ -472,6 +472,7 @@ namespace Example
             cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
+            Line(928.5f, 20, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
             cinematics.secondFloorStart = Prop("Second Floor Start").transform;
             cinematics.secondFloorStart.position = new Vector3(930, 1, 0);
             cinematics.firstBoss = GiantWorm(new Vector3(1030, 6, 0));
@@ -496,6 +497,7 @@ namespace Example
             cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
+            Line(881.5f, 20, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
             // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
             // player (x scale -1).
@@ -523,6 +525,7 @@ namespace Example
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.globalLight = level.GlobalLight;
             cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
+            Line(-149, 1995, cinematics.startTrapdoors);
             cinematics.playerStartPosition = Prop("Player Start").transform;
             cinematics.playerStartPosition.position = new Vector3(-149, 1990, 0);
             var boss = LevelEnemy("Water Boss", "Water Boss", 200, new Vector3(1384, 4, 0), typeof(WaterBossScript));
@@ -539,6 +542,7 @@ namespace Example
         {
             var cinematics = level.Cinematics.AddComponent<Level4Cinematics>();
             cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
+            Line(68, 2488, cinematics.startTrapdoors);
             cinematics.playerStartPosition = Prop("Player Start").transform;
             cinematics.playerStartPosition.position = new Vector3(68, 2483, 0);
             cinematics.globalLight = level.GlobalLight;
@@ -552,6 +556,15 @@ namespace Example
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.creditsMusic = new AudioClip("credits music", 97f);
             cinematics.creditsHud = Panel("Credits", null, false);
+        }
+
+        /// <summary>Lines trapdoors up from x at height y, above the spot where the level's intro starts the player.</summary>
+        private static void Line(float x, float y, params GameObject[] trapdoors)
+        {
+            for (var i = 0; i < trapdoors.Length; i++)
+            {
+                trapdoors[i].transform.position = new Vector3(x + i, y, 0);
+            }
         }
 
         /// <summary>A trigger box of the level across its whole height at x: the player passing it starts a cinematic.</summary>
