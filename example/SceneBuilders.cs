@@ -501,14 +501,15 @@ namespace Example
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
             // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
             // player (x scale -1).
-            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1280, 11.5f, 0), typeof(Rigidbody2D), typeof(JungleBossIa));
+            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1280, 11.5f, 0), typeof(Rigidbody2D),
+                typeof(JungleBossIa));
             cinematics.floorBoss.GetComponent<Rigidbody2D>().gravityScale = 0;
             cinematics.floorBoss.transform.localScale = new Vector3(-1, 1, 1);
             cinematics.floorBoss.GetComponent<BoxCollider2D>().size = new Vector2(3, 3);
             cinematics.floorBoss.GetComponent<BoxCollider2D>().isTrigger = false;
-            cinematics.floorBoss.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
             cinematics.floorBoss.GetComponent<JungleBossIa>().dieEvent.AddListener(cinematics.EndBossCinematic);
-            var label = Make("Life Indicator", cinematics.floorBoss.transform, typeof(TextMeshPro), typeof(Animator), typeof(EnemyLifeIndicatorScript));
+            var label = Make("Life Indicator", cinematics.floorBoss.transform, typeof(TextMeshPro), typeof(Animator),
+                typeof(EnemyLifeIndicatorScript));
             label.transform.localPosition = new Vector3(0, 2.5f, 0);
             label.GetComponent<EnemyLifeIndicatorScript>().ennemySystem = cinematics.floorBoss.GetComponent<EnnemySystem>();
             Trigger("Boss Trigger", 1200, cinematics.StartBoss);
@@ -532,7 +533,8 @@ namespace Example
             boss.GetComponent<BoxCollider2D>().size = new Vector2(4, 8);
             boss.GetComponent<BoxCollider2D>().isTrigger = false;
             boss.GetComponent<WaterBossScript>().dieEvent.AddListener(cinematics.EndBoss);
-            boss.GetComponent<WaterBossScript>().smallTentacle = LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 1, 0), typeof(SmallTentacleScript));
+            boss.GetComponent<WaterBossScript>().smallTentacle =
+                LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 1, 0), typeof(SmallTentacleScript));
             cinematics.waterBoss = boss;
             Trigger("Boss Trigger", 1370, cinematics.StartBoss);
             cinematics.bossAmbianceMusic = new AudioClip("boss ambiance", 120f);
@@ -693,10 +695,12 @@ namespace Example
             script.laserSpawn2 = Spot("Laser Spawn 2", boss.transform, 1, 3);
             script.laserObject = EngineHost.Prefab("Final Boss Laser", typeof(BoxCollider2D), typeof(FinalBossLaserScript));
             script.laserObject.GetComponent<BoxCollider2D>().isTrigger = true;
+            // The lasers enter at the nearest point above the boss, then sweep the floor on the player's side.
             var paths = Make("Laser Paths", null).transform;
-            script.laserPaths = new[] { Spot("Laser Path Left", paths, position.x - 10, 12), Spot("Laser Path Right", paths, position.x + 10, 12) };
-            script.movementPathLeft = new[] { Spot("Laser Sweep Left 1", paths, position.x - 20, 1), Spot("Laser Sweep Left 2", paths, position.x - 50, 1) };
-            script.movementPathRight = new[] { Spot("Laser Sweep Right 1", paths, position.x + 20, 1), Spot("Laser Sweep Right 2", paths, position.x + 50, 1) };
+            Transform Path(string name, float dx, float y) => Spot(name, paths, position.x + dx, y);
+            script.laserPaths = new[] { Path("Laser Path Left", -10, 12), Path("Laser Path Right", 10, 12) };
+            script.movementPathLeft = new[] { Path("Laser Sweep Left 1", -20, 1), Path("Laser Sweep Left 2", -50, 1) };
+            script.movementPathRight = new[] { Path("Laser Sweep Right 1", 20, 1), Path("Laser Sweep Right 2", 50, 1) };
 
             var compi = LevelEnemy("Compi", "Compi", 60, Vector3.zero, typeof(Rigidbody2D), typeof(AIPath),
                 typeof(AIDestinationSetter), typeof(PatrolScript), typeof(CompiIa));
