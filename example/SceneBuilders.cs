@@ -447,7 +447,7 @@ namespace Example
             cinematics.firstBoss.GetComponent<RunningBladeIa>().isBoss = true;
             cinematics.firstBoss.GetComponent<RunningBladeIa>().onBossDie.AddListener(cinematics.KillBoss);
             Trigger("Boss Trigger", 940, cinematics.StartFirstBossCinematic);
-            Trigger("Exit Trigger", 1035, cinematics.StartFirstBossEndCinematic);
+            Trigger("Exit Trigger", 1035, cinematics.StartFirstBossEndCinematic, cinematics.firstBoss.GetComponent<RunningBladeIa>().onBossDie);
             cinematics.pressurePlate1 = Prop("Pressure Plate 1", typeof(Animator), typeof(BoxCollider2D));
             cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.pressurePlate3 = Prop("Pressure Plate 3", typeof(Animator), typeof(BoxCollider2D));
@@ -479,7 +479,7 @@ namespace Example
             cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent.AddListener(cinematics.KillBoss);
             cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent.AddListener(cinematics.StartSecondBossEndCinematic1);
             Trigger("Boss Trigger", 990, cinematics.StartSecondBossCinematic);
-            Trigger("Exit Trigger", 1110, cinematics.StartSecondBossEndCinematic2);
+            Trigger("Exit Trigger", 1110, cinematics.StartSecondBossEndCinematic2, cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent);
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
             cinematics.teleportEffect2 = Prop("Teleport Effect", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
@@ -513,7 +513,7 @@ namespace Example
             label.transform.localPosition = new Vector3(0, 2.5f, 0);
             label.GetComponent<EnemyLifeIndicatorScript>().ennemySystem = cinematics.floorBoss.GetComponent<EnnemySystem>();
             Trigger("Boss Trigger", 1200, cinematics.StartBoss);
-            Trigger("Exit Trigger", 1345, cinematics.StartFloorEndCinematic);
+            Trigger("Exit Trigger", 1345, cinematics.StartFloorEndCinematic, cinematics.floorBoss.GetComponent<JungleBossIa>().dieEvent);
             cinematics.sbire1 = Prop("Minion 1", typeof(Animator));
             cinematics.sbire2 = Prop("Minion 2", typeof(Animator));
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
@@ -569,14 +569,19 @@ namespace Example
             }
         }
 
-        /// <summary>A trigger box of the level across its whole height at x: the player passing it starts a cinematic.</summary>
-        private static void Trigger(string name, float x, UnityAction action)
+        /// <summary>
+        /// A trigger box of the level across its whole height at x: the player passing it starts a cinematic. An exit
+        /// is there only once the boss's death opens the way (opensOn).
+        /// </summary>
+        private static void Trigger(string name, float x, UnityAction action, UnityEvent opensOn = null)
         {
             var trigger = Prop(name, typeof(BoxCollider2D), typeof(TriggerBoxScript));
             trigger.transform.position = new Vector3(x, 0, 0);
             trigger.GetComponent<BoxCollider2D>().isTrigger = true;
             trigger.GetComponent<BoxCollider2D>().size = new Vector2(1, 6000);
             trigger.GetComponent<TriggerBoxScript>().whatToDo.AddListener(action);
+            trigger.SetActive(opensOn == null);
+            opensOn?.AddListener(() => trigger.SetActive(true));
         }
 
         private static Transform Spot(string name, Transform parent, float x, float y)
