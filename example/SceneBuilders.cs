@@ -407,6 +407,8 @@ namespace Example
             player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
             player.GetComponent<CharacterController2D>().groundCheck = Make("Ground Check", player.transform).transform;
             player.GetComponent<CharacterController2D>().groundCheck.localPosition = new Vector3(0, -1, 0);
+            // The player's controller: IsDead, set by GameManager.EndGame, plays "Dead".
+            EngineHost.AddTransition(player.GetComponent<Animator>(), "IsDead", "Dead");
 
             var system = player.GetComponent<PlayerSystem>();
             system.maxHealth = 100;

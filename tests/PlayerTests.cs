@@ -269,7 +269,8 @@ namespace Tests
             Assert.True(free == null);
         }
 
-        // P5: the shield takes hits first, a hit over 10 pushes back, TakeHealthDamage skips the shield; health 0 ends the game.
+        // P5: the shield takes hits first, a hit over 10 pushes back, TakeHealthDamage skips the shield; health 0 ends the game,
+        // the player's animator goes to "Dead" and, once it has played, the death is counted once.
         [Fact]
         public void DamageTakesShieldFirstAndHealthZeroEndsTheGame()
         {
@@ -306,7 +307,8 @@ namespace Tests
             Assert.True(animator.GetBool("IsDead"));
             Assert.Equal(0.3f, Time.timeScale);
             Assert.False(ambiance.isPlaying);
-            EngineHost.PlayState(animator, "Dead");
+            EngineHost.Step();
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Dead"));
             EngineHost.Wait(8);
             Assert.Equal(1, PlayerPrefs.GetInt("DeathCount"));
         }

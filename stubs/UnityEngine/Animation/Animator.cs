@@ -7,7 +7,8 @@ namespace UnityEngine
     /// <summary>
     /// An animator without controller assets: the current state is what Play last set (the default state is
     /// "Idle"), its normalizedTime grows by speed x scaled time (a clip lasts 1 s), and parameters are kept by
-    /// hash. Triggers stay set until ResetTrigger, or until a transition the host added uses them up.
+    /// hash. Triggers stay set until ResetTrigger, or until a transition the host added uses them up; a bool
+    /// transition is taken while its bool stays true.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -171,8 +172,11 @@ namespace UnityEngine
             _stateBehaviours.Add(new StateBehaviourEntry(state ?? "", behaviour));
         }
 
-        /// <summary>A transition of the controller (stand-in only): once the trigger is set, the next step plays the state.</summary>
-        internal void AddTransition(string trigger, string state) => _transitions[StringToHash(trigger)] = state ?? "";
+        /// <summary>
+        /// A transition of the controller (stand-in only): once the trigger is set, or while the bool is true, the
+        /// next step plays the state.
+        /// </summary>
+        internal void AddTransition(string parameter, string state) => _transitions[StringToHash(parameter)] = state ?? "";
 
         /// <summary>
         /// Adds an animation event (stand-in only): the call runs once each time the state's normalizedTime
@@ -230,6 +234,16 @@ namespace UnityEngine
             }
 
             _setTriggers.Clear();
+            // The triggers are used up above, so what is still true here is a bool: its transition, from any
+            // state but its own, is taken while it stays true.
+            foreach (var transition in _transitions)
+            {
+                if (next == null && GetBool(transition.Key))
+                {
+                    next = transition.Value;
+                }
+            }
+
             if (next != null && next != _state)
             {
                 Play(next);

@@ -22,10 +22,11 @@ namespace UnityEngine
 
         /// <summary>
         /// Adds a transition of the controller asset: once a script sets the trigger, the animator's next step uses
-        /// it up and plays the state (its tag is its name); of several set in one frame, the last one set wins.
+        /// it up and plays the state (its tag is its name); of several set in one frame, the last one set wins. A
+        /// bool's transition is taken while the bool is true and no trigger's was.
         /// </summary>
-        public static void AddTransition(Animator animator, string trigger, string state) =>
-            animator.AddTransition(trigger, state);
+        public static void AddTransition(Animator animator, string parameter, string state) =>
+            animator.AddTransition(parameter, state);
 
         /// <summary>Adds an animation event: the call runs each time the state's normalizedTime crosses the time.</summary>
         public static void AddAnimationEvent(Animator animator, string state, float normalizedTime, Action call) =>
