@@ -10,6 +10,7 @@ using UI_Elements.HUD;
 using UI_Elements.Quests;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
+using UnityEngine.Rendering.Universal;
 using Xunit;
 
 namespace Tests
@@ -52,8 +53,8 @@ namespace Tests
         private static T Child<T>(Component parent, string name) where T : Component =>
             Example.SceneBuilders.Make(name, parent.transform, typeof(T)).GetComponent<T>();
 
-        // P9: the bars follow health and shield, low life sounds the alarm, a trigger box shows its tip once,
-        // the lever help shows its glyph, and a message within 2 s of the last is dropped.
+        // P9: the bars follow health and shield, low life sounds the alarm and pulses the exposure, a trigger box shows
+        // its tip once, the lever help shows its glyph, and a message within 2 s of the last is dropped.
         [Fact]
         public void HudFollowsHealthShowsTipsHelpAndDropsQuickMessages()
         {
@@ -69,10 +70,18 @@ namespace Tests
             EngineHost.Step();
             Assert.Equal(("15/100", "0/100"), (hud.healthbarText.text, hud.shieldbarText.text));
             Assert.True(hud.GetComponent<AudioSource>().isPlaying);
-            EngineHost.Wait(1.1f);
+            // Two alarms run (TakeDamage calls the HUD twice): the exposure rises 0.4 a second for 10 s, falls, and rises again.
+            Find<StoneSystem>().cvs.m_Profile.TryGet(out ColorAdjustments colors);
+            EngineHost.Wait(1);
+            Assert.Equal(0.6f, colors.postExposure.value, 1);
+            EngineHost.Wait(13);
+            Assert.Equal(1.4f, colors.postExposure.value, 1);
+            EngineHost.Wait(7);
+            Assert.Equal(0.6f, colors.postExposure.value, 1);
             player.GetHealth(50);
             EngineHost.Step(2);
             Assert.False(hud.GetComponent<AudioSource>().isPlaying);
+            Assert.Equal(0.2f, colors.postExposure.value);
             Assert.False(hud.shieldbar.activeSelf);
 
             var box = Place("Trigger Box", go =>

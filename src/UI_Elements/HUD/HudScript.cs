@@ -272,8 +272,8 @@ namespace UI_Elements.HUD
             _globalVariables.GetStoneSystem().cvs.m_Profile.TryGet(out ColorAdjustments ca);
             ca.postExposure.value = 0.2f;
             var timer = 10f;
-            // The loop only yields in its second phase, so while the timer is above 0 it runs
-            // within one frame and drains 10 s of timer in steps of one deltaTime at a time.
+            // One step a frame: 10 s of rise, 10 s of fall, then the timer is reset and the
+            // alarm pulses again while health stays at 20 or less.
             while (_globalVariables.GetPlayerSystem().WhatIsCurrentHealth() <= 20)
                 if (timer > 0)
                 {
@@ -285,10 +285,12 @@ namespace UI_Elements.HUD
                     if (_spriteRenderer != null)
                         _spriteRenderer.color = new Color(currentColor.r + 2, currentColor.g,
                             currentColor.b, currentColor.a);
+                    yield return null;
                 }
                 else if (timer > -10)
                 {
                     if (ca.postExposure.value > 0.2f) ca.postExposure.value -= Time.deltaTime / 5;
+                    timer -= Time.deltaTime;
                     var currentColor = _spriteRenderer.color;
                     _spriteRenderer.color = new Color(currentColor.r - 2, currentColor.g, currentColor.b,
                         currentColor.a);
