@@ -109,14 +109,16 @@ namespace Tests
         private static GameObject[] Bombs(params float[] xs) =>
             Build(() => xs.Select(x => Object.Instantiate(BombPrefab(), new Vector3(x, 4, 0), Quaternion.identity)).ToArray());
 
-        // O1: a timed lever shows its help, opens the doors it controls, then closes them after its time for reuse.
+        // O1: a timed lever shows its help, opens and counts the doors it controls, near or far, then closes them after its
+        // time for reuse.
         [Fact]
         public void TimedLeverOpensDoorsThenClosesThemAfterItsTime()
         {
             LoadLevel();
             var door = Door("Door", 15);
             var crate = Door("Crate", 20);
-            var lever = Place<SimpleLeverScript>(0, 1, l => (l.objectsToControl, l.time) = (new[] { door, crate }, 3));
+            var near = Door("Door", 5);
+            var lever = Place<SimpleLeverScript>(0, 1, l => (l.objectsToControl, l.time) = (new[] { door, crate, near }, 3));
             Assert.Equal(1, Triggers(Help, "Open"));
             Assert.Equal("<sprite index=55>  use", Help.GetComponent<TMPro.TMP_Text>().text);
 
@@ -126,7 +128,8 @@ namespace Tests
             Assert.Equal("Idle", State(crate));
             Assert.Equal(1, Triggers(lever.gameObject, "Use"));
             Assert.Equal(270, FindObject("Indicator Arrow(Clone)").transform.eulerAngles.z, 1);
-            Assert.Equal("opened 1 door/trapdoor for 3 seconds", Find<HudScript>().messageBox.GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal("Open", State(near));
+            Assert.Equal("opened 2 doors/trapdoors for 3 seconds", Find<HudScript>().messageBox.GetComponent<TMPro.TMP_Text>().text);
 
             EngineHost.Wait(3);
             Assert.Equal("Closed", State(door));
@@ -186,16 +189,18 @@ namespace Tests
             Assert.True(door == null);
         }
 
-        // O3: a button does nothing when walked on, opens its doors when landed on from a jump, and 2 s later gives 10 XP.
+        // O3: a button does nothing when walked on, opens and counts its doors when landed on from a jump, and 2 s later
+        // gives 10 XP.
         [Fact]
         public void ButtonOpensDoorsWhenJumpedOn()
         {
             LoadLevel();
             var fired = 0;
             var door = Door("Door", -4);
+            var other = Door("Door", 4);
             var button = Place<SimpleButtonScript>(0, 0.25f, b =>
             {
-                b.objectsToControl = new[] { door };
+                b.objectsToControl = new[] { door, other };
                 b.eventToTrigger.AddListener(() => fired++);
             }, 1, 0.5f);
             Assert.Equal(0, Triggers(button.gameObject, "Press"));
@@ -206,8 +211,9 @@ namespace Tests
             Assert.Equal(1, fired);
             Assert.Equal("Open", State(door));
             Assert.False(Solid(door));
+            Assert.Equal("opened 2 doors/trapdoors ", Find<HudScript>().messageBox.GetComponent<TMPro.TMP_Text>().text);
             EngineHost.Wait(2);
-            Assert.True(door == null);
+            Assert.True(door == null && other == null);
             Assert.Equal(10, System.CurrentXp);
         }
 
@@ -257,10 +263,12 @@ namespace Tests
             Assert.True(Solid(door));
         }
 
-        // O5: a mobile box keeps the plate down after the player leaves; an arrow opens the doors, lodges, and is not counted.
+        // O5: a mobile box keeps the plate down after the player leaves. The player's arrow lodged in a plate holds its doors
+        // open while it stays, 35 s, whether the plate (left) or the arrow (right) was there first; then the plate goes off.
         [Fact]
         public void PressurePlateCountsBoxesAndLodgesArrows()
         {
+            PlayerPrefs.SetInt("arrows", 2);
             LoadLevel();
             var door = Door("Door", 30);
             Place<SimplePressurePlateScript>(0, 0.5f, p => p.objectsToControl = new[] { door });
@@ -272,20 +280,23 @@ namespace Tests
             EngineHost.Step(2);
             Assert.Equal("Closed", State(door));
 
-            var arrow = Build(() =>
-            {
-                var a = EngineHost.Prefab("Arrow", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(ArrowScript));
-                a.GetComponent<BoxCollider2D>().isTrigger = true;
-                a.GetComponent<Rigidbody2D>().gravityScale = 0;
-                a.GetComponent<ArrowScript>().explosionParticle = EngineHost.Prefab("Arrow Explosion", typeof(ParticleSystem));
-                return Object.Instantiate(a, new Vector3(-6, 0.7f, 0), Quaternion.identity);
-            });
+            var left = Door("Door", 40);
+            Place<SimplePressurePlateScript>(20, 1.2f, p => (p.name, p.objectsToControl) = ("Pressure Plate", new[] { left }));
+            Press("Bow");
+            EngineHost.Wait(1);
+            Assert.Equal("Open", State(left));
+            var right = Door("Door", 50);
+            Press("Bow");
+            EngineHost.Wait(0.35f);
+            var arrow = Object.FindObjectsOfType<ArrowScript>().Single(a => a.CanMove);
+            Place<SimplePressurePlateScript>(arrow.transform.position.x + 3, 1.2f,
+                p => (p.name, p.objectsToControl) = ("Pressure Plate", new[] { right }));
             EngineHost.Wait(0.5f);
-            Assert.Equal(3, Triggers(door, "Open"));
-            Assert.False(arrow.GetComponent<ArrowScript>().CanMove);
-            MovePlayer(0, 2);
-            MovePlayer(10, 2);
-            Assert.Equal("Closed", State(door));
+            Assert.Equal(("Open", "Open"), (State(left), State(right)));
+            EngineHost.Wait(33);
+            Assert.Equal(("Open", "Open", 2), (State(left), State(right), Object.FindObjectsOfType<ArrowScript>().Length));
+            EngineHost.Wait(2.5f);
+            Assert.Equal(("Closed", "Closed", 0), (State(left), State(right), Object.FindObjectsOfType<ArrowScript>().Length));
         }
 
         // O6: a bomb breaks a box: the box goes dark at once, and once its particles end the camera shakes and the box goes.
@@ -382,7 +393,8 @@ namespace Tests
             Assert.Equal(4, body.gravityScale);
         }
 
-        // O8: with the updownstone the ladder does nothing; idle on the ladder the pose freezes, and sideways input lets go.
+        // O8: with the updownstone the ladder does nothing; climbing, sideways input too lets go; idle on the ladder the pose
+        // freezes, and sideways input lets go.
         [Fact]
         public void LadderIgnoresUpdownstoneAndLetsGoSideways()
         {
@@ -394,6 +406,12 @@ namespace Tests
             EngineHost.Step(5);
             Assert.False(System.IsPlayerOnLadder);
             stones.CurrentStone = "none";
+            EngineHost.Step(5);
+            Assert.True(System.IsPlayerOnLadder);
+            EngineHost.SetAxis("Horizontal Move", 1);
+            EngineHost.Step(2);
+            Assert.False(System.IsPlayerOnLadder);
+            EngineHost.SetAxis("Horizontal Move", 0);
             EngineHost.Step(5);
             Assert.True(System.IsPlayerOnLadder);
             EngineHost.SetAxis("Ladder Vertical", 0);

@@ -55,6 +55,11 @@ namespace Sprites.Objects.Button
                 {
                     t.GetComponent<Animator>().SetTrigger(Open);
                     t.GetComponent<BoxCollider2D>().enabled = false;
+                    // Trapdoors count at most once, while regular doors add up.
+                    if (t.name.ToLower().Contains("trap"))
+                        trapDoorNum = 1;
+                    else
+                        doorNum++;
 
                     //if theres a door, its double control to be sure that the door isn't too close to the player  you wouldn't need an arrow to see where is the door indeed
                     //distance between player gameObject and the door that need to be opened
@@ -63,7 +68,7 @@ namespace Sprites.Objects.Button
                     {
                         // StartCoroutine runs IndicatorCooldown up to its first yield at once, so
                         // the cooldown is already 5 for the next door in this loop. That allows at
-                        // most one arrow and one counted door per press.
+                        // most one arrow per press.
                         StartCoroutine(IndicatorCooldown());
                         var playerPosition = transform.position;
                         var lookDirection = (Vector2) t.transform.position - (Vector2) playerPosition;
@@ -77,11 +82,6 @@ namespace Sprites.Objects.Button
                         var angle = Mathf.Atan2(lookDirection.y, lookDirection.x) * Mathf.Rad2Deg + 90;
                         indicatorArrowInstance.transform.rotation =
                             Quaternion.Euler(Vector3.forward * (180f + angle));
-                        // Trapdoors count at most once, while regular doors add up.
-                        if (t.name.ToLower().Contains("trap"))
-                            trapDoorNum = 1;
-                        else
-                            doorNum++;
                     }
                 }
 

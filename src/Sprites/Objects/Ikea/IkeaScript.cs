@@ -28,13 +28,15 @@ namespace Sprites.Objects.Ikea
             // Gravity is turned off on every stay step, even before climbing. The branches below
             // set it back to 4 when the player is not climbing.
             collision.GetComponent<Rigidbody2D>().gravityScale = 0;
-            // Vertical and horizontal input together let go of the ladder.
+            // Vertical and horizontal input together let go of the ladder, and nothing else runs
+            // in that step.
             if (verticalInput != 0 && move != 0)
             {
                 collision.GetComponent<PlayerSystem>().IsPlayerOnLadder = false;
                 collision.GetComponent<Animator>().speed = 1;
                 collision.GetComponent<Rigidbody2D>().gravityScale = 4;
                 collision.GetComponent<Animator>().SetBool(Echelle, false);
+                return;
             }
             // Only exactly 1 or -1 counts as climbing. Any other value, including partial analog
             // input, goes to default.

@@ -58,6 +58,8 @@ namespace Sprites.Objects.Lever
                 if (!g.name.ToLower().Contains("door")) continue;
                 g.GetComponent<Animator>().SetTrigger(Open);
                 g.GetComponent<BoxCollider2D>().enabled = false;
+                if (g.name.ToLower().Contains("trap")) trapdoorOpenedNumber = 1;
+                else doorOpenedNumber++;
                 
                 // An arrow is shown only for doors at least 10 units away, and at most once per 5
                 // s.
@@ -71,11 +73,6 @@ namespace Sprites.Objects.Lever
                         Quaternion.identity);
                     var rotZ = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
                     gm.transform.rotation = Quaternion.Euler(Vector3.forward * (180 + (rotZ + 90)));
-
-                    // The cooldown starts inside this loop, so at most one door per pull gets an
-                    // arrow and is counted. Doors within 10 units are never counted.
-                    if (g.name.ToLower().Contains("trap")) trapdoorOpenedNumber = 1;
-                    else doorOpenedNumber++;
                 }
             }
             

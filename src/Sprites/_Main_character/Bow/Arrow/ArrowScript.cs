@@ -29,8 +29,9 @@ namespace Sprites._Main_character.Bow.Arrow
             _direction = (int) Mathf.Sign(FindObjectOfType<PlayerSystem>().gameObject.transform.localScale.x);
             transform.localScale = new Vector3(transform.localScale.x * _direction, transform.localScale.y,
                 transform.localScale.z);
-            // Arrows that never hit anything are removed after 15 seconds.
-            Destroy(gameObject, 15f);
+            // Arrows that never hit anything are removed after 15 seconds; a plate stops this for
+            // the 35 s of a lodged arrow.
+            StartCoroutine(DestroyTheObject(15f));
         }
 
 
@@ -85,8 +86,8 @@ namespace Sprites._Main_character.Bow.Arrow
 
                 _hasCollided = true;
                 _plateScript = collision.gameObject.GetComponent<SimplePressurePlateScript>();
-                // An arrow lodged in a plate stays for 35 seconds and stops moving; CanMove must
-                // be set false only after this call starts.
+                // An arrow lodged in a plate stays for 35 seconds and stops moving.
+                StopAllCoroutines();
                 StartCoroutine(DestroyTheObject(35f));
                 CanMove = false;
             }
@@ -99,15 +100,15 @@ namespace Sprites._Main_character.Bow.Arrow
         /// <returns>Null</returns>
         private System.Collections.IEnumerator DestroyTheObject(float time)
         {
-            // The coroutine body runs synchronously up to its first yield, so CanMove is still
-            // true here for the plate branch and the plate is not deactivated at this point.
+            // A lodged arrow (CanMove false, whichever of it and its plate met the other first)
+            // holds the plate's doors open until it goes.
+            yield return new WaitForSeconds(time);
             if (!CanMove)
             {
                 _plateScript.DesactivatePressurePlate();
             }
 
-            Destroy(gameObject, time);
-            yield return null;
+            Destroy(gameObject);
         }
     }
 }
