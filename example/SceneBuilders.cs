@@ -6,6 +6,7 @@ using Cinemachine.PostFX;
 using Musics;
 using Pathfinding;
 using Rewired.Data;
+using Scenes.History;
 using Scenes.History._0___Beginning;
 using Scenes.History._1___Dusty_Desert;
 using Scenes.History._2___New_Jungle;
@@ -25,6 +26,9 @@ using Sprites.Ennemies.Running_Blade;
 using Sprites.Ennemies.Running_Blade.gpeffe;
 using Sprites.Ennemies.Running_Blade.proj;
 using Sprites.Ennemies.Worm;
+using Sprites.Objects;
+using Sprites.Objects.Respawn_Point;
+using Sprites._Arena.Door_Opener;
 using Sprites._Frosty.Final_boss;
 using Sprites._Frosty.Final_boss.laser;
 using Sprites._Jungle._Boss;
@@ -64,7 +68,7 @@ namespace Example
         {
             EngineHost.RegisterScene("Launch Screen", BuildLaunchScreen);
             EngineHost.RegisterScene("Start Menu", BuildStartMenu);
-            EngineHost.RegisterScene(Levels[0], () => BuildLevel0(Level()));
+            EngineHost.RegisterScene(Levels[0], () => BuildLevel0(Level(900)));
             EngineHost.RegisterScene(Levels[1], () => BuildLevel1(Level()));
             EngineHost.RegisterScene(Levels[2], () => BuildLevel2(Level()));
             EngineHost.RegisterScene(Levels[3], () => BuildLevel3(Level()));
@@ -138,10 +142,13 @@ namespace Example
             var xpMessage = EngineHost.Prefab("XP Message", typeof(TextMeshProUGUI));
             globals.GetComponent<XpSystemScript>().xpMessagePrefab = xpMessage;
 
+            // The music plays from the scene's start (play on awake); the other sources play when a script says so.
             var manager = Make("GameManager", null, typeof(AudioSource), typeof(GameManager), typeof(LevelLoader));
+            manager.GetComponent<AudioSource>().playOnAwake = false;
             var gameManager = manager.GetComponent<GameManager>();
             gameManager.uiClickPlayer = Make("UI Click", manager.transform, typeof(AudioSource)).GetComponent<AudioSource>();
             gameManager.uiClickPlayer.clip = new AudioClip("click", 0.1f);
+            gameManager.uiClickPlayer.playOnAwake = false;
             gameManager.dialogTextPrefab = EngineHost.Prefab("Dialog Text", typeof(TextMeshPro));
             gameManager.damageTextPrefab = EngineHost.Prefab("Damage Text", typeof(MeshRenderer), typeof(TextMeshPro), typeof(DamagePopup));
             // The arrow points at a far door; its child picks its sprite by where it is from the player.
@@ -302,9 +309,10 @@ namespace Example
 
         /// <summary>
         /// What every level holds: managers, HUD, pause screen, game over panel, player, cameras, global
-        /// light, ground, and the object of the level's cinematics script (with its LevelLoader and ambiance).
+        /// light, ground at y 0 up to groundEnd, and the object of the level's cinematics script (with its
+        /// LevelLoader and ambiance).
         /// </summary>
-        private static LevelObjects Level()
+        private static LevelObjects Level(float groundEnd = 2000)
         {
             var level = new LevelObjects { GameManager = Managers() };
             level.GameManager.GetComponent<AudioSource>().clip = new AudioClip("ambiance music", 60f);
@@ -322,11 +330,7 @@ namespace Example
             profile.Add<ChromaticAberration>();
             virtualCamera.GetComponent<CinemachineVolumeSettings>().m_Profile = profile;
 
-            var ground = Make("Ground", null, typeof(BoxCollider2D));
-            ground.tag = "Foreground";
-            ground.layer = LayerMask.NameToLayer("Foreground");
-            ground.transform.position = new Vector3(0, -0.5f, 0);
-            ground.GetComponent<BoxCollider2D>().size = new Vector2(4000, 1);
+            Ground("Ground", -2000, groundEnd, 0);
 
             Hud();
             var gameOver = Panel("Game Over Panel", null, false);
@@ -347,6 +351,7 @@ namespace Example
             var ambiance = level.Cinematics.GetComponent<AudioSource>();
             ambiance.clip = new AudioClip("ambiance", 60f);
             ambiance.loop = true;
+            ambiance.playOnAwake = false;
             var loader = level.Cinematics.GetComponent<LevelLoader>();
             var ownLoader = level.GameManager.GetComponent<LevelLoader>();
             loader.loadingScreen = ownLoader.loadingScreen;
@@ -362,6 +367,7 @@ namespace Example
             var hud = hudObject.GetComponent<HudScript>();
             var t = hudObject.transform;
             hudObject.GetComponent<AudioSource>().clip = new AudioClip("low life alarm", 1f);
+            hudObject.GetComponent<AudioSource>().playOnAwake = false;
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
             hud.healthbarText = Text("Health Text", hud.healthbar.transform);
@@ -454,7 +460,11 @@ namespace Example
             cinematics.imageCinematicScreen = Panel("Begin Cinematic Image", cinematics.beginCinematicScreen.transform, true);
             cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
             cinematics.teleportSound = new AudioClip("teleport", 2f);
-            cinematics.firstBoss = RunningBlade("[BOSS] Running Blade", new Vector3(1010, 1, 0));
+            // The level's own floor lies under its respawn spots, below where a new game starts: the ground ends
+            // at x 900 above it. The last respawn point before the boss is the spot level 1 starts from.
+            Ground("Lower Floor", -40, 1100, -145);
+            RespawnPoint(931, -144);
+            cinematics.firstBoss = RunningBlade("[BOSS] Running Blade", new Vector3(1010, -144, 0));
             cinematics.firstBoss.GetComponent<RunningBladeIa>().isBoss = true;
             cinematics.firstBoss.GetComponent<RunningBladeIa>().onBossDie.AddListener(cinematics.KillBoss);
             Trigger("Boss Trigger", 940, cinematics.StartFirstBossCinematic);
@@ -463,9 +473,9 @@ namespace Example
             cinematics.pressurePlate2 = Prop("Pressure Plate 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.pressurePlate3 = Prop("Pressure Plate 3", typeof(Animator), typeof(BoxCollider2D));
             // The plates hold the minions above the boss's arena.
-            cinematics.pressurePlate1.transform.position = new Vector3(995, 12, 0);
-            cinematics.pressurePlate2.transform.position = new Vector3(1000, 12, 0);
-            cinematics.pressurePlate3.transform.position = new Vector3(1005, 12, 0);
+            cinematics.pressurePlate1.transform.position = new Vector3(995, -132, 0);
+            cinematics.pressurePlate2.transform.position = new Vector3(1000, -132, 0);
+            cinematics.pressurePlate3.transform.position = new Vector3(1005, -132, 0);
             cinematics.robitSbire1 = Prop("Robit", typeof(Animator));
             cinematics.harpieSbire1 = Prop("Harpie", typeof(Animator));
             cinematics.backgroundBossMusic = new AudioClip("boss music", 120f);
@@ -483,10 +493,25 @@ namespace Example
             cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
-            Line(928.5f, 20, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
+            // The second floor (y 506, under the level's respawn spots, high enough for the worm's dive): the player
+            // rises onto it through the trapdoors from a ledge below, then meets its respawn point, the miniboss and
+            // the worm.
+            Line(858.5f, 505.5f, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
+            Ground("Second Floor", -110, 858, 506);
+            Ground("Second Floor Arena", 862, 1150, 506);
+            Ground("Second Floor Start Ledge", 855, 865, 466);
             cinematics.secondFloorStart = Prop("Second Floor Start").transform;
-            cinematics.secondFloorStart.position = new Vector3(930, 1, 0);
-            cinematics.firstBoss = GiantWorm(new Vector3(1030, 6, 0));
+            cinematics.secondFloorStart.position = new Vector3(860, 467, 0);
+            RespawnPoint(883, 507);
+            var miniboss = RunningBlade("[BOSS] Running Blade", new Vector3(940, 507, 0)).GetComponent<RunningBladeIa>();
+            miniboss.isBoss = true;
+            miniboss.onBossDie.AddListener(cinematics.KillMiniboss);
+            Trigger("Miniboss Trigger", 905, () =>
+            {
+                cinematics.StartMiniboss();
+                miniboss.StartBoss();
+            });
+            cinematics.firstBoss = GiantWorm(new Vector3(1030, 512, 0));
             cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent.AddListener(cinematics.KillBoss);
             cinematics.firstBoss.GetComponent<GiantWormIa>().dieEvent.AddListener(cinematics.StartSecondBossEndCinematic1);
             Trigger("Boss Trigger", 990, cinematics.StartSecondBossCinematic);
@@ -510,6 +535,7 @@ namespace Example
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
             Line(881.5f, 20, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
+            Arena();
             // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
             // player (x scale -1).
             cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1280, 11.5f, 0), typeof(Rigidbody2D),
@@ -569,6 +595,54 @@ namespace Example
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.creditsMusic = new AudioClip("credits music", 97f);
             cinematics.creditsHud = Panel("Credits", null, false);
+        }
+
+        /// <summary>
+        /// Level 2's arena on the way to its boss: its trigger starts three waves of Running Blades from two
+        /// spawners (2, 1 and 1); the win opens the arena's door.
+        /// </summary>
+        private static void Arena()
+        {
+            var arena = Prop("Arena", typeof(Level2Arena1Script)).GetComponent<Level2Arena1Script>();
+            var blade = EngineHost.MakePrefab(RunningBlade("Running Blade", Vector3.zero));
+            GameObject Spawner(float x, params GameObject[] enemies)
+            {
+                var spawner = Prop("Enemy Spawner", typeof(EnemySpawner));
+                spawner.transform.position = new Vector3(x, 1, 0);
+                spawner.GetComponent<EnemySpawner>().enemiesToSpawn = enemies;
+                return spawner;
+            }
+
+            arena.spawns = new[] { Spawner(975, blade, blade, blade), Spawner(1000, blade, EngineHost.Prefab("Default Object"), null) };
+            Trigger("Arena Trigger", 950, arena.StartArena);
+            var opener = Prop("Arena Door Opener", typeof(DoorOpenerScript)).GetComponent<DoorOpenerScript>();
+            opener.opener = Prop("Opener", typeof(Animator));
+            opener.guard = Prop("Guard", typeof(Animator));
+            opener.poulie = Prop("Poulie", typeof(Animator));
+            opener.door = Prop("Arena Door", typeof(Animator), typeof(BoxCollider2D));
+            opener.door.transform.position = new Vector3(1020, 2, 0);
+            opener.door.GetComponent<BoxCollider2D>().size = new Vector2(1, 4);
+            arena.onWin.AddListener(opener.OpenDoor);
+        }
+
+        /// <summary>A stretch of the level's ground (tag and layer "Foreground") from x to x2, its top at y.</summary>
+        private static void Ground(string name, float x, float x2, float y)
+        {
+            var ground = Prop(name, typeof(BoxCollider2D));
+            ground.tag = "Foreground";
+            ground.layer = LayerMask.NameToLayer("Foreground");
+            ground.transform.position = new Vector3((x + x2) / 2, y - 0.5f, 0);
+            ground.GetComponent<BoxCollider2D>().size = new Vector2(x2 - x, 1);
+        }
+
+        /// <summary>A respawn point: the player passing it saves the game at its spot.</summary>
+        private static void RespawnPoint(float x, float y)
+        {
+            var point = Prop("Respawn Point", typeof(BoxCollider2D), typeof(Animator), typeof(Light2D), typeof(RespawnPointScript));
+            point.transform.position = new Vector3(x, y, 0);
+            point.GetComponent<BoxCollider2D>().isTrigger = true;
+            point.GetComponent<RespawnPointScript>().text = "respawn point";
+            point.GetComponent<RespawnPointScript>().objectLight = point.GetComponent<Light2D>();
         }
 
         /// <summary>Lines trapdoors up from x at height y, above the spot where the level's intro starts the player.</summary>
@@ -660,6 +734,8 @@ namespace Example
                 typeof(AIPath), typeof(AIDestinationSetter), typeof(GiantWormIa));
             head.transform.SetParent(parent.transform);
             head.GetComponent<Rigidbody2D>().gravityScale = 0;
+            // The head is lower than the player, so at his height it stays clear of the ground until it dives.
+            head.GetComponent<BoxCollider2D>().size = new Vector2(1, 1);
             head.GetComponent<AIPath>().maxSpeed = 10;
             var worm = head.GetComponent<GiantWormIa>();
             worm.parent = parent;

@@ -46,10 +46,13 @@ namespace Tests
             }
         }
 
-        /// <summary>Runs right from 3 units before x until x is reached (a trigger box there starts a cinematic).</summary>
-        private static void RunTo(float x)
+        /// <summary>
+        /// Runs right from 3 units before x on the floor at height y until x is reached (a trigger box there starts a
+        /// cinematic).
+        /// </summary>
+        private static void RunTo(float x, float y = 1)
         {
-            Player.transform.position = new Vector3(x - 3, 1, 0);
+            Player.transform.position = new Vector3(x - 3, y, 0);
             EngineHost.SetAxis("Horizontal Move", 1);
             WaitUntil(() => Player.transform.position.x >= x, 5);
             EngineHost.SetAxis("Horizontal Move", 0);
@@ -75,7 +78,7 @@ namespace Tests
             Assert.Equal("explore the place", Find<HudScript>().tipTitle.text);
             Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
 
-            RunTo(941);
+            RunTo(941, -144);
             WaitUntil(() => Quest("floor boss") != null, 10);
             Assert.True(Player.transform.position.x >= 985);
             Assert.False(cinematics.pressurePlate2.GetComponent<BoxCollider2D>().enabled);
@@ -88,7 +91,7 @@ namespace Tests
             Assert.Equal("completed", Quest("floor boss").progressText.text);
             Assert.Null(FindObject("[BOSS] Running Blade"));
 
-            RunTo(1036);
+            RunTo(1036, -144);
             WaitUntil(() => PlayerAnimator.GetBool("IsJumping"), 15);
             Assert.Equal(1041.66f, Player.transform.position.x, 0);
             WaitUntil(() => ActiveScene == SceneBuilders.Levels[1], 5);
@@ -114,49 +117,51 @@ namespace Tests
             }
         }
 
-        // L1: from level 0's last spot the player rises through the trapdoors; the worm fight, the miniboss quest and
-        // the exit lead to level 2.
+        // L1: from level 0's last spot the player rises through the trapdoors onto the second floor; running on, he
+        // saves at its respawn point and meets the miniboss, whose quest its death ends; the worm fight and the exit
+        // lead to level 2.
         [Fact]
-        public void Level1RisesThroughTrapdoorsThenBossAndExitLeadToLevel2()
+        public void Level1RisesThroughTrapdoorsThenMinibossBossAndExitLeadToLevel2()
         {
             PlayerPrefs.SetFloat("PlayerX", 931);
             PlayerPrefs.SetFloat("PlayerY", -144);
             Load(SceneBuilders.Levels[1]);
             var cinematics = Find<Level1Cinematics>();
-            Assert.Equal(930, Player.transform.position.x);
+            Assert.Equal(new Vector3(860, 467, 0), Player.transform.position);
             EngineHost.Wait(2);
             Assert.False(cinematics.trapdoor1.GetComponent<BoxCollider2D>().enabled);
             Assert.True(PlayerAnimator.GetBool("IsJumping"));
             EngineHost.Wait(1.5f);
             Assert.True(cinematics.trapdoor4.GetComponent<BoxCollider2D>().enabled);
-            Assert.True(Player.transform.position.y > 50);
+            Assert.True(Player.transform.position.y > 520);
+
+            EngineHost.Wait(2);
+            EngineHost.SetAxis("Horizontal Move", 1);
+            WaitUntil(() => Quest("local quest") != null, 15);
+            EngineHost.SetAxis("Horizontal Move", 0);
+            Assert.Equal((883f, 507f, "1 - Dusty Desert"),
+                (PlayerPrefs.GetFloat("PlayerX"), PlayerPrefs.GetFloat("PlayerY"), PlayerPrefs.GetString("CurrentFloor")));
+            Assert.Equal("eliminate running blade", Quest("local quest").messageText.text);
+            var miniboss = FindObject("[BOSS] Running Blade");
+            EngineHost.Wait(1);
+            Assert.True(miniboss.GetComponent<Animator>().GetBool("Wake"));
+            Kill(miniboss);
+            Assert.Equal("completed", Quest("local quest").progressText.text);
 
             // A dash into the arena: the cinematic takes control and ends the dash at once.
-            EngineHost.Wait(15);
-            Player.transform.position = new Vector3(987, 1, 0);
+            EngineHost.Wait(10);
+            Player.transform.position = new Vector3(987, 507, 0);
             EngineHost.PressAction("Dash");
             WaitUntil(() => !Player.GetComponent<PlayerMovement>().isPlayerAlive, 1);
             Assert.False(PlayerAnimator.GetBool("IsDashing"));
             WaitUntil(() => Quest("floor boss") != null, 10);
             Assert.Equal("kill giant worm", Quest("floor boss").messageText.text);
 
-            GameObject miniboss = null;
-            EngineHost.Build(() =>
-            {
-                miniboss = SceneBuilders.RunningBlade("[BOSS] Running Blade", new Vector3(900, 1, 0));
-                miniboss.GetComponent<RunningBladeIa>().isBoss = true;
-                miniboss.GetComponent<RunningBladeIa>().onBossDie.AddListener(cinematics.KillMiniboss);
-            });
-            cinematics.StartMiniboss();
-            Assert.Equal("eliminate running blade", Quest("local quest").messageText.text);
-            Kill(miniboss);
-            Assert.Equal("completed", Quest("local quest").progressText.text);
-
             Kill(cinematics.firstBoss);
             WaitUntil(() => Player.transform.position.x >= 1103, 20);
             EngineHost.Wait(2.1f);
             Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
-            RunTo(1111);
+            RunTo(1111, 507);
             WaitUntil(() => PlayerAnimator.GetBool("IsJumping"), 5);
             Assert.Equal(1118.07f, Player.transform.position.x, 0);
             WaitUntil(() => ActiveScene == SceneBuilders.Levels[2], 10);
@@ -198,32 +203,17 @@ namespace Tests
             Assert.Equal(1050, PlayerPrefs.GetInt("XP")); // 1000 for the boss, 50 for the first kill
         }
 
-        // L2: the arena sends three waves, each until all its enemies are killed, then wins with 500 XP.
+        // L2: entering the arena on the way to the boss starts three waves, each until all its enemies are killed;
+        // the win gives 500 XP and opens the arena's door.
         [Fact]
-        public void ArenaSendsThreeWavesThenWins()
+        public void ArenaSendsThreeWavesThenWinsAndOpensItsDoor()
         {
-            PlayerPrefs.SetFloat("PlayerX", 600);
+            PlayerPrefs.SetFloat("PlayerX", 930);
             PlayerPrefs.SetFloat("PlayerY", 1);
             Load(SceneBuilders.Levels[2]);
             EngineHost.Wait(3);
-            Level2Arena1Script arena = null;
-            var won = false;
-            EngineHost.Build(() =>
-            {
-                var blade = EngineHost.MakePrefab(SceneBuilders.RunningBlade("Running Blade", Vector3.zero));
-                GameObject Spawner(params GameObject[] enemies)
-                {
-                    var spawner = new GameObject("Spawner", typeof(EnemySpawner));
-                    spawner.transform.position = new Vector3(620, 1, 0);
-                    spawner.GetComponent<EnemySpawner>().enemiesToSpawn = enemies;
-                    return spawner;
-                }
-
-                arena = new GameObject("Arena", typeof(Level2Arena1Script)).GetComponent<Level2Arena1Script>();
-                arena.spawns = new[] { Spawner(blade, blade, blade), Spawner(blade, EngineHost.Prefab("Default Object"), null) };
-                arena.onWin.AddListener(() => won = true);
-            });
-            arena.StartArena();
+            var door = FindObject("Arena Door");
+            RunTo(951);
             foreach (var (count, progress) in new[] { (2, "0/3"), (1, "1/3"), (1, "2/3") })
             {
                 var wave = UnityEngine.Object.FindObjectsOfType<RunningBladeIa>();
@@ -232,15 +222,16 @@ namespace Tests
                 foreach (var blade in wave)
                 {
                     Assert.Equal(progress, Quest("arena").progressText.text);
-                    Assert.False(won);
+                    Assert.Equal(2, door.transform.position.y);
                     Kill(blade.gameObject);
                     EngineHost.Wait(2.6f);
                 }
             }
 
-            Assert.True(won);
-            Assert.True(arena == null);
+            Assert.Null(FindObject("Arena"));
             Assert.Equal(550, Player.CurrentXp); // 500 for the arena, 50 for the first kill
+            EngineHost.Wait(4);
+            Assert.Equal(6, door.transform.position.y, 1);
         }
 
         // L3: arriving from below the player rises to y 2000; the water boss's end saves the stats, throws the player
@@ -304,22 +295,26 @@ namespace Tests
             Assert.Equal(2, PlayerPrefs.GetInt("hasFinishedGame"));
         }
 
-        // L5: the music stops for the level 0 intro, plays again after its screen, and fades out at 0.4/s for the boss,
-        // as the cinematic's own sound does.
+        // L5: the music plays from the scene's start; the level 0 intro stops it while fading it, plays it again
+        // after its screen, and it fades out at 0.4/s for the boss, as the cinematic's own sound does.
         [Fact]
-        public void MusicStopsForIntroPlaysAfterItAndFadesOutForBoss()
+        public void MusicPlaysFromStartStopsForIntroPlaysAfterItAndFadesOutForBoss()
         {
-            Load(SceneBuilders.Levels[0]);
+            EngineHost.LoadScene(SceneBuilders.Levels[0]);
             var music = Find<BackgroundMusicScript>().GetComponent<AudioSource>();
+            Assert.True(music.isPlaying);
+            EngineHost.Step();
             var cinematics = Find<Level0Cinematics>();
             var own = cinematics.GetComponent<AudioSource>();
             Assert.False(music.isPlaying);
+            EngineHost.Wait(2.5f);
+            Assert.Equal(0.8f, music.volume, 1); // 0.4/s at time scale 0.2
             WaitUntil(() => !cinematics.beginCinematicScreen.activeSelf, 10);
             Assert.True(music.isPlaying);
             Assert.Equal(1f, music.volume);
 
             EngineHost.Wait(25);
-            RunTo(941);
+            RunTo(941, -144);
             var (musicVolume, ownVolume) = (music.volume, own.volume);
             EngineHost.Wait(1);
             Assert.Equal(0.4f, musicVolume - music.volume, 2);
@@ -333,23 +328,21 @@ namespace Tests
             Assert.Equal(0.2f, own.volume);
         }
 
-        // B1: started by its cinematic the Giant Worm chases with its segments, sweeps into the player (15), summons a
-        // worm, rises and is stunned when hit, and dies with its segments through dieEvent; its dig hole lasts one loop.
+        // B1: started by its cinematic on level 1's second floor the Giant Worm chases with its segments, summons a
+        // worm, rises and is stunned when hit, hurts the player it meets (15), dives into the ground making a dig hole
+        // that lasts one loop, and dies with its segments through dieEvent.
         [Fact]
-        public void GiantWormAttacksThenDiesWithItsSegments()
+        public void GiantWormAttacksDigsThenDiesWithItsSegments()
         {
+            PlayerPrefs.SetFloat("PlayerX", 931);
+            PlayerPrefs.SetFloat("PlayerY", -144);
             Load(SceneBuilders.Levels[1]);
             var worm = Find<Level1Cinematics>().firstBoss.GetComponent<GiantWormIa>();
-            var (digHole, body) = (worm.digHole, worm.body1);
-            RunTo(991);
+            var body = worm.body1;
+            EngineHost.Wait(3.5f);
+            RunTo(991, 507);
             WaitUntil(() => worm.GetComponent<SpriteRenderer>().material == worm.attackMat, 15);
             Assert.True(Vector3.Distance(body.transform.position, worm.transform.position) < 2);
-            // The player steps away, then into the attacking worm.
-            Player.transform.position = new Vector3(worm.transform.position.x + 10, 1, 0);
-            EngineHost.Step();
-            Player.transform.position = new Vector3(worm.transform.position.x, 1, 0);
-            EngineHost.Step();
-            Assert.Equal(85, Player.WhatIsCurrentHealth());
             WaitUntil(() => Find<WormIa>() != null, 15);
             Assert.NotNull(Find<WormIa>());
 
@@ -360,7 +353,22 @@ namespace Tests
             EngineHost.Wait(0.5f);
             Assert.Equal(180, system.WhatIsCurrentHealth());
             Assert.True(worm.transform.position.y > y + 3);
-            EngineHost.Wait(0.6f);
+            // The player steps away, then into the rising worm.
+            Player.transform.position = worm.transform.position + new Vector3(10, 0, 0);
+            EngineHost.Step();
+            Player.transform.position = worm.transform.position;
+            EngineHost.Step();
+            Assert.Equal(85, Player.WhatIsCurrentHealth());
+
+            WaitUntil(() => FindObject("Dig Hole(Clone)") != null, 90);
+            var hole = FindObject("Dig Hole(Clone)");
+            Assert.True(worm.transform.position.y < 506.5f); // diving, through the floor's top at 506
+            Assert.Equal(505, hole.transform.position.y);
+            EngineHost.Wait(0.9f);
+            Assert.False(hole == null);
+            EngineHost.Wait(0.2f);
+            Assert.True(hole == null);
+
             Kill(worm.gameObject);
             EngineHost.Step();
             Assert.True(body == null);
@@ -368,12 +376,6 @@ namespace Tests
             Assert.Equal("completed", Quest("floor boss").progressText.text);
             EngineHost.Wait(2);
             Assert.Null(FindObject("Giant Worm"));
-
-            var hole = UnityEngine.Object.Instantiate(digHole);
-            EngineHost.Wait(0.9f);
-            Assert.False(hole == null);
-            EngineHost.Wait(0.2f);
-            Assert.True(hole == null);
         }
 
         // B2: spawned as a wave, the Running Blade wakes near the player, shoots (35) and slams the ground with two

@@ -23,7 +23,8 @@ namespace UnityEngine
     /// <summary>
     /// Keeps clip, volume, loop and spatial blend. Play starts the clip from its start; a clip that is not
     /// looping stops by itself after its length in real time (audio is not slowed by Time.timeScale).
-    /// Without a clip nothing plays.
+    /// Without a clip nothing plays. As in Unity, a source plays when its object is loaded or activated unless
+    /// playOnAwake is off.
     /// </summary>
     public class AudioSource : Behaviour
     {
@@ -38,6 +39,8 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
 
         public bool loop { get; set; }
+
+        public bool playOnAwake { get; set; } = true;
 
         /// <summary>0 to 1; values outside are clamped, as in Unity.</summary>
         public float volume
@@ -86,6 +89,15 @@ namespace UnityEngine
             {
                 _isPlaying = true;
                 Playing.Add(this);
+            }
+        }
+
+        /// <summary>Called by the host when the object is loaded or activated.</summary>
+        internal void Awake()
+        {
+            if (playOnAwake && isActiveAndEnabled)
+            {
+                Play();
             }
         }
 

@@ -164,6 +164,10 @@ namespace UnityEngine
                     {
                         AwakeAndEnable(mb);
                     }
+                    else if (c is AudioSource source && !source.IsDestroyed && !source.gameObject.IsPrefab)
+                    {
+                        source.Awake();
+                    }
                 }
             }
         }
@@ -194,16 +198,16 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
-            if (!(c is MonoBehaviour mb) || c.gameObject.IsPrefab)
+            if (!(c is MonoBehaviour || c is AudioSource) || c.gameObject.IsPrefab)
             {
                 return;
             }
 
             if (_building > 0)
             {
-                PendingAwake.Add(mb);
+                PendingAwake.Add(c);
             }
-            else if (mb.gameObject.activeInHierarchy)
+            else if (c is MonoBehaviour mb && mb.gameObject.activeInHierarchy)
             {
                 AwakeAndEnable(mb);
             }
@@ -226,18 +230,22 @@ namespace UnityEngine
 
         internal static void Activate(GameObject go)
         {
-            foreach (var mb in go.Components.OfType<MonoBehaviour>().ToArray())
+            foreach (var c in go.Components.Where(c => c is MonoBehaviour || c is AudioSource).ToArray())
             {
                 if (_building > 0)
                 {
-                    if (!PendingAwake.Contains(mb))
+                    if (!PendingAwake.Contains(c))
                     {
-                        PendingAwake.Add(mb);
+                        PendingAwake.Add(c);
                     }
+                }
+                else if (c is MonoBehaviour mb)
+                {
+                    AwakeAndEnable(mb);
                 }
                 else
                 {
-                    AwakeAndEnable(mb);
+                    ((AudioSource)c).Awake();
                 }
             }
         }

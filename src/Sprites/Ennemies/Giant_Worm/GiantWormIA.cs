@@ -291,6 +291,7 @@ namespace Sprites.Ennemies.Giant_Worm
         IEnumerator DownDash()
         {
             _isAttacking = true;
+            _isDigging = true;
 
             var timer = 1f;
             
