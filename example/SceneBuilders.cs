@@ -460,9 +460,10 @@ namespace Example
             cinematics.imageCinematicScreen = Panel("Begin Cinematic Image", cinematics.beginCinematicScreen.transform, true);
             cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
             cinematics.teleportSound = new AudioClip("teleport", 2f);
-            // The level's own floor lies under its respawn spots, below where a new game starts: the ground ends
-            // at x 900 above it. The last respawn point before the boss is the spot level 1 starts from.
-            Ground("Lower Floor", -40, 1100, -145);
+            // The level lies at its own height (its respawn spots, y -62 to -144), below where a new game starts:
+            // the ground ends at x 900 over its floor, on which the boss's arena lies. The last respawn point before
+            // the boss saves the spot level 1 starts from.
+            Ground("Lower Floor", -40, 2000, -145);
             RespawnPoint(931, -144);
             cinematics.firstBoss = RunningBlade("[BOSS] Running Blade", new Vector3(1010, -144, 0));
             cinematics.firstBoss.GetComponent<RunningBladeIa>().isBoss = true;
@@ -498,7 +499,7 @@ namespace Example
             // the worm.
             Line(858.5f, 505.5f, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
             Ground("Second Floor", -110, 858, 506);
-            Ground("Second Floor Arena", 862, 1150, 506);
+            Ground("Second Floor Arena", 862, 2000, 506);
             Ground("Second Floor Start Ledge", 855, 865, 466);
             cinematics.secondFloorStart = Prop("Second Floor Start").transform;
             cinematics.secondFloorStart.position = new Vector3(860, 467, 0);
@@ -734,7 +735,7 @@ namespace Example
                 typeof(AIPath), typeof(AIDestinationSetter), typeof(GiantWormIa));
             head.transform.SetParent(parent.transform);
             head.GetComponent<Rigidbody2D>().gravityScale = 0;
-            // The head is lower than the player, so at his height it stays clear of the ground until it dives.
+            // A small head: hovering at the player's height it stays clear of the ground, which only its dive meets.
             head.GetComponent<BoxCollider2D>().size = new Vector2(1, 1);
             head.GetComponent<AIPath>().maxSpeed = 10;
             var worm = head.GetComponent<GiantWormIa>();

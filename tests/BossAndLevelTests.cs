@@ -361,9 +361,10 @@ namespace Tests
             Assert.Equal(85, Player.WhatIsCurrentHealth());
 
             WaitUntil(() => FindObject("Dig Hole(Clone)") != null, 90);
+            // Where the diving head meets the floor's top (y 506).
             var hole = FindObject("Dig Hole(Clone)");
-            Assert.True(worm.transform.position.y < 506.5f); // diving, through the floor's top at 506
-            Assert.Equal(505, hole.transform.position.y);
+            Assert.Equal(worm.transform.position.x, hole.transform.position.x);
+            Assert.InRange(hole.transform.position.y, 505.5f, 506);
             EngineHost.Wait(0.9f);
             Assert.False(hole == null);
             EngineHost.Wait(0.2f);

@@ -353,6 +353,7 @@ namespace Tests
                     typeof(AudioSource), typeof(T));
                 go.GetComponent<BoxCollider2D>().isTrigger = true;
                 go.GetComponent<AudioSource>().clip = new AudioClip("pickup", 0.5f);
+                go.GetComponent<AudioSource>().playOnAwake = false;
                 SceneBuilders.Make("Sparkles", go.transform, typeof(ParticleSystem));
                 go.transform.position = Find<PlayerSystem>().transform.position;
                 pickup = go.GetComponent<T>();

@@ -332,7 +332,7 @@ namespace Sprites.Ennemies.Giant_Worm
                 if (_isDigging)
                 {
                     _isDigging = false;
-                    var dtPosition = other.transform.position;
+                    var dtPosition = transform.position;
                     Vector3 position = dtPosition;
                     Instantiate(digHole, new Vector3(position.x, position.y -0.5f, position.z), quaternion.identity);
                 }
