@@ -386,7 +386,8 @@ namespace Tests
             Assert.True(Triggers(turret.gameObject, "Attack") <= 3);
         }
 
-        // E8: a hirsken idles 8-20 s, then flies to a spot; killed, it falls to the ground, gives 500 XP, counts the kill and goes.
+        // E8: a hirsken idles 8-20 s, then flies to a spot; killed, it falls to the ground and gives 500 XP; lying there, it
+        // counts once as a kill of its kind, then goes.
         [Fact]
         public void HirskenFliesBetweenSpotsAndFallsWhenKilled()
         {
@@ -407,10 +408,14 @@ namespace Tests
             hirsken.GetComponent<EnnemySystem>().TakeDamage(30);
             EngineHost.Step();
             Assert.Equal(1, Triggers(hirsken, "Die"));
-            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
             EngineHost.Wait(0.6f);
-            Assert.False(hirsken);
             Assert.Equal(535, player.CurrentXp);
+            EngineHost.Wait(1);
+            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
+            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled_Hirsken"));
+            Assert.InRange(hirsken.transform.position.y, 0, 1);
+            EngineHost.Wait(2);
+            Assert.False(hirsken);
         }
 
         // E9: a wuhan in sight charges at once with a pink light 1.2, hurts the player 17 on contact and flies back to its spot.

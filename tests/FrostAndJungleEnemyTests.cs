@@ -119,7 +119,7 @@ namespace Tests
 
         private static int Clones(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
 
-        private static GameObject Harpie(GameObject bomb, float x) => Enemy("Harpie", x, 6, 8, go =>
+        private static GameObject Harpie(GameObject bomb, float x, float y = 6) => Enemy("Harpie", x, y, 8, go =>
         {
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
             go.GetComponent<HarpieIa>().bulletSprite = bomb;
@@ -150,7 +150,7 @@ namespace Tests
             Assert.Equal(80, player.WhatIsCurrentHealth());
         }
 
-        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a dead harpie falls and is gone.
+        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a harpie killed 25 up falls, counts once and is gone.
         [Fact]
         public void BombArmsBeforeHurtingEnemiesAndADeadHarpieFalls()
         {
@@ -163,12 +163,12 @@ namespace Tests
             Assert.Equal(75, target.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
             Assert.False(unarmed);
 
-            var harpie = Harpie(Bomb(), 60);
+            var harpie = Harpie(Bomb(), 60, 25);
             harpie.GetComponent<CircleCollider2D>().isTrigger = true;
             harpie.GetComponent<EnnemySystem>().TakeDamage(100);
-            EngineHost.Wait(0.4f);
+            EngineHost.Wait(3);
             Assert.True(harpie.transform.position.y < 3);
-            EngineHost.Wait(0.4f);
+            EngineHost.Wait(1);
             Assert.False(harpie);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
         }
@@ -263,7 +263,7 @@ namespace Tests
             Assert.True(animator.GetBool("Wake"));
         }
 
-        // E16: the scale bird follows 5 above the player and shoots; killed, it falls to the ground and counts.
+        // E16: the scale bird follows 5 above the player and shoots; killed, it falls to the ground and counts as a kill of its kind.
         [Fact]
         public void ScaleBirdShootsThenFallsWhenKilled()
         {
@@ -282,7 +282,10 @@ namespace Tests
             Assert.Equal(1, Clones("Scale"));
 
             bird.GetComponent<EnnemySystem>().TakeDamage(100);
-            EngineHost.Wait(1);
+            EngineHost.Wait(1.6f);
+            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled_Scale bird"));
+            Assert.InRange(bird.transform.position.y, 0, 1);
+            EngineHost.Wait(2);
             Assert.False(bird);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
         }

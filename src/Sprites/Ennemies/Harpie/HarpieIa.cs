@@ -65,9 +65,6 @@ namespace Sprites.Ennemies.Harpie
             {
                 StartCoroutine(HarpieDie());
                 _alreadyDead = true;
-                
-                var enemiesKilled = PlayerPrefs.GetInt("EnnemiesKilled", 0);
-                PlayerPrefs.SetInt("EnnemiesKilled", enemiesKilled + 1);
             }
 
             // IA Movements
@@ -218,7 +215,7 @@ namespace Sprites.Ennemies.Harpie
 
             if (_canDie)
             {
-                Destroy(gameObject, 0f);
+                _rigidbody2D.velocity = Vector2.zero;
             }
         }
 

@@ -57,11 +57,6 @@ namespace Sprites.Ennemies.Hirsken
             {
                 StartCoroutine(HirskenDie());
                 _alreadyDead = true;
-
-                // The kill counter is persisted through PlayerPrefs and shared with other enemy
-                // types under the same key.
-                var enemiesKilled = PlayerPrefs.GetInt("EnnemiesKilled", 0);
-                PlayerPrefs.SetInt("EnnemiesKilled", enemiesKilled + 1);
             }
 
             if (_canChangeView)
@@ -135,7 +130,7 @@ namespace Sprites.Ennemies.Hirsken
             }
             
             _ennemySystem.GlobalVariables.GetXpSystem().NewXpMessage(500, "Hirsken rewarded you");
-            Destroy(gameObject, 0f);
+            _rigidbody2D.velocity = Vector2.zero;
         }
 
         private IEnumerator ChangeViewCooldown()

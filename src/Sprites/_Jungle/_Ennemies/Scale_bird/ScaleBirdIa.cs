@@ -50,13 +50,11 @@ namespace Sprites._Jungle._Ennemies.Scale_bird
                 return;
             }
             _distanceToPlayer = Vector3.Distance((Vector2) transform.position, (Vector2) _ennemySystem.GlobalVariables.GetPlayerSystem().transform.position);
-            // _alreadyDead ensures the death coroutine starts and the kill counter in PlayerPrefs
-            // rises only once.
+            // _alreadyDead ensures the death coroutine starts only once.
             if (_ennemySystem.WhatIsCurrentHealth() <= 0 && !_alreadyDead)
             {
                 StartCoroutine(BirdDie());
                 _alreadyDead = true;
-                PlayerPrefs.SetInt("EnnemiesKilled", PlayerPrefs.GetInt("EnnemiesKilled", 0) + 1);
                 return;
             }
             
@@ -184,7 +182,7 @@ namespace Sprites._Jungle._Ennemies.Scale_bird
 
             if (_canDie)
             {
-                Destroy(gameObject, 0f);
+                _rigidbody2D.velocity = Vector2.zero;
             }
         }
 
