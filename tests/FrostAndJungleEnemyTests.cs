@@ -372,18 +372,28 @@ namespace Tests
             go.GetComponent<ValkyrieIa>().arrowsLayer = LayerMask.GetMask("Arrow");
         }, Walker.Append(typeof(ValkyrieIa)).ToArray());
 
-        // E20: the valkyrie shows "!" on sight, chases and strikes for 27.
+        // E20: the valkyrie shows "!" on sight, chases and strikes for 27, then waits 4-6 s before the next strike, even
+        // with the player's back to a wall.
         [Fact]
         public void ValkyrieSpotsChasesAndStrikes()
         {
             var player = Level("4 - Frosty Falls");
+            Wall(-1.5f, 2);
             var valkyrie = Valkyrie(10);
             EngineHost.Wait(0.5f);
             Assert.Contains("!", Texts());
             Assert.Equal(1, Triggers(valkyrie, "Attack"));
 
-            EngineHost.Wait(5);
+            while (player.WhatIsCurrentHealth() == 100 && Time.time < 10)
+            {
+                EngineHost.Step();
+            }
+
             Assert.Equal(73, player.WhatIsCurrentHealth());
+            EngineHost.Wait(3.9f);
+            Assert.Equal(73, player.WhatIsCurrentHealth());
+            EngineHost.Wait(2.2f);
+            Assert.Equal(46, player.WhatIsCurrentHealth());
         }
 
         // E20: with an arrow within 4 she raises her shield and a hit shows "!" only; without, it hurts.
@@ -449,7 +459,7 @@ namespace Tests
             Assert.Equal(100, player.WhatIsCurrentHealth());
         }
 
-        // E22: the warrior spots the player, strikes for 24 and throws them.
+        // E22: the warrior spots the player, strikes for 24 and throws them, then waits 4-6 s before the next strike.
         [Fact]
         public void WarriorStrikesAndGrabsThePlayer()
         {
@@ -459,9 +469,17 @@ namespace Tests
             Assert.Contains("!", Texts());
             Assert.False(warrior.GetComponent<PatrolScript>().enabled);
 
-            EngineHost.Wait(5);
+            while (player.WhatIsCurrentHealth() == 100 && Time.time < 10)
+            {
+                EngineHost.Step();
+            }
+
             Assert.Equal(76, player.WhatIsCurrentHealth());
             Assert.True(player.IsGrabbed);
+            // The strike that grabbed lands in its wind-up: its swing still plays, and no other before 4 s.
+            var attacks = Triggers(warrior, "Attack");
+            EngineHost.Wait(3.9f);
+            Assert.Equal(attacks + 1, Triggers(warrior, "Attack"));
         }
 
         // E23: the statue wakes with "!" when the player comes within 10, and its missile hurts.

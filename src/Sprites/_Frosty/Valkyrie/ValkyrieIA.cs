@@ -151,6 +151,7 @@ namespace Sprites._Frosty.Valkyrie
         private IEnumerator Attack()
         {
                     _isAttacking = true;
+                    _timeBetweenAttack = Random.Range(startTimeBetweenAttack, startTimeBetweenAttack + 2);
                     _aiPath.canMove = false;
                     _rigidbody2D.velocity = Vector2.zero;
                     yield return new WaitForSeconds(0.2f);
@@ -159,7 +160,6 @@ namespace Sprites._Frosty.Valkyrie
                     yield return new WaitForSeconds(0.8f);
                     _isAttacking = false;
                     _aiPath.canMove = true;
-                    _timeBetweenAttack = Random.Range(startTimeBetweenAttack, startTimeBetweenAttack + 2);
         }
         
         void OnTriggerEnter2D(Collider2D other)

@@ -141,6 +141,9 @@ namespace Sprites._Frosty.Warrior
         {
                     // Each step waits in scaled time, regardless of the ice slow.
                     _isAttacking = true;
+                    // The next attack comes after a random 4 to 6 seconds with the default
+                    // setting, counted once this one has hit or ended.
+                    _timeBetweenAttack = Random.Range(startTimeBetweenAttack, startTimeBetweenAttack + 2);
                     _aiPath.canMove = false;
                     _rigidbody2D.velocity = Vector2.zero;
                     yield return new WaitForSeconds(0.2f);
@@ -148,9 +151,6 @@ namespace Sprites._Frosty.Warrior
                     yield return new WaitForSeconds(0.9f);
                     _isAttacking = false;
                     _aiPath.canMove = true;
-                    // The next attack comes after a random 4 to 6 seconds with the default
-                    // setting.
-                    _timeBetweenAttack = Random.Range(startTimeBetweenAttack, startTimeBetweenAttack + 2);
         }
         
         void OnTriggerEnter2D(Collider2D other)
