@@ -377,12 +377,14 @@ namespace Tests
         }
 
         // B2: spawned as a wave, the Running Blade wakes near the player, shoots (35) and slams the ground with two
-        // shockwaves (25, 0.8 s); as a [BOSS] it dies through onBossDie with 800 XP.
+        // shockwaves (25, 0.8 s), but never jumps into a wall 1.2 ahead; as a [BOSS] it dies through onBossDie with 800 XP.
         [Fact]
         public void RunningBladeShootsSlamsAndDiesAsBoss()
         {
             PlayerPrefs.SetFloat("PlayerX", 600);
             PlayerPrefs.SetFloat("PlayerY", 1);
+            PlayerPrefs.SetInt("hasGame", 1);
+            PlayerPrefs.SetInt("PlayerHealth", 1000);
             Load(SceneBuilders.Levels[2]);
             EnemySpawner spawner = null;
             EngineHost.Build(() =>
@@ -401,16 +403,35 @@ namespace Tests
 
             WaitUntil(() => Find<ProjRnbScript>() != null, 10);
             EngineHost.Wait(1);
-            Assert.Equal(65, Player.WhatIsCurrentHealth());
+            Assert.Equal(965, Player.WhatIsCurrentHealth());
             WaitUntil(() => blade.GetComponent<Animator>().GetBool("Jumping"), 15);
             WaitUntil(() => Find<GpEffectScript>() != null, 2);
             var waves = UnityEngine.Object.FindObjectsOfType<GpEffectScript>();
             Player.transform.position = blade.transform.position + new Vector3(4, 0, 0);
             EngineHost.Wait(0.3f);
             Assert.Equal(2, waves.Length);
-            Assert.Equal(40, Player.WhatIsCurrentHealth());
+            Assert.Equal(940, Player.WhatIsCurrentHealth());
             EngineHost.Wait(0.6f);
             Assert.All(waves, wave => Assert.True(wave == null));
+
+            // Still on the player, who stands with their back to a wall, it would jump right (the sign of no speed): a wall
+            // 1.2 that way keeps it to its shots.
+            Player.transform.position = blade.transform.position;
+            foreach (var x in new[] { -1, 1.2f })
+            {
+                var wall = SceneBuilders.Make("Wall", null, typeof(BoxCollider2D));
+                wall.tag = "Foreground";
+                wall.layer = LayerMask.NameToLayer("Foreground");
+                wall.transform.position = blade.transform.position + new Vector3(x, 0, 0);
+            }
+
+            for (var t = 0f; t < 10; t += EngineHost.FrameTime)
+            {
+                EngineHost.Step();
+                Assert.False(blade.GetComponent<Animator>().GetBool("Jumping"));
+            }
+
+            Assert.True(Player.WhatIsCurrentHealth() < 940);
 
             Kill(blade.gameObject);
             Kill(blade.gameObject);

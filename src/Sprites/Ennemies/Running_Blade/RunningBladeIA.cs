@@ -129,7 +129,7 @@ namespace Sprites.Ennemies.Running_Blade
                 case 1:
                     var t = transform;
                     var hit = Physics2D.Raycast(t.position,
-                        t.right * (2 * Unity.Mathematics.math.sign(transform.eulerAngles.y)),
+                        Vector2.right * Mathf.Sign(_aiPath.velocity.x),
                         2, LayerMask.GetMask("Foreground"));
 
                     // If the jump is blocked, the timer stays expired and a new roll happens next

@@ -121,10 +121,9 @@ namespace Sprites._Frosty.Final_boss
             {
                 var transform1 = transform;
                     
-                // The ray is cast along the facing direction. Sign of eulerAngles.y is 1 when the
-                // boss is turned to 180 and 0 when it is at 0, so an unrotated boss casts a zero
-                // direction. A hit blocks the jump.
-                var hit = Physics2D.Raycast(transform1.position, transform1.right * (2 * System.Math.Sign(transform1.eulerAngles.y)), 2, LayerMask.GetMask("Foreground"));
+                // The ray is cast the way the jump goes, along the sign of the path velocity (right
+                // when still). A hit blocks the jump.
+                var hit = Physics2D.Raycast(transform1.position, Vector2.right * Mathf.Sign(_aiPath.velocity.x), 2, LayerMask.GetMask("Foreground"));
 
                 // A roll that fails its guard, a 0 with a wall ahead or a 1 while minions are
                 // still on cooldown, starts nothing. The roll repeats next frame because
