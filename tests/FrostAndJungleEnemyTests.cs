@@ -332,6 +332,23 @@ namespace Tests
             Assert.Equal(100, huntress.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
         }
 
+        // E17: a failed ground check (a wall within 1.5) turns her around 2 s later, and back after the next one.
+        [Fact]
+        public void HuntressTurnsAroundAfterAFailedGroundCheck()
+        {
+            Level("2 - New Jungle");
+            var huntress = Enemy("Huntress", 150, 1, 5, null, Walker.Append(typeof(ChasseresseIaScript)).ToArray());
+            var wall = Wall(0, 50);
+            foreach (var facing in new[] { 180, 0 })
+            {
+                wall.transform.position = new Vector3(X + 148.8f, 1, 0);
+                EngineHost.Step();
+                wall.transform.position = new Vector3(X, 50, 0);
+                EngineHost.Wait(2);
+                Assert.Equal(facing, huntress.transform.eulerAngles.y, 1);
+            }
+        }
+
         // E18: the carnivore faces the player, bites after its cooldown and poisons a close player.
         [Fact]
         public void CarnivoreFacesBitesAndPoisons()

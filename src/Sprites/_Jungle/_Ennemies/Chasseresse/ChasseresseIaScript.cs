@@ -319,7 +319,7 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
         {
             yield return new WaitForSeconds(2f);
             // Facing toggles between 0 and -180 degrees after the 2 second wait.
-            transform.eulerAngles = math.abs(transform.eulerAngles.y - (-180)) > 0.1f ? new Vector3(0f, 0f, 0f) : new Vector3(0f, -180f, 0f);
+            transform.eulerAngles = math.abs(transform.eulerAngles.y - 180) < 0.1f ? new Vector3(0f, 0f, 0f) : new Vector3(0f, -180f, 0f);
         }
     }
 }
