@@ -423,6 +423,7 @@ namespace Example
             system.hitEffect = EngineHost.Prefab("Hit Effect", typeof(ParticleSystem));
             system.arrow = EngineHost.Prefab("Arrow", typeof(Rigidbody2D), typeof(BoxCollider2D),
                 typeof(SpriteRenderer), typeof(Sprites._Main_character.Bow.Arrow.ArrowScript));
+            system.arrow.layer = LayerMask.NameToLayer("Arrow");
             system.arrow.GetComponent<Rigidbody2D>().gravityScale = 0;
             system.arrow.GetComponent<BoxCollider2D>().isTrigger = true;
             system.arrow.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.2f);

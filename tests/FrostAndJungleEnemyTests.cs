@@ -413,27 +413,27 @@ namespace Tests
             Assert.Equal(46, player.WhatIsCurrentHealth());
         }
 
-        // E20: with an arrow within 4 she raises her shield and a hit shows "!" only; without, it hurts.
+        // E20: the player's arrow coming within 4 raises her shield, and its hit shows "!" only; then a blow hurts her.
         [Fact]
-        public void ValkyrieShieldStopsHitsWhileArrowsAreNear()
+        public void ValkyrieShieldStopsThePlayersArrow()
         {
+            PlayerPrefs.SetInt("arrows", 1);
             Level("4 - Frosty Falls");
-            var arrow = SceneBuilders.Make("Arrow", null, typeof(BoxCollider2D));
-            arrow.layer = LayerMask.NameToLayer("Arrow");
-            arrow.transform.position = new Vector3(X, 3, 0);
-            var system = Valkyrie(3).GetComponent<EnnemySystem>();
-            EngineHost.Wait(1.5f);
-            Assert.True(system.GetComponent<Animator>().GetBool("Protect"));
-            system.TakeDamage(30);
+            var valkyrie = Valkyrie(14);
+            var system = valkyrie.GetComponent<EnnemySystem>();
+            EngineHost.Wait(2);
+            EngineHost.PressAction("Bow");
+            EngineHost.Wait(0.45f);
+            Assert.True(valkyrie.GetComponent<Animator>().GetBool("Protect"));
+            EngineHost.Wait(0.2f);
             Assert.Equal(100, system.WhatIsCurrentHealth());
-            EngineHost.Step();
             Assert.Contains("!", Texts());
 
-            UnityEngine.Object.Destroy(arrow);
-            EngineHost.Step(2);
-            Assert.False(system.GetComponent<Animator>().GetBool("Protect"));
-            system.TakeDamage(30);
-            Assert.Equal(70, system.WhatIsCurrentHealth());
+            EngineHost.Wait(1);
+            Assert.False(valkyrie.GetComponent<Animator>().GetBool("Protect"));
+            EngineHost.PressAction("Attack");
+            EngineHost.Step();
+            Assert.Equal(80, system.WhatIsCurrentHealth());
         }
 
         // E21: the gargoyle fires at its reload time, with a sound, and the missile flies to the player and hurts.
