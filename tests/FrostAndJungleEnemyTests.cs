@@ -119,7 +119,7 @@ namespace Tests
 
         private static int Clones(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
 
-        private static GameObject Harpie(GameObject bomb, float x) => Enemy("Harpie", x, 6, 8, go =>
+        private static GameObject Harpie(GameObject bomb, float x, float y = 6) => Enemy("Harpie", x, y, 8, go =>
         {
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
             go.GetComponent<HarpieIa>().bulletSprite = bomb;
@@ -150,7 +150,7 @@ namespace Tests
             Assert.Equal(80, player.WhatIsCurrentHealth());
         }
 
-        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a dead harpie falls and is gone.
+        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a harpie killed 25 up falls, counts once and is gone.
         [Fact]
         public void BombArmsBeforeHurtingEnemiesAndADeadHarpieFalls()
         {
@@ -163,12 +163,12 @@ namespace Tests
             Assert.Equal(75, target.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
             Assert.False(unarmed);
 
-            var harpie = Harpie(Bomb(), 60);
+            var harpie = Harpie(Bomb(), 60, 25);
             harpie.GetComponent<CircleCollider2D>().isTrigger = true;
             harpie.GetComponent<EnnemySystem>().TakeDamage(100);
-            EngineHost.Wait(0.4f);
+            EngineHost.Wait(3);
             Assert.True(harpie.transform.position.y < 3);
-            EngineHost.Wait(0.4f);
+            EngineHost.Wait(1);
             Assert.False(harpie);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
         }
@@ -263,7 +263,7 @@ namespace Tests
             Assert.True(animator.GetBool("Wake"));
         }
 
-        // E16: the scale bird follows 5 above the player and shoots; killed, it falls to the ground and counts.
+        // E16: the scale bird follows 5 above the player and shoots; killed, it falls to the ground and counts as a kill of its kind.
         [Fact]
         public void ScaleBirdShootsThenFallsWhenKilled()
         {
@@ -282,7 +282,10 @@ namespace Tests
             Assert.Equal(1, Clones("Scale"));
 
             bird.GetComponent<EnnemySystem>().TakeDamage(100);
-            EngineHost.Wait(1);
+            EngineHost.Wait(1.6f);
+            Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled_Scale bird"));
+            Assert.InRange(bird.transform.position.y, 0, 1);
+            EngineHost.Wait(2);
             Assert.False(bird);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
         }
@@ -329,6 +332,23 @@ namespace Tests
             Assert.Equal(100, huntress.GetComponent<EnnemySystem>().WhatIsCurrentHealth());
         }
 
+        // E17: a failed ground check (a wall within 1.5) turns her around 2 s later, and back after the next one.
+        [Fact]
+        public void HuntressTurnsAroundAfterAFailedGroundCheck()
+        {
+            Level("2 - New Jungle");
+            var huntress = Enemy("Huntress", 150, 1, 5, null, Walker.Append(typeof(ChasseresseIaScript)).ToArray());
+            var wall = Wall(0, 50);
+            foreach (var facing in new[] { 180, 0 })
+            {
+                wall.transform.position = new Vector3(X + 148.8f, 1, 0);
+                EngineHost.Step();
+                wall.transform.position = new Vector3(X, 50, 0);
+                EngineHost.Wait(2);
+                Assert.Equal(facing, huntress.transform.eulerAngles.y, 1);
+            }
+        }
+
         // E18: the carnivore faces the player, bites after its cooldown and poisons a close player.
         [Fact]
         public void CarnivoreFacesBitesAndPoisons()
@@ -369,41 +389,51 @@ namespace Tests
             go.GetComponent<ValkyrieIa>().arrowsLayer = LayerMask.GetMask("Arrow");
         }, Walker.Append(typeof(ValkyrieIa)).ToArray());
 
-        // E20: the valkyrie shows "!" on sight, chases and strikes for 27.
+        // E20: the valkyrie shows "!" on sight, chases and strikes for 27, then waits 4-6 s before the next strike, even
+        // with the player's back to a wall.
         [Fact]
         public void ValkyrieSpotsChasesAndStrikes()
         {
             var player = Level("4 - Frosty Falls");
+            Wall(-1.5f, 2);
             var valkyrie = Valkyrie(10);
             EngineHost.Wait(0.5f);
             Assert.Contains("!", Texts());
             Assert.Equal(1, Triggers(valkyrie, "Attack"));
 
-            EngineHost.Wait(5);
+            while (player.WhatIsCurrentHealth() == 100 && Time.time < 10)
+            {
+                EngineHost.Step();
+            }
+
             Assert.Equal(73, player.WhatIsCurrentHealth());
+            EngineHost.Wait(3.9f);
+            Assert.Equal(73, player.WhatIsCurrentHealth());
+            EngineHost.Wait(2.2f);
+            Assert.Equal(46, player.WhatIsCurrentHealth());
         }
 
-        // E20: with an arrow within 4 she raises her shield and a hit shows "!" only; without, it hurts.
+        // E20: the player's arrow coming within 4 raises her shield, and its hit shows "!" only; then a blow hurts her.
         [Fact]
-        public void ValkyrieShieldStopsHitsWhileArrowsAreNear()
+        public void ValkyrieShieldStopsThePlayersArrow()
         {
+            PlayerPrefs.SetInt("arrows", 1);
             Level("4 - Frosty Falls");
-            var arrow = SceneBuilders.Make("Arrow", null, typeof(BoxCollider2D));
-            arrow.layer = LayerMask.NameToLayer("Arrow");
-            arrow.transform.position = new Vector3(X, 3, 0);
-            var system = Valkyrie(3).GetComponent<EnnemySystem>();
-            EngineHost.Wait(1.5f);
-            Assert.True(system.GetComponent<Animator>().GetBool("Protect"));
-            system.TakeDamage(30);
+            var valkyrie = Valkyrie(14);
+            var system = valkyrie.GetComponent<EnnemySystem>();
+            EngineHost.Wait(2);
+            EngineHost.PressAction("Bow");
+            EngineHost.Wait(0.45f);
+            Assert.True(valkyrie.GetComponent<Animator>().GetBool("Protect"));
+            EngineHost.Wait(0.2f);
             Assert.Equal(100, system.WhatIsCurrentHealth());
-            EngineHost.Step();
             Assert.Contains("!", Texts());
 
-            UnityEngine.Object.Destroy(arrow);
-            EngineHost.Step(2);
-            Assert.False(system.GetComponent<Animator>().GetBool("Protect"));
-            system.TakeDamage(30);
-            Assert.Equal(70, system.WhatIsCurrentHealth());
+            EngineHost.Wait(1);
+            Assert.False(valkyrie.GetComponent<Animator>().GetBool("Protect"));
+            EngineHost.PressAction("Attack");
+            EngineHost.Step();
+            Assert.Equal(80, system.WhatIsCurrentHealth());
         }
 
         // E21: the gargoyle fires at its reload time, with a sound, and the missile flies to the player and hurts.
@@ -446,7 +476,7 @@ namespace Tests
             Assert.Equal(100, player.WhatIsCurrentHealth());
         }
 
-        // E22: the warrior spots the player, strikes for 24 and throws them.
+        // E22: the warrior spots the player, strikes for 24 and throws them, then waits 4-6 s before the next strike.
         [Fact]
         public void WarriorStrikesAndGrabsThePlayer()
         {
@@ -456,9 +486,17 @@ namespace Tests
             Assert.Contains("!", Texts());
             Assert.False(warrior.GetComponent<PatrolScript>().enabled);
 
-            EngineHost.Wait(5);
+            while (player.WhatIsCurrentHealth() == 100 && Time.time < 10)
+            {
+                EngineHost.Step();
+            }
+
             Assert.Equal(76, player.WhatIsCurrentHealth());
             Assert.True(player.IsGrabbed);
+            // The strike that grabbed lands in its wind-up: its swing still plays, and no other before 4 s.
+            var attacks = Triggers(warrior, "Attack");
+            EngineHost.Wait(3.9f);
+            Assert.Equal(attacks + 1, Triggers(warrior, "Attack"));
         }
 
         // E23: the statue wakes with "!" when the player comes within 10, and its missile hurts.
