@@ -367,6 +367,7 @@ namespace Example
             var hud = hudObject.GetComponent<HudScript>();
             var t = hudObject.transform;
             hudObject.GetComponent<AudioSource>().clip = new AudioClip("low life alarm", 1f);
+            hudObject.GetComponent<AudioSource>().loop = true;
             hudObject.GetComponent<AudioSource>().playOnAwake = false;
             hud.healthbar = Make("Health Bar", t, typeof(Animator));
             hud.healthbarSlider = Slider("Health Slider", hud.healthbar.transform);
@@ -493,6 +494,8 @@ namespace Example
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.globalLight = level.GlobalLight;
             cinematics.teleportSound = new AudioClip("teleport", 2f);
+            // Its script plays the ambiance only for a saved game: the scene's source plays it from the start.
+            level.Cinematics.GetComponent<AudioSource>().playOnAwake = true;
             cinematics.trapdoor1 = Prop("Trapdoor 1", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
@@ -532,17 +535,22 @@ namespace Example
             cinematics.ambianceSound1 = new AudioClip("ambiance 1", 60f);
             cinematics.teleportSound = new AudioClip("teleport", 2f);
             cinematics.playerStartPosition = Prop("Player Start").transform;
-            cinematics.playerStartPosition.position = new Vector3(883, 1, 0);
+            cinematics.playerStartPosition.position = new Vector3(883, 1339, 0);
             cinematics.trapdoor1 = Prop("Trapdoor 1", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor2 = Prop("Trapdoor 2", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor3 = Prop("Trapdoor 3", typeof(Animator), typeof(BoxCollider2D));
             cinematics.trapdoor4 = Prop("Trapdoor 4", typeof(Animator), typeof(BoxCollider2D));
-            Line(881.5f, 20, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
+            Line(881.5f, 1358, cinematics.trapdoor1, cinematics.trapdoor2, cinematics.trapdoor3, cinematics.trapdoor4);
+            // The level lies at its own height (its respawn spots, y 1325 to 1427): ground at y 1324 under its first
+            // spots, then a floor at y 1338 under the start, the arena, the last respawn point, the boss and the exit.
+            Ground("Lower Floor", -2000, 215, 1324);
+            Ground("Floor", 215, 2000, 1338);
+            RespawnPoint(1094, 1339);
             cinematics.warmupScaleBird = Prop("Scale Bird", typeof(Animator));
             Arena();
             // The boss hangs above the arena's right side until its cinematic pushes it down, turned toward the
             // player (x scale -1).
-            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1280, 11.5f, 0), typeof(Rigidbody2D),
+            cinematics.floorBoss = LevelEnemy("Jungle Boss", "Jungle Boss", 200, new Vector3(1280, 1349.5f, 0), typeof(Rigidbody2D),
                 typeof(JungleBossIa));
             cinematics.floorBoss.GetComponent<Rigidbody2D>().gravityScale = 0;
             cinematics.floorBoss.transform.localScale = new Vector3(-1, 1, 1);
@@ -567,15 +575,26 @@ namespace Example
             cinematics.virtualCamera = level.VirtualCamera;
             cinematics.globalLight = level.GlobalLight;
             cinematics.startTrapdoors = new[] { Prop("Start Trapdoor", typeof(Animator), typeof(BoxCollider2D)) };
-            Line(-149, 1995, cinematics.startTrapdoors);
+            Line(-149, 1997.5f, cinematics.startTrapdoors);
             cinematics.playerStartPosition = Prop("Player Start").transform;
             cinematics.playerStartPosition.position = new Vector3(-149, 1990, 0);
-            var boss = LevelEnemy("Water Boss", "Water Boss", 200, new Vector3(1384, 4, 0), typeof(WaterBossScript));
+            // The level lies at its own height (its respawn spots, y 1999 to 2049): the start trapdoor lies in a floor
+            // at y 1998, which climbs in steps of 2 to y 2010 under the last respawn point, the boss and its arena.
+            Ground("Floor", -2000, -149.5f, 1998);
+            Ground("Floor", -148.5f, 1248, 1998);
+            for (var i = 1; i < 6; i++)
+            {
+                Ground("Step", 1240 + 8 * i, 1248 + 8 * i, 1998 + 2 * i);
+            }
+
+            Ground("Upper Floor", 1288, 2000, 2010);
+            RespawnPoint(1324, 2011);
+            var boss = LevelEnemy("Water Boss", "Water Boss", 200, new Vector3(1384, 2014, 0), typeof(WaterBossScript));
             boss.GetComponent<BoxCollider2D>().size = new Vector2(4, 8);
             boss.GetComponent<BoxCollider2D>().isTrigger = false;
             boss.GetComponent<WaterBossScript>().dieEvent.AddListener(cinematics.EndBoss);
             boss.GetComponent<WaterBossScript>().smallTentacle =
-                LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 1, 0), typeof(SmallTentacleScript));
+                LevelEnemy("Tentacle", "Tentacle", 100, new Vector3(1390, 2011, 0), typeof(SmallTentacleScript));
             cinematics.waterBoss = boss;
             Trigger("Boss Trigger", 1370, cinematics.StartBoss);
             cinematics.bossAmbianceMusic = new AudioClip("boss ambiance", 120f);
@@ -590,10 +609,14 @@ namespace Example
             cinematics.playerStartPosition.position = new Vector3(68, 2483, 0);
             cinematics.globalLight = level.GlobalLight;
             cinematics.bossMusicTheme = new AudioClip("boss theme", 120f);
-            cinematics.finalBoss = FinalBoss(new Vector3(1680, 2, 0));
+            // The level lies at its own height (its respawn spots, y 2461 to 2543): the start trapdoor stands above a
+            // floor at y 2460, which holds the last respawn point, the boss and its TV.
+            Ground("Floor", -2000, 2000, 2460);
+            RespawnPoint(889, 2461);
+            cinematics.finalBoss = FinalBoss(new Vector3(1680, 2462, 0));
             cinematics.tvBreakSound = new AudioClip("tv break", 2f);
             cinematics.bossTv = Prop("Boss TV", typeof(Animator));
-            cinematics.bossTv.transform.position = new Vector3(1700, 8, 0);
+            cinematics.bossTv.transform.position = new Vector3(1700, 2468, 0);
             Trigger("Boss Trigger", 1640, cinematics.StartBossCinematic_EditorOnly);
             cinematics.tfpCanvas = Panel("End Canvas", null, false);
             cinematics.virtualCamera = level.VirtualCamera;
@@ -612,7 +635,7 @@ namespace Example
             GameObject Spawner(float x, params GameObject[] enemies)
             {
                 var spawner = Prop("Enemy Spawner", typeof(EnemySpawner));
-                spawner.transform.position = new Vector3(x, 1, 0);
+                spawner.transform.position = new Vector3(x, 1339, 0);
                 spawner.GetComponent<EnemySpawner>().enemiesToSpawn = enemies;
                 return spawner;
             }
@@ -624,7 +647,7 @@ namespace Example
             opener.guard = Prop("Guard", typeof(Animator));
             opener.poulie = Prop("Poulie", typeof(Animator));
             opener.door = Prop("Arena Door", typeof(Animator), typeof(BoxCollider2D));
-            opener.door.transform.position = new Vector3(1020, 2, 0);
+            opener.door.transform.position = new Vector3(1020, 1340, 0);
             opener.door.GetComponent<BoxCollider2D>().size = new Vector2(1, 4);
             arena.onWin.AddListener(opener.OpenDoor);
         }
@@ -793,10 +816,10 @@ namespace Example
             script.laserObject.GetComponent<BoxCollider2D>().isTrigger = true;
             // The lasers enter at the nearest point above the boss, then sweep the floor on the player's side.
             var paths = Make("Laser Paths", null).transform;
-            Transform Path(string name, float dx, float y) => Spot(name, paths, position.x + dx, y);
-            script.laserPaths = new[] { Path("Laser Path Left", -10, 12), Path("Laser Path Right", 10, 12) };
-            script.movementPathLeft = new[] { Path("Laser Sweep Left 1", -20, 1), Path("Laser Sweep Left 2", -50, 1) };
-            script.movementPathRight = new[] { Path("Laser Sweep Right 1", 20, 1), Path("Laser Sweep Right 2", 50, 1) };
+            Transform Path(string name, float dx, float dy) => Spot(name, paths, position.x + dx, position.y + dy);
+            script.laserPaths = new[] { Path("Laser Path Left", -10, 10), Path("Laser Path Right", 10, 10) };
+            script.movementPathLeft = new[] { Path("Laser Sweep Left 1", -20, -1), Path("Laser Sweep Left 2", -50, -1) };
+            script.movementPathRight = new[] { Path("Laser Sweep Right 1", 20, -1), Path("Laser Sweep Right 2", 50, -1) };
 
             var compi = LevelEnemy("Compi", "Compi", 60, Vector3.zero, typeof(Rigidbody2D), typeof(AIPath),
                 typeof(AIDestinationSetter), typeof(PatrolScript), typeof(CompiIa));

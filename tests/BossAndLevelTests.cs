@@ -117,9 +117,9 @@ namespace Tests
             }
         }
 
-        // L1: from level 0's last spot the player rises through the trapdoors onto the second floor; running on, he
-        // saves at its respawn point and meets the miniboss, whose quest its death ends; the worm fight and the exit
-        // lead to level 2.
+        // L1: from level 0's last spot the player rises through the trapdoors onto the second floor, the level's ambiance
+        // playing; running on, he saves at its respawn point and meets the miniboss, whose quest its death ends; the
+        // worm fight and the exit lead to level 2.
         [Fact]
         public void Level1RisesThroughTrapdoorsThenMinibossBossAndExitLeadToLevel2()
         {
@@ -134,6 +134,7 @@ namespace Tests
             EngineHost.Wait(1.5f);
             Assert.True(cinematics.trapdoor4.GetComponent<BoxCollider2D>().enabled);
             Assert.True(Player.transform.position.y > 520);
+            Assert.True(cinematics.GetComponent<AudioSource>().isPlaying);
 
             EngineHost.Wait(2);
             EngineHost.SetAxis("Horizontal Move", 1);
@@ -177,15 +178,15 @@ namespace Tests
             PlayerPrefs.SetFloat("PlayerY", 507);
             Load(SceneBuilders.Levels[2]);
             var cinematics = Find<Level2Cinematics>();
-            Assert.Equal(new Vector3(883, 1, 0), Player.transform.position);
+            Assert.Equal(new Vector3(883, 1339, 0), Player.transform.position);
             Assert.Equal(0, cinematics.globalLight.intensity);
             EngineHost.Wait(2.5f);
             Assert.False(cinematics.trapdoor3.GetComponent<BoxCollider2D>().enabled);
-            Assert.True(Player.transform.position.y > 20);
+            Assert.True(Player.transform.position.y > 1358);
             Assert.Equal(0.6f, cinematics.globalLight.intensity, 3);
 
             EngineHost.Wait(10);
-            RunTo(1201);
+            RunTo(1201, 1339);
             WaitUntil(() => Quest("floor boss") != null, 20);
             Assert.Equal("defeat jungle boss", Quest("floor boss").messageText.text);
             Assert.True(Player.transform.position.x >= 1239);
@@ -197,10 +198,51 @@ namespace Tests
             Assert.Equal("completed", Quest("floor boss").progressText.text);
             Assert.False(cinematics.sbire2.activeSelf);
             Assert.True(Player.transform.position.x <= 1241);
-            RunTo(1346);
+            RunTo(1346, 1339);
             WaitUntil(() => ActiveScene == SceneBuilders.Levels[3], 10);
             Assert.Equal(SceneBuilders.Levels[3], ActiveScene);
             Assert.Equal(1050, PlayerPrefs.GetInt("XP")); // 1000 for the boss, 50 for the first kill
+        }
+
+        // L2, L3, L4: arriving from the level before, the player passes the level's last respawn point on the way to
+        // its boss, which saves its spot; a death after it retries that level at that spot, on its floor.
+        [Fact]
+        public void LaterLevelsSaveAtTheirLastRespawnPointAndRetryThereAfterDeath()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 883);
+            PlayerPrefs.SetFloat("PlayerY", 507);
+            // From a spot short of the point on the floor before it: level 3 climbs its steps to it.
+            foreach (var (level, from, x, y) in new[] { (2, new Vector3(1034, 1339), 1094f, 1339f), (3, new Vector3(1234, 1999), 1324f, 2011f),
+                         (4, new Vector3(829, 2461), 889f, 2461f) })
+            {
+                Load(SceneBuilders.Levels[level]);
+                EngineHost.Wait(5);
+                Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
+                Player.transform.position = from;
+                EngineHost.SetAxis("Horizontal Move", 1);
+                // A jump each time a step stops the run.
+                for (var t = 0f; t < 20 && Player.transform.position.x < x + 1; t += 0.2f)
+                {
+                    EngineHost.Wait(0.2f);
+                    if (Player.GetComponent<Rigidbody2D>().velocity.x < 1)
+                    {
+                        EngineHost.PressAction("Jump");
+                    }
+                }
+
+                EngineHost.SetAxis("Horizontal Move", 0);
+                Assert.Equal((x, y, SceneBuilders.Levels[level]),
+                    (PlayerPrefs.GetFloat("PlayerX"), PlayerPrefs.GetFloat("PlayerY"), PlayerPrefs.GetString("CurrentFloor")));
+
+                var dead = Player;
+                dead.TakeDamage(1000);
+                EngineHost.Submit();
+                WaitUntil(() => Player != null && Player != dead, 10);
+                EngineHost.Wait(1);
+                Assert.Equal(SceneBuilders.Levels[level], ActiveScene);
+                Assert.Equal(x, Player.transform.position.x);
+                Assert.Equal(y, Player.transform.position.y, 1);
+            }
         }
 
         // L2: entering the arena on the way to the boss starts three waves, each until all its enemies are killed;
@@ -209,11 +251,11 @@ namespace Tests
         public void ArenaSendsThreeWavesThenWinsAndOpensItsDoor()
         {
             PlayerPrefs.SetFloat("PlayerX", 930);
-            PlayerPrefs.SetFloat("PlayerY", 1);
+            PlayerPrefs.SetFloat("PlayerY", 1339);
             Load(SceneBuilders.Levels[2]);
             EngineHost.Wait(3);
             var door = FindObject("Arena Door");
-            RunTo(951);
+            RunTo(951, 1339);
             foreach (var (count, progress) in new[] { (2, "0/3"), (1, "1/3"), (1, "2/3") })
             {
                 var wave = UnityEngine.Object.FindObjectsOfType<RunningBladeIa>();
@@ -222,16 +264,17 @@ namespace Tests
                 foreach (var blade in wave)
                 {
                     Assert.Equal(progress, Quest("arena").progressText.text);
-                    Assert.Equal(2, door.transform.position.y);
+                    Assert.Equal(1340, door.transform.position.y);
                     Kill(blade.gameObject);
                     EngineHost.Wait(2.6f);
                 }
             }
 
             Assert.Null(FindObject("Arena"));
+            Assert.Equal("completed", Quest("arena").progressText.text);
             Assert.Equal(550, Player.CurrentXp); // 500 for the arena, 50 for the first kill
             EngineHost.Wait(4);
-            Assert.Equal(6, door.transform.position.y, 1);
+            Assert.Equal(1344, door.transform.position.y, 1);
         }
 
         // L3: arriving from below the player rises to y 2000; the water boss's end saves the stats, throws the player
@@ -247,7 +290,7 @@ namespace Tests
             Assert.True(cinematics.startTrapdoors[0].GetComponent<BoxCollider2D>().enabled);
             Assert.True(Player.GetComponent<PlayerMovement>().isPlayerAlive);
 
-            RunTo(1371);
+            RunTo(1371, 2011);
             WaitUntil(() => Quest("floor boss") != null, 5);
             Assert.Equal("defeat water boss", Quest("floor boss").messageText.text);
             EngineHost.Wait(3);
@@ -271,7 +314,7 @@ namespace Tests
             EngineHost.Step();
             Assert.True(cinematics.startTrapdoors[0].GetComponent<BoxCollider2D>().enabled);
 
-            RunTo(1641);
+            RunTo(1641, 2461);
             WaitUntil(() => Quest("the end ?") != null, 5);
             Assert.Equal("defeat final boss", Quest("the end ?").messageText.text);
             EngineHost.Wait(1.6f);
@@ -448,11 +491,11 @@ namespace Tests
         public void JungleBossDropsInThenStunsAndDiesThroughItsEvent()
         {
             PlayerPrefs.SetFloat("PlayerX", 1190);
-            PlayerPrefs.SetFloat("PlayerY", 1);
+            PlayerPrefs.SetFloat("PlayerY", 1339);
             Load(SceneBuilders.Levels[2]);
             var boss = Find<JungleBossIa>();
             var system = boss.GetComponent<EnnemySystem>();
-            RunTo(1201);
+            RunTo(1201, 1339);
             WaitUntil(() => boss.GetComponent<Rigidbody2D>().velocity.x < 0, 10);
             var pushedAt = Time.time;
             WaitUntil(() => boss.HasBossStarted, 5);
@@ -482,7 +525,7 @@ namespace Tests
             EngineHost.Wait(2.5f);
             var boss = Find<WaterBossScript>();
             var tentacle = boss.smallTentacle;
-            RunTo(1371);
+            RunTo(1371, 2011);
             WaitUntil(() => boss.GetComponent<Animator>().GetBool("Angry"), 5);
             var angryAt = Time.time;
             WaitUntil(() => boss.HasBossStarted, 5);
@@ -515,7 +558,7 @@ namespace Tests
             var boss = Find<FinalBossScript>();
             var animator = boss.GetComponent<Animator>();
             Assert.Equal(0, boss.GetComponent<AudioSource>().volume);
-            RunTo(1641);
+            RunTo(1641, 2461);
             WaitUntil(() => boss.HasBossStarted, 5);
             WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Any(t => t.text == "!"), 5);
 

@@ -78,6 +78,7 @@ namespace Tests
             Assert.Equal(1.4f, colors.postExposure.value, 1);
             EngineHost.Wait(7);
             Assert.Equal(0.6f, colors.postExposure.value, 1);
+            Assert.True(hud.GetComponent<AudioSource>().isPlaying);
             player.GetHealth(50);
             EngineHost.Step(2);
             Assert.False(hud.GetComponent<AudioSource>().isPlaying);

@@ -26,7 +26,7 @@ namespace Scenes.History
         {
             _globalVariables = FindObjectOfType<GlobalVariables>();
             // The quest total of 3 matches the three waves; it advances once before each wave
-            // after the first.
+            // after the first, and once more on the win.
             _arenaQuest = _globalVariables.GetGameManager().NewQuest("arena", "survive enemy waves", 3);
             NewWave();
         }
@@ -65,6 +65,7 @@ namespace Scenes.History
 
         private void WinArena()
         {
+            _arenaQuest.GetComponent<QuestScript>().UpdateQuest();
             onWin.Invoke();
             _globalVariables.GetXpSystem().NewXpMessage(500, "arena completed");
             // Destroying the arena object stops any coroutines still running on it.
