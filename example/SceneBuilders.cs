@@ -647,8 +647,9 @@ namespace Example
             opener.guard = Prop("Guard", typeof(Animator));
             opener.poulie = Prop("Poulie", typeof(Animator));
             opener.door = Prop("Arena Door", typeof(Animator), typeof(BoxCollider2D));
-            opener.door.transform.position = new Vector3(1020, 1340, 0);
-            opener.door.GetComponent<BoxCollider2D>().size = new Vector2(1, 4);
+            // Higher than a double jump; it rises 4 to let the player under.
+            opener.door.transform.position = new Vector3(1020, 1344, 0);
+            opener.door.GetComponent<BoxCollider2D>().size = new Vector2(1, 12);
             arena.onWin.AddListener(opener.OpenDoor);
         }
 

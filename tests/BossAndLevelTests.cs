@@ -264,7 +264,7 @@ namespace Tests
                 foreach (var blade in wave)
                 {
                     Assert.Equal(progress, Quest("arena").progressText.text);
-                    Assert.Equal(1340, door.transform.position.y);
+                    Assert.Equal(1344, door.transform.position.y);
                     Kill(blade.gameObject);
                     EngineHost.Wait(2.6f);
                 }
@@ -274,7 +274,7 @@ namespace Tests
             Assert.Equal("completed", Quest("arena").progressText.text);
             Assert.Equal(550, Player.CurrentXp); // 500 for the arena, 50 for the first kill
             EngineHost.Wait(4);
-            Assert.Equal(1344, door.transform.position.y, 1);
+            Assert.Equal(1348, door.transform.position.y, 1);
         }
 
         // L3: arriving from below the player rises to y 2000; the water boss's end saves the stats, throws the player
