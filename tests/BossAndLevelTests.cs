@@ -50,7 +50,7 @@ namespace Tests
         /// Runs right from 3 units before x on the floor at height y until x is reached (a trigger box there starts a
         /// cinematic).
         /// </summary>
-        private static void RunTo(float x, float y = 1)
+        private static void RunTo(float x, float y)
         {
             Player.transform.position = new Vector3(x - 3, y, 0);
             EngineHost.SetAxis("Horizontal Move", 1);
