@@ -263,7 +263,8 @@ namespace Tests
             Assert.True(animator.GetBool("Wake"));
         }
 
-        // E16: the scale bird follows 5 above the player and shoots; killed, it falls to the ground and counts as a kill of its kind.
+        // E16: the scale bird follows 5 above the player and shoots; killed, it shoots no more, falls to the ground and counts
+        // as a kill of its kind.
         [Fact]
         public void ScaleBirdShootsThenFallsWhenKilled()
         {
@@ -285,7 +286,13 @@ namespace Tests
             EngineHost.Wait(1.6f);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled_Scale bird"));
             Assert.InRange(bird.transform.position.y, 0, 1);
-            EngineHost.Wait(2);
+            // Dead, it winds up no more attacks.
+            for (var t = 0f; t < 2; t += EngineHost.FrameTime)
+            {
+                Assert.False(bird && bird.GetComponent<Animator>().GetBool("Attack"));
+                EngineHost.Step();
+            }
+
             Assert.False(bird);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
         }
@@ -497,6 +504,27 @@ namespace Tests
             var attacks = Triggers(warrior, "Attack");
             EngineHost.Wait(3.9f);
             Assert.Equal(attacks + 1, Triggers(warrior, "Attack"));
+        }
+
+        // E20, E22: hit while it chases, the valkyrie or the warrior stands still through its "Hit" state.
+        [Fact]
+        public void ValkyrieAndWarriorStandStillWhileHit()
+        {
+            Level("4 - Frosty Falls");
+            var enemies = new[] { Valkyrie(-14), Enemy("Warrior", 14, 1, 5, go => Hitbox(go, 2, 2), Walker.Append(typeof(WarriorIa)).ToArray()) };
+            EngineHost.Wait(1.5f);
+            foreach (var enemy in enemies)
+            {
+                Assert.InRange(Math.Abs(enemy.transform.position.x - X), 10, 13.5f);
+                EngineHost.AddTransition(enemy.GetComponent<Animator>(), "Hit", "Hit");
+                enemy.GetComponent<EnnemySystem>().TakeDamage(10);
+            }
+
+            // The animator enters "Hit" at the end of the next frame.
+            EngineHost.Step(2);
+            var positions = enemies.Select(enemy => enemy.transform.position).ToArray();
+            EngineHost.Wait(0.5f);
+            Assert.Equal(positions, enemies.Select(enemy => enemy.transform.position));
         }
 
         // E23: the statue wakes with "!" when the player comes within 10, and its missile hurts.

@@ -136,7 +136,7 @@ namespace Sprites._Frosty.Valkyrie
             }
             
             _aiPath.canSearch = true;
-            _aiPath.canMove = true;
+            _aiPath.canMove = !_animator.GetCurrentAnimatorStateInfo(0).IsTag("Hit");
             if (_timeBetweenAttack <= 0f && !_isAttacking && _ennemySystem.WhatIsCurrentHealth() > 0)
             {
                 StartCoroutine(Attack());

@@ -123,8 +123,8 @@ namespace Sprites._Frosty.Warrior
             }
             
             _aiPath.canSearch = true;
-            // This overrides the check above on frames where it is not attacking.
-            _aiPath.canMove = true;
+            // Not attacking here, so only the "Hit" state still stops movement.
+            _aiPath.canMove = !_animator.GetCurrentAnimatorStateInfo(0).IsTag("Hit");
             if (_timeBetweenAttack <= 0f && !_isAttacking && _ennemySystem.WhatIsCurrentHealth() > 0)
             {
                 StartCoroutine(Attack());

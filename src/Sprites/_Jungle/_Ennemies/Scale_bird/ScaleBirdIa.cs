@@ -50,11 +50,16 @@ namespace Sprites._Jungle._Ennemies.Scale_bird
                 return;
             }
             _distanceToPlayer = Vector3.Distance((Vector2) transform.position, (Vector2) _ennemySystem.GlobalVariables.GetPlayerSystem().transform.position);
-            // _alreadyDead ensures the death coroutine starts only once.
-            if (_ennemySystem.WhatIsCurrentHealth() <= 0 && !_alreadyDead)
+            // _alreadyDead ensures the death coroutine starts only once; a dead bird does nothing
+            // else, and its helper target goes.
+            if (_ennemySystem.WhatIsCurrentHealth() <= 0)
             {
-                StartCoroutine(BirdDie());
+                if (!_alreadyDead) StartCoroutine(BirdDie());
                 _alreadyDead = true;
+                if (_whereToGo != null)
+                {
+                    Destroy(_whereToGo, 0f);
+                }
                 return;
             }
             
