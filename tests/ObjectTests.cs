@@ -165,7 +165,8 @@ namespace Tests
             Assert.Equal(1, Triggers(lever.gameObject, "Use"));
         }
 
-        // O2: a reversed lever opens its doors at once, then closes them for good: event, then the doors go after 2 s.
+        // O2: a reversed lever opens its doors at once and shows its help, then closes them for good: event, then the doors go
+        // after 2 s.
         [Fact]
         public void ReversedLeverClosesOpenDoorsForGood()
         {
@@ -179,6 +180,7 @@ namespace Tests
             });
             Assert.Equal("Open", State(door));
             Assert.False(Solid(door));
+            Assert.Equal(1, Triggers(Help, "Open"));
 
             Press("Attack");
             Assert.Equal("Closed", State(door));
