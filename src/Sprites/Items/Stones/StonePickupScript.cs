@@ -14,6 +14,7 @@ namespace Sprites.Items.Stones
         public ParticleSystem pickupParticle;
         public string stoneName;
         private Color _defaultColor;
+        private float _defaultLightIntensity;
         private CircleCollider2D _circleCollider2D;
         private AudioSource _audioSource;
         private Light2D _light2D;
@@ -28,6 +29,7 @@ namespace Sprites.Items.Stones
             _spriteRenderer = GetComponent<SpriteRenderer>();
             _audioSource = GetComponent<AudioSource>();
             _defaultColor = _spriteRenderer.color;
+            _defaultLightIntensity = _light2D.intensity;
         }
 
 
@@ -52,7 +54,7 @@ namespace Sprites.Items.Stones
                 _spriteRenderer.color = new Color(spriteRendererColor.r, spriteRendererColor.g, spriteRendererColor.b,
                     spriteRendererColor.a - 10f);
                 // The light changes by 0.01 per frame while the particle plays, so the total
-                // change depends on frame count.
+                // change depends on frame count; it is restored at the end.
                 _light2D.intensity -= .01f;
                 yield return null;
             }
@@ -75,9 +77,10 @@ namespace Sprites.Items.Stones
             }
 
             _circleCollider2D.enabled = true;
-            // Color is restored to the value captured in Awake, whatever the per-frame alpha steps
-            // left.
+            // Color and light are restored to the values captured in Awake, whatever the per-frame
+            // steps left.
             _spriteRenderer.color = _defaultColor;
+            _light2D.intensity = _defaultLightIntensity;
             yield return null;
         }
     }

@@ -41,9 +41,10 @@ namespace Sprites.Objects.Light_indicator
 
         public IEnumerator OpenLight()
         {
-            // This blocks only after a full open. A call made during the 0.7 s ramp still runs,
-            // because the flag is set only at the end.
+            // The flag is set before the 0.7 s ramp, so a call made while the light is open or
+            // opening does nothing.
             if (_isLightOpen) yield break;
+            _isLightOpen = true;
             var timer = .7f;
             
             while (timer > 0)
@@ -55,8 +56,6 @@ namespace Sprites.Objects.Light_indicator
                 timer -= Time.deltaTime;
                 yield return null;
             }
-
-            _isLightOpen = true;
         }
         
         public IEnumerator CloseLight()

@@ -32,6 +32,8 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
 
         private string _currentAttackName;
 
+        private bool _isWaitingForGroundCheck;
+
         private void Awake()
         {
             _rigidbody2D = GetComponent<Rigidbody2D>();
@@ -307,9 +309,8 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
             if (!ground.collider || wall.collider)
             {
                 _aiPath.enabled = false;
-                // A new WaitForGroundCheck starts on every physics step while the check fails, so
-                // several can flip her facing in turn.
-                StartCoroutine(WaitForGroundCheck());
+                // One WaitForGroundCheck at a time, however many physics steps the check fails.
+                if (!_isWaitingForGroundCheck) StartCoroutine(WaitForGroundCheck());
                 return;
             }
             _aiPath.enabled = true;
@@ -317,9 +318,11 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
 
         private IEnumerator WaitForGroundCheck()
         {
+            _isWaitingForGroundCheck = true;
             yield return new WaitForSeconds(2f);
             // Facing toggles between 0 and -180 degrees after the 2 second wait.
             transform.eulerAngles = math.abs(transform.eulerAngles.y - 180) < 0.1f ? new Vector3(0f, 0f, 0f) : new Vector3(0f, -180f, 0f);
+            _isWaitingForGroundCheck = false;
         }
     }
 }
