@@ -138,7 +138,7 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
         private void OnTriggerEnter2D(Collider2D other)
         {
             // Touching anything other than the player during an attack cancels it and stops every
-            // running coroutine, including the attack itself.
+            // running coroutine, including the attack itself and a pending ground check turn.
             if (other.CompareTag("Player") || !IsAttacking)
             {
                 return;
@@ -148,6 +148,7 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
             _aiPath.canMove = false;
             _currentAttackName = "";
             StopAllCoroutines();
+            _isWaitingForGroundCheck = false;
         }
 
         private void OnTriggerStay2D(Collider2D other)
@@ -177,6 +178,7 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
                     IsAttacking = false;
                     _aiPath.canMove = true;
                     StopAllCoroutines();
+                    _isWaitingForGroundCheck = false;
                     break;
             }
         }
