@@ -800,6 +800,8 @@ namespace Example
                 typeof(AIDestinationSetter), typeof(FinalBossScript));
             boss.GetComponent<BoxCollider2D>().size = new Vector2(3, 4);
             boss.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
+            // Its drag slows a rush's charge to a stop.
+            boss.GetComponent<Rigidbody2D>().drag = 5;
             boss.GetComponent<AIPath>().maxSpeed = 8;
             var script = boss.GetComponent<FinalBossScript>();
             script.jumpCollider = Make("Body", boss.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();

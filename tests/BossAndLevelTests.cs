@@ -563,8 +563,9 @@ namespace Tests
             WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Any(t => t.text == "!"), 5);
 
             bool jumped = false, thrown = false;
+            float rush = 0, longestRush = 0;
             FinalBossLaserScript[] lasers = null;
-            for (var t = 0f; t < 60 && !(jumped && thrown && lasers != null && Find<CompiIa>() != null); t += EngineHost.FrameTime)
+            for (var t = 0f; t < 60 && !(jumped && thrown && lasers != null && Find<CompiIa>() != null && rush == 0); t += EngineHost.FrameTime)
             {
                 var health = Player.WhatIsCurrentHealth();
                 EngineHost.Step();
@@ -577,9 +578,13 @@ namespace Tests
 
                 var shot = UnityEngine.Object.FindObjectsOfType<FinalBossLaserScript>();
                 lasers ??= shot.Length == 2 ? shot : null;
+                rush = animator.GetBool("Attack_Rush") ? rush + EngineHost.FrameTime : 0;
+                longestRush = Mathf.Max(longestRush, rush);
             }
 
             Assert.True(jumped && thrown);
+            // A charge runs until the boss slows down, not a fixed 0.2 s.
+            Assert.True(longestRush > 0.5f, $"rush {longestRush}");
             Assert.True(Find<CompiIa>().IsSbire);
             Assert.NotNull(lasers);
             EngineHost.Wait(2);

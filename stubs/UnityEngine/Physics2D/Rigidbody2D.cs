@@ -29,6 +29,8 @@ namespace UnityEngine
         private Vector2 _pendingForce;
 
         public float gravityScale = 1f;
+        // Linear drag: the velocity is divided by (1 + drag x step) on each physics step.
+        public float drag;
         public float inertia = 1f;
         public RigidbodyConstraints2D constraints = RigidbodyConstraints2D.None;
 

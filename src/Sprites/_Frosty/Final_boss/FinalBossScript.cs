@@ -256,7 +256,7 @@ namespace Sprites._Frosty.Final_boss
             
             yield return new WaitForSeconds(0.2f);
             
-            while (System.Math.Sign(_rigidbody2D.velocity.x) > 1) yield return null;
+            while (System.Math.Abs(_rigidbody2D.velocity.x) > 1) yield return null;
             // Velocity is zeroed so the charge stops sharply instead of sliding.
             _rigidbody2D.velocity = Vector2.zero;
             _rigidbody2D.inertia = 0;
@@ -275,7 +275,7 @@ namespace Sprites._Frosty.Final_boss
             
             yield return new WaitForSeconds(0.2f);
                 
-            while (System.Math.Sign(_rigidbody2D.velocity.x) > 1) yield return null;
+            while (System.Math.Abs(_rigidbody2D.velocity.x) > 1) yield return null;
             _rigidbody2D.velocity = Vector2.zero;
             _rigidbody2D.inertia = 0;
             
