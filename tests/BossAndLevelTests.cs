@@ -246,7 +246,7 @@ namespace Tests
         }
 
         // L2: entering the arena on the way to the boss starts three waves, each until all its enemies are killed;
-        // the win gives 500 XP and opens the arena's door.
+        // the win gives 500 XP and opens the arena's door, also when an enemy outside the arena dies in the last wave.
         [Fact]
         public void ArenaSendsThreeWavesThenWinsAndOpensItsDoor()
         {
@@ -255,6 +255,7 @@ namespace Tests
             Load(SceneBuilders.Levels[2]);
             EngineHost.Wait(3);
             var door = FindObject("Arena Door");
+            var outsider = SceneBuilders.LevelEnemy("Compi", "Compi", 60, new Vector3(700, 1339, 0));
             RunTo(951, 1339);
             foreach (var (count, progress) in new[] { (2, "0/3"), (1, "1/3"), (1, "2/3") })
             {
@@ -266,13 +267,18 @@ namespace Tests
                     Assert.Equal(progress, Quest("arena").progressText.text);
                     Assert.Equal(1344, door.transform.position.y);
                     Kill(blade.gameObject);
+                    if (progress == "2/3")
+                    {
+                        Kill(outsider);
+                    }
+
                     EngineHost.Wait(2.6f);
                 }
             }
 
             Assert.Null(FindObject("Arena"));
             Assert.Equal("completed", Quest("arena").progressText.text);
-            Assert.Equal(550, Player.CurrentXp); // 500 for the arena, 50 for the first kill
+            Assert.Equal(585, Player.CurrentXp); // 500 for the arena, 50 for the first kill, 35 for the enemy outside
             EngineHost.Wait(4);
             Assert.Equal(1348, door.transform.position.y, 1);
         }

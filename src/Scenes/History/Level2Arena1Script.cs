@@ -43,10 +43,10 @@ namespace Scenes.History
         private IEnumerator CheckForDeath(int killsToDo)
         {
 
-            // Needs exact equality, so any kill outside this arena during the wave pushes the
-            // counter past the target and the loop never ends. Polling once per second keeps the
-            // check cheap.
-            while (killsToDo != PlayerPrefs.GetInt("EnnemiesKilled",0))
+            // Waits until the counter reaches or passes the target, so a kill outside this arena
+            // during the wave cannot leave the loop running forever. Polling once per second keeps
+            // the check cheap.
+            while (killsToDo > PlayerPrefs.GetInt("EnnemiesKilled",0))
             {
                 yield return new WaitForSeconds(1);
             }
