@@ -102,19 +102,27 @@ namespace Tests
             Assert.Equal("0 - Beginning", ActiveScene);
         }
 
-        // F2: without a saved game the main button reads " new game" and starts the first level on fresh data.
+        // F2: without a saved game the main button reads " new game" and starts the first level on fresh data; the
+        // player's options and controls stay.
         [Fact]
         public void MainMenuStartsNewGameOnFreshData()
         {
             PlayerPrefs.SetInt("cacDamage", 99);
+            PlayerPrefs.SetFloat("musicVolume", 0.5f);
+            PlayerPrefs.SetInt("fullscreen", 0);
             Load("Start Menu");
             Assert.Equal(" new game", FindObject("Continue Button Label").GetComponent<TMP_Text>().text);
+            EngineHost.MapActionToKey("Jump", "Up Arrow");
+            Find<GlobalVariables>().SaveControls();
 
             EngineHost.Submit();
             Assert.Equal(20, PlayerPrefs.GetInt("cacDamage"));
             Assert.Equal(5, PlayerPrefs.GetInt("maxArrows"));
+            Assert.Equal((0.5f, 0), (PlayerPrefs.GetFloat("musicVolume"), PlayerPrefs.GetInt("fullscreen", 1)));
+            EngineHost.MapActionToKey("Jump", "Space");
             EngineHost.Wait(2);
             Assert.Equal("0 - Beginning", ActiveScene);
+            Assert.Equal("<sprite index=18>", Find<GlobalVariables>().GetGlyphText("Jump"));
         }
 
         // F2: with a saved game each panel opens and closes with its button selected; stats, quit, bug report.

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using TMPro;
 using UI_Elements.Loading;
 using UI_Elements.Stats;
@@ -165,8 +166,14 @@ namespace Scenes.Menu.Start_Menu
         public void ClearPlayerData()
         {
             // This removes every PlayerPrefs key, including hasFinishedGame and any keys not
-            // rewritten below; the lines that follow restore only the starting values.
+            // rewritten below; the lines that follow restore the saved options and controls, then
+            // the starting values.
+            var options = new[] { "fullscreen", "quality", "vsync", "resolution" }.Where(PlayerPrefs.HasKey).ToDictionary(key => key, key => PlayerPrefs.GetInt(key));
+            var volumes = new[] { "musicVolume", "effectVolume" }.Where(PlayerPrefs.HasKey).ToDictionary(key => key, key => PlayerPrefs.GetFloat(key));
             PlayerPrefs.DeleteAll();
+            foreach (var option in options) PlayerPrefs.SetInt(option.Key, option.Value);
+            foreach (var volume in volumes) PlayerPrefs.SetFloat(volume.Key, volume.Value);
+            _globalVariables.SaveControls();
             PlayerPrefs.SetInt("hasGame", 0);
             PlayerPrefs.SetFloat("PlayerX", 0);
             PlayerPrefs.SetFloat("PlayerY", 0);
