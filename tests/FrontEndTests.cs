@@ -163,7 +163,8 @@ namespace Tests
             Assert.True(EngineHost.QuitRequested);
         }
 
-        // F2: after the game is finished the stats open by themselves once, 0.5 s in, and the next game is new.
+        // F2, F1: after the game is finished the stats open by themselves once, 0.5 s in, and the next game is new: the
+        // next launch opens the start menu, whose new game clears the finished game's progress.
         [Fact]
         public void MainMenuShowsStatsOnceAfterGameIsFinished()
         {
@@ -183,6 +184,12 @@ namespace Tests
             Load("Start Menu");
             EngineHost.Wait(1);
             Assert.False(Find<MainMenuScript>().statsPanel.activeSelf);
+
+            Load("Launch Screen");
+            EngineHost.Wait(5);
+            EngineHost.PressKey(KeyCode.Return);
+            EngineHost.Wait(2.5f);
+            Assert.Equal("Start Menu", ActiveScene);
         }
 
         // F3: the options save the volumes (decibels in the mixers), the quality, both toggles and the resolution.

@@ -144,8 +144,9 @@ namespace Scenes.Menu.Launch_Screen
             animator.SetTrigger(Open);
             yield return new WaitForSeconds(2f);
             // hasGame 0, or no key at all, means no saved game exists, so the player is sent to
-            // the first level instead of the start menu.
-            if(PlayerPrefs.GetInt("hasGame", 0) ==0) _globalVariables.GetGameManager().GetComponent<LevelLoader>().LoadLevel("0 - Beginning");
+            // the first level instead of the start menu. A finished game also leaves hasGame 0 but
+            // keeps its progress, which the start menu's new game clears.
+            if(PlayerPrefs.GetInt("hasGame", 0) ==0 && PlayerPrefs.GetInt("hasFinishedGame", 0) == 0) _globalVariables.GetGameManager().GetComponent<LevelLoader>().LoadLevel("0 - Beginning");
             else SceneManager.LoadSceneAsync("Start Menu");
             yield return null;
         }
