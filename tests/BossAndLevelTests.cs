@@ -170,7 +170,8 @@ namespace Tests
             Assert.Equal(1850, PlayerPrefs.GetInt("XP")); // 800 + 1000 for the bosses, 50 for the first kill
         }
 
-        // L2: from level 1's last spot the player rises into level 2; the jungle boss fight and the exit lead to level 3.
+        // L2: from level 1's last spot the player rises into level 2; the jungle boss fight and the exit, with its teleport
+        // sound heard after the boss music's fade, lead to level 3.
         [Fact]
         public void Level2RisesThenBossAndExitLeadToLevel3()
         {
@@ -199,6 +200,9 @@ namespace Tests
             Assert.False(cinematics.sbire2.activeSelf);
             Assert.True(Player.transform.position.x <= 1241);
             RunTo(1346, 1339);
+            var sound = cinematics.GetComponent<AudioSource>();
+            WaitUntil(() => sound.clip.name == "teleport", 5);
+            Assert.True(sound.isPlaying && sound.volume > 0);
             WaitUntil(() => ActiveScene == SceneBuilders.Levels[3], 10);
             Assert.Equal(SceneBuilders.Levels[3], ActiveScene);
             Assert.Equal(1050, PlayerPrefs.GetInt("XP")); // 1000 for the boss, 50 for the first kill

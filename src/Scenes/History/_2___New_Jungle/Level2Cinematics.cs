@@ -250,14 +250,16 @@ namespace Scenes.History._2___New_Jungle
         public IEnumerator FadeOutAndStop()
         {
             AudioSource audioSource = GetComponent<AudioSource>();
+            // The volume is restored after stopping, so a later Play on this source (the
+            // teleport sound) is heard.
+            float volume = audioSource.volume;
             while (audioSource.volume > 0f)
             {
-                // The volume is left at 0 afterward; any later Play on this source starts silent
-                // unless the volume is reset.
                 audioSource.volume -= 0.4f * Time.deltaTime;
                 yield return null;
             }
             audioSource.Stop();
+            audioSource.volume = volume;
 
         }
         
