@@ -331,7 +331,14 @@ namespace Tests
             Assert.True(cinematics.finalBoss.GetComponent<FinalBossScript>().HasBossStarted);
 
             var (hud, quest) = (Find<HudScript>(), Quest("the end ?"));
+            // The boss dies near the TV, so the TV's break sound plays on the cinematic's source during the boss
+            // music's fade, which lets it play.
+            WaitUntil(() => cinematics.finalBoss.transform.position.x <= 1671, 10);
             Kill(cinematics.finalBoss);
+            var sound = cinematics.GetComponent<AudioSource>();
+            WaitUntil(() => sound.clip.name == "tv break", 5);
+            EngineHost.Wait(1.5f);
+            Assert.True(sound.isPlaying);
             WaitUntil(() => cinematics.tfpCanvas.activeSelf, 20);
             Assert.False(hud.gameObject.activeSelf);
             Assert.Equal("completed", quest.progressText.text);

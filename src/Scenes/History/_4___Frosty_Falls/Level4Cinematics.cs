@@ -229,14 +229,15 @@ namespace Scenes.History._4___Frosty_Falls
         {
             var audioSource = GetComponent<AudioSource>();
             // The volume is restored after stopping, so the same source can play the next clip at
-            // full level.
+            // full level. A clip put on the source during the fade ends it and is not stopped.
             var volume = audioSource.volume;
-            while (audioSource.volume > 0)
+            var clip = audioSource.clip;
+            while (audioSource.volume > 0 && audioSource.clip == clip)
             {
                 audioSource.volume -= 0.4f * Time.deltaTime;
                 yield return null;
             }
-            audioSource.Stop();
+            if (audioSource.clip == clip) audioSource.Stop();
             audioSource.volume = volume;
         }
     }
