@@ -170,7 +170,8 @@ namespace Tests
             Assert.Equal(1850, PlayerPrefs.GetInt("XP")); // 800 + 1000 for the bosses, 50 for the first kill
         }
 
-        // L2: from level 1's last spot the player rises into level 2; the jungle boss fight and the exit lead to level 3.
+        // L2: from level 1's last spot the player rises into level 2; the jungle boss fight and the exit, with its teleport
+        // sound heard after the boss music's fade, lead to level 3.
         [Fact]
         public void Level2RisesThenBossAndExitLeadToLevel3()
         {
@@ -199,6 +200,9 @@ namespace Tests
             Assert.False(cinematics.sbire2.activeSelf);
             Assert.True(Player.transform.position.x <= 1241);
             RunTo(1346, 1339);
+            var sound = cinematics.GetComponent<AudioSource>();
+            WaitUntil(() => sound.clip.name == "teleport", 5);
+            Assert.True(sound.isPlaying && sound.volume > 0);
             WaitUntil(() => ActiveScene == SceneBuilders.Levels[3], 10);
             Assert.Equal(SceneBuilders.Levels[3], ActiveScene);
             Assert.Equal(1050, PlayerPrefs.GetInt("XP")); // 1000 for the boss, 50 for the first kill
@@ -246,7 +250,7 @@ namespace Tests
         }
 
         // L2: entering the arena on the way to the boss starts three waves, each until all its enemies are killed;
-        // the win gives 500 XP and opens the arena's door.
+        // the win gives 500 XP and opens the arena's door, also when an enemy outside the arena dies in the last wave.
         [Fact]
         public void ArenaSendsThreeWavesThenWinsAndOpensItsDoor()
         {
@@ -255,6 +259,7 @@ namespace Tests
             Load(SceneBuilders.Levels[2]);
             EngineHost.Wait(3);
             var door = FindObject("Arena Door");
+            var outsider = SceneBuilders.LevelEnemy("Compi", "Compi", 60, new Vector3(700, 1339, 0));
             RunTo(951, 1339);
             foreach (var (count, progress) in new[] { (2, "0/3"), (1, "1/3"), (1, "2/3") })
             {
@@ -266,13 +271,18 @@ namespace Tests
                     Assert.Equal(progress, Quest("arena").progressText.text);
                     Assert.Equal(1344, door.transform.position.y);
                     Kill(blade.gameObject);
+                    if (progress == "2/3")
+                    {
+                        Kill(outsider);
+                    }
+
                     EngineHost.Wait(2.6f);
                 }
             }
 
             Assert.Null(FindObject("Arena"));
             Assert.Equal("completed", Quest("arena").progressText.text);
-            Assert.Equal(550, Player.CurrentXp); // 500 for the arena, 50 for the first kill
+            Assert.Equal(585, Player.CurrentXp); // 500 for the arena, 50 for the first kill, 35 for the enemy outside
             EngineHost.Wait(4);
             Assert.Equal(1348, door.transform.position.y, 1);
         }
@@ -321,7 +331,14 @@ namespace Tests
             Assert.True(cinematics.finalBoss.GetComponent<FinalBossScript>().HasBossStarted);
 
             var (hud, quest) = (Find<HudScript>(), Quest("the end ?"));
+            // The boss dies near the TV, so the TV's break sound plays on the cinematic's source during the boss
+            // music's fade, which lets it play.
+            WaitUntil(() => cinematics.finalBoss.transform.position.x <= 1671, 10);
             Kill(cinematics.finalBoss);
+            var sound = cinematics.GetComponent<AudioSource>();
+            WaitUntil(() => sound.clip.name == "tv break", 5);
+            EngineHost.Wait(1.5f);
+            Assert.True(sound.isPlaying);
             WaitUntil(() => cinematics.tfpCanvas.activeSelf, 20);
             Assert.False(hud.gameObject.activeSelf);
             Assert.Equal("completed", quest.progressText.text);

@@ -102,19 +102,27 @@ namespace Tests
             Assert.Equal("0 - Beginning", ActiveScene);
         }
 
-        // F2: without a saved game the main button reads " new game" and starts the first level on fresh data.
+        // F2: without a saved game the main button reads " new game" and starts the first level on fresh data; the
+        // player's options and controls stay.
         [Fact]
         public void MainMenuStartsNewGameOnFreshData()
         {
             PlayerPrefs.SetInt("cacDamage", 99);
+            PlayerPrefs.SetFloat("musicVolume", 0.5f);
+            PlayerPrefs.SetInt("fullscreen", 0);
             Load("Start Menu");
             Assert.Equal(" new game", FindObject("Continue Button Label").GetComponent<TMP_Text>().text);
+            EngineHost.MapActionToKey("Jump", "Up Arrow");
+            Find<GlobalVariables>().SaveControls();
 
             EngineHost.Submit();
             Assert.Equal(20, PlayerPrefs.GetInt("cacDamage"));
             Assert.Equal(5, PlayerPrefs.GetInt("maxArrows"));
+            Assert.Equal((0.5f, 0), (PlayerPrefs.GetFloat("musicVolume"), PlayerPrefs.GetInt("fullscreen", 1)));
+            EngineHost.MapActionToKey("Jump", "Space");
             EngineHost.Wait(2);
             Assert.Equal("0 - Beginning", ActiveScene);
+            Assert.Equal("<sprite index=18>", Find<GlobalVariables>().GetGlyphText("Jump"));
         }
 
         // F2: with a saved game each panel opens and closes with its button selected; stats, quit, bug report.
@@ -155,7 +163,8 @@ namespace Tests
             Assert.True(EngineHost.QuitRequested);
         }
 
-        // F2: after the game is finished the stats open by themselves once, 0.5 s in, and the next game is new.
+        // F2, F1: after the game is finished the stats open by themselves once, 0.5 s in, and the next game is new: the
+        // next launch opens the start menu, whose new game clears the finished game's progress.
         [Fact]
         public void MainMenuShowsStatsOnceAfterGameIsFinished()
         {
@@ -175,6 +184,12 @@ namespace Tests
             Load("Start Menu");
             EngineHost.Wait(1);
             Assert.False(Find<MainMenuScript>().statsPanel.activeSelf);
+
+            Load("Launch Screen");
+            EngineHost.Wait(5);
+            EngineHost.PressKey(KeyCode.Return);
+            EngineHost.Wait(2.5f);
+            Assert.Equal("Start Menu", ActiveScene);
         }
 
         // F3: the options save the volumes (decibels in the mixers), the quality, both toggles and the resolution.
