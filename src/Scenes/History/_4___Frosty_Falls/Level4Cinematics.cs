@@ -164,8 +164,8 @@ namespace Scenes.History._4___Frosty_Falls
             finalBoss.GetComponent<FinalBossScript>().enabled = false;
             _globalVariables.GetPlayerAnimator().SetFloat(Speed, 0);
             yield return new WaitForSeconds(1);
-            // Moves the boss left until x 1671, then right until x 1660. Velocity is scaled by
-            // deltaTime, so the speed depends on frame time.
+            // Brings the boss between x 1660 and 1671: left from beyond 1671, or right from short of
+            // 1660. Velocity is scaled by deltaTime, so the speed depends on frame time.
             while (finalBoss.transform.position.x > 1671)
             {
                 finalBoss.GetComponent<Rigidbody2D>().velocity = new Vector2(-140 * Time.deltaTime, 0);
