@@ -312,7 +312,8 @@ namespace Tests
             Assert.Equal(0, Triggers(far, "Attack"));
         }
 
-        // E6: a snaky under 20 shows "!", chases and bites; 20 to 200 away it shows "?" and patrols, turning at a patrol collider.
+        // E6: a snaky under 20 shows "!", chases and bites, again once its cooldown is over; 20 to 200 away it shows "?" and
+        // patrols, turning at a patrol collider; dead, it stands still.
         [Fact]
         public void SnakyChasesBitesThenPatrols()
         {
@@ -324,6 +325,7 @@ namespace Tests
                 var ia = go.GetComponent<SnakyIa>();
                 ia.aipath = go.GetComponent<AIPath>();
                 ia.ennemyDamage = 12;
+                ia.startTimeBetweenAttack = 1;
                 var head = Child(go, "Head", 0.5f, 0.5f, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
                 head.isTrigger = true;
                 head.size = new Vector2(0.5f, 0.5f);
@@ -341,6 +343,17 @@ namespace Tests
             Box("Patrol Stop", "Patrol Collider", snaky.transform.position.x + direction * 2, 1, 0.5f, 2, true);
             EngineHost.Wait(3);
             Assert.Equal(-direction, Mathf.Sign(snaky.GetComponent<Rigidbody2D>().velocity.x));
+
+            // Back near it, the player is bitten again, its cooldown long over; killed, it no longer chases.
+            player.transform.position = new Vector3(snaky.transform.position.x + 5, 1, 0);
+            EngineHost.Wait(1.5f);
+            Assert.Equal(76, player.WhatIsCurrentHealth());
+            player.transform.position += new Vector3(10, 0, 0);
+            snaky.GetComponent<EnnemySystem>().TakeDamage(30);
+            EngineHost.Step();
+            var x = snaky.transform.position.x;
+            EngineHost.Wait(1);
+            Assert.Equal(x, snaky.transform.position.x);
         }
 
         // E7: a turret plays "Attack" and fires a ray at the player each period; a fixed one drops a 500 ray; a dead player draws no shots.
@@ -418,7 +431,8 @@ namespace Tests
             Assert.False(hirsken);
         }
 
-        // E9: a wuhan in sight charges at once with a pink light 1.2, hurts the player 17 on contact and flies back to its spot.
+        // E9: a wuhan in sight charges at once with a pink light 1.2, gaining 5 speed a second, hurts the player 17 on contact and
+        // flies back to its spot half as fast again.
         [Fact]
         public void WuhanChargesHitsAndGoesBack()
         {
@@ -437,7 +451,12 @@ namespace Tests
             Assert.Equal(1.2f, light.intensity);
             Assert.Equal(new Color32(255, 62, 186, 255), (Color32)light.color);
 
-            EngineHost.Wait(1.5f);
+            var path = wuhan.GetComponent<AIPath>();
+            EngineHost.Wait(0.6f);
+            Assert.Equal(9f, path.velocity.magnitude, 0);
+            EngineHost.Wait(0.3f);
+            Assert.True(path.velocity.magnitude > 13);
+            EngineHost.Wait(0.6f);
             Assert.Equal(83, player.WhatIsCurrentHealth());
             Assert.Equal(1, Count("Wuhan Hit(Clone)"));
             Assert.Same(spot, wuhan.GetComponent<AIDestinationSetter>().target);

@@ -150,7 +150,8 @@ namespace Tests
             Assert.Equal(80, player.WhatIsCurrentHealth());
         }
 
-        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a harpie killed 25 up falls, counts once and is gone.
+        // E12: a bomb hurts an enemy only once armed, and bursts on the ground; a harpie killed 25 up and far away falls, lies
+        // still where it lands, counts once and is gone.
         [Fact]
         public void BombArmsBeforeHurtingEnemiesAndADeadHarpieFalls()
         {
@@ -164,11 +165,13 @@ namespace Tests
             Assert.False(unarmed);
 
             var harpie = Harpie(Bomb(), 60, 25);
-            harpie.GetComponent<CircleCollider2D>().isTrigger = true;
             harpie.GetComponent<EnnemySystem>().TakeDamage(100);
             EngineHost.Wait(3);
-            Assert.True(harpie.transform.position.y < 3);
-            EngineHost.Wait(1);
+            var landed = harpie.transform.position.y;
+            Assert.True(landed < 3);
+            EngineHost.Wait(0.3f);
+            Assert.Equal((Vector2.zero, landed), (harpie.GetComponent<Rigidbody2D>().velocity, harpie.transform.position.y));
+            EngineHost.Wait(0.7f);
             Assert.False(harpie);
             Assert.Equal(1, PlayerPrefs.GetInt("EnnemiesKilled"));
         }

@@ -67,6 +67,12 @@ namespace Sprites.Ennemies.Harpie
                 _alreadyDead = true;
             }
 
+            // The falling corpse neither chases, turns nor attacks.
+            if (_alreadyDead)
+            {
+                return;
+            }
+
             // IA Movements
             if (_distanceToPlayer > 50f)
             {
@@ -121,13 +127,6 @@ namespace Sprites.Ennemies.Harpie
                 StartCoroutine(ChangeViewCooldown());
             }
 
-            if (_airPatrolScript.enabled)
-            {
-                // Patrol is still on here whenever the block above ran, so the "!" appears twice
-                // on a re-sighting.
-                _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "!", new Color32(241, 230, 255, 255), 16, false);
-            }
-            
             _aipath.enabled = true;
             _airPatrolScript.enabled = false;
             // The target sits 5 units above the player so the harpie hovers over them instead of
@@ -204,6 +203,10 @@ namespace Sprites.Ennemies.Harpie
         private IEnumerator HarpieDie()
         {
             _animator.SetTrigger(Die);
+            // A trigger body falls until it meets the foreground, however far the player is, and
+            // the target it followed is no longer needed.
+            _circleCollider2D.isTrigger = true;
+            Destroy(_whereToGo, 0f);
             
             while (!_canDie)
             {
@@ -229,12 +232,12 @@ namespace Sprites.Ennemies.Harpie
 
         /// <summary>
         /// Within 3 units of foreground the harpie drifts up 2 units per second, keeping it off the
-        /// ground; this also runs while dying.
+        /// ground; this also runs while dying, until the corpse lands.
         /// </summary>
         private void FixedUpdate()
         {
             RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, 3f, LayerMask.GetMask("Foreground"));
-            if (!hit.collider) return;
+            if (!hit.collider || _canDie) return;
 
             transform.Translate(Vector2.up * (2f * Time.deltaTime));
         }

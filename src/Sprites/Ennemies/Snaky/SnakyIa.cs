@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Sprites._Main_character.Scripts;
 using Pathfinding;
 using UnityEngine;
@@ -29,7 +30,7 @@ namespace Sprites.Ennemies.Snaky
         private GameManager _gameManager;
         private float _direction;
         private AIDestinationSetter _aiDestinationSetter;
-        private float _oldLightIntensity;
+        private readonly Dictionary<Light2D, float> _oldLightIntensity = new Dictionary<Light2D, float>();
 
         private void Awake()
         {
@@ -45,10 +46,10 @@ namespace Sprites.Ennemies.Snaky
             // Patrol direction is taken from facing: a positive scale x gives -1.
             _direction = -Mathf.Sign(transform.localScale.x);
             
-            // Only the last child light's intensity is kept, and every light is restored to it.
+            // Each child light's intensity is kept, and each light is restored to its own.
             foreach (var light2D in gameObject.GetComponentsInChildren<Light2D>())
             {
-                _oldLightIntensity = light2D.intensity;
+                _oldLightIntensity[light2D] = light2D.intensity;
             }
         }
 
@@ -62,6 +63,8 @@ namespace Sprites.Ennemies.Snaky
             
             // Reset every frame, so the trigger handler runs at most once per frame.
             _isColliding = false;
+            // The bite cooldown runs every frame; the ice stone slows it with the animator.
+            _timeBetweenAttack -= Time.deltaTime * _animator.speed;
 
             if (_animator.GetCurrentAnimatorStateInfo(0).IsTag("Hit") || _animator.GetCurrentAnimatorStateInfo(0).IsTag("Dead"))
             {
@@ -152,9 +155,10 @@ namespace Sprites.Ennemies.Snaky
             }
             
             // Lights go dark and movement stops while hit or dead, overriding the patrol velocity
-            // set above.
+            // and the chase set above.
             if (_animator.GetCurrentAnimatorStateInfo(0).IsTag("Hit") || _ennemySystem.IsDead)
             {
+                aipath.enabled = false;
                 foreach (var light2D in gameObject.GetComponentsInChildren<Light2D>())
                 {
                     light2D.intensity = 0;
@@ -166,7 +170,7 @@ namespace Sprites.Ennemies.Snaky
             {
                 foreach (var light2D in gameObject.GetComponentsInChildren<Light2D>())
                 {
-                    light2D.intensity = _oldLightIntensity;
+                    light2D.intensity = _oldLightIntensity[light2D];
                 }
             }
         }
@@ -188,22 +192,15 @@ namespace Sprites.Ennemies.Snaky
 
             _isColliding = true;
 
-            // The cooldown only advances on trigger entries, not per frame, so with
-            // startTimeBetweenAttack above zero several entries are needed before the next bite.
+            // The cooldown runs in Update and restarts on a bite only.
             if (_timeBetweenAttack <= 0)
             {
                 if (collision.CompareTag("Player"))
                 {
                     collision.GetComponent<PlayerSystem>().TakeDamage(ennemyDamage);
                     GetComponent<Animator>().SetTrigger(IsAttacking);
+                    _timeBetweenAttack = startTimeBetweenAttack;
                 }
-
-                // Reset on any trigger entry once ready, even if no player was hit.
-                _timeBetweenAttack = startTimeBetweenAttack;
-            }
-            else
-            {
-                _timeBetweenAttack -= Time.deltaTime * GetComponent<Animator>().speed;
             }
         }
     }

@@ -26,8 +26,10 @@ namespace Sprites.Ennemies.Wuhan
         private EnnemySystem _ennemySystem;
 
         private Color32 _oldLightColor;
+        private float _oldLightIntensity;
         private float _distanceToSpot;
         private bool _isAttacking;
+        private bool _isGoingBack;
 
         private Light2D _light2D;
 
@@ -46,6 +48,7 @@ namespace Sprites.Ennemies.Wuhan
             // restore it instead of compounding.
             _iaSpeed = _aiPath.maxSpeed;
             _oldLightColor = _light2D.color;
+            _oldLightIntensity = _light2D.intensity;
         }
 
         private void Update()
@@ -56,16 +59,16 @@ namespace Sprites.Ennemies.Wuhan
             }
             
             // The slowing stone divides path speed by three and plays animations at 0.3 speed;
-            // this is reapplied every frame, so it overrides any speed change a coroutine made
-            // since the last frame.
+            // this is reapplied every frame, except for the path speed during a charge or a return
+            // trip, whose speed builds on the one they started with.
             if (_ennemySystem.GlobalVariables.GetStoneSystem().GetCurrentStone() == "icestone")
             {
-                _aiPath.maxSpeed = _iaSpeed / 3;
+                _aiPath.maxSpeed = _isAttacking || _isGoingBack ? _aiPath.maxSpeed : _iaSpeed / 3;
                 _animator.speed = 0.3f;
             }
             else
             {
-                _aiPath.maxSpeed = _iaSpeed;
+                _aiPath.maxSpeed = _isAttacking || _isGoingBack ? _aiPath.maxSpeed : _iaSpeed;
                 _animator.speed = 1f;
             }
 
@@ -118,8 +121,7 @@ namespace Sprites.Ennemies.Wuhan
 
         /// <summary>
         /// The charge lasts two seconds: the light turns pink, the target is pinned to the player
-        /// and speed rises by 5 per second, so about 10 is gained over the charge unless the
-        /// per-frame slow reset in Update overwrites it.
+        /// and speed rises by 5 per second, so about 10 is gained over the charge.
         /// </summary>
         public IEnumerator AttackCoolDown()
         {
@@ -164,6 +166,7 @@ namespace Sprites.Ennemies.Wuhan
         private IEnumerator GoBack()
         {
             var oldSpeed = _aiPath.maxSpeed;
+            _isGoingBack = true;
             
             _aiPath.maxSpeed *= 1.5f;
 
@@ -174,6 +177,7 @@ namespace Sprites.Ennemies.Wuhan
                 // false.
                 _hasAttacked = false;
                 _light2D.color = _oldLightColor;
+                _light2D.intensity = _oldLightIntensity;
                 _aiDestination.target = wuhanSpot;
                 
                 timer -= Time.deltaTime;
@@ -182,6 +186,7 @@ namespace Sprites.Ennemies.Wuhan
             }
 
             _aiPath.maxSpeed = oldSpeed;
+            _isGoingBack = false;
             _aiDestination.target = _ennemySystem.GlobalVariables.GetPlayerGameObject().transform;
 
             _isAttacking = false;
