@@ -224,25 +224,27 @@ namespace Tests
             Assert.Equal(1, Triggers(label.gameObject, "Hit"));
         }
 
-        // E4: a slime within 15 plays "Attack" and blows a bubble 0.5 s later; the bubble hurts the player 20 and pops.
+        // E4: a slime within 15 plays "Attack" and blows a bubble 0.5 s later; the bubble hurts the player 20 and pops. A slime
+        // facing the player on its left dodges 3 that way, onto the floor it checked.
         [Fact]
-        public void SlimeBubbleHurtsPlayer()
+        public void SlimeBubbleHurtsPlayerAndDodgesTowardIt()
         {
             var player = Level();
-            var slime = Enemy("Slime", 10, 0.5f, 30, go =>
+            GameObject Slime(float x, float attack, GameObject bullet) => Enemy("Slime", x, 0.5f, 30, go =>
             {
                 go.GetComponent<AIPath>().maxSpeed = 1;
                 go.GetComponent<PatrolScript>().groundCheckerPosition = Child(go, "Ground Checker", 0.8f, -0.4f);
                 var ia = go.GetComponent<SlimeIa>();
-                ia.startTimeBetweenAttack = 3;
-                var bubble = Shot("Bubble", typeof(BubulleScript));
-                bubble.GetComponent<BubulleScript>().impactEffect = EngineHost.Prefab("Bubble Impact", typeof(ParticleSystem));
-                ia.bulletSprite = bubble;
+                ia.startTimeBetweenAttack = attack;
+                ia.bulletSprite = bullet;
                 ia.bulletTransform = Child(go, "Mouth", -1, 1);
                 ia.dodgeParticle = EngineHost.Prefab("Dodge", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 ia.dodgeRightChecker = Child(go, "Dodge Checker", 2, -0.4f);
             }, Mover.Concat(new[] { typeof(SpriteRenderer), typeof(PatrolScript), typeof(SlimeIa) }).ToArray());
 
+            var bubble = Shot("Bubble", typeof(BubulleScript));
+            bubble.GetComponent<BubulleScript>().impactEffect = EngineHost.Prefab("Bubble Impact", typeof(ParticleSystem));
+            var slime = Slime(10, 3, bubble);
             EngineHost.Step();
             Assert.Equal(1, Triggers(slime, "Attack"));
             EngineHost.Wait(0.5f);
@@ -251,6 +253,18 @@ namespace Tests
             Assert.Equal(0, Count("Bubble(Clone)"));
             Assert.Equal(1, Count("Bubble Impact(Clone)"));
             Assert.Equal(80, player.WhatIsCurrentHealth());
+
+            slime.GetComponent<EnnemySystem>().TakeDamage(30);
+            var dodger = Slime(player.transform.position.x + 8, 100, EngineHost.Prefab("Spit")).transform;
+            var sprite = dodger.GetComponent<SpriteRenderer>();
+            for (var i = 0; i < 500 && sprite.enabled; i++)
+            {
+                EngineHost.Step();
+            }
+
+            var x = dodger.position.x;
+            EngineHost.Wait(0.6f);
+            Assert.Equal(x - 3, dodger.position.x, 1);
         }
 
         private static GameObject Robit(float x)

@@ -106,9 +106,9 @@ namespace Sprites.Ennemies.Harpie
                 return;
             }
 
+            _trackCooldown = 10f;
             if (_airPatrolScript.enabled)
             {
-                _trackCooldown = 10f;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "!", new Color32(241, 230, 255, 255), 16, false);
             }
             

@@ -99,12 +99,12 @@ namespace Sprites.Ennemies.Slime
             }
 
             // If patrol is still on here, the player has just been re-spotted. The wake-up sound
-            // plays, the cooldown resets to 8 and "!" shows.
+            // plays and "!" shows. In sight, the cooldown resets to 8.
+            _trackCooldown = 8;
             if (_patrolScript.enabled)
             {
                 _audioSource.clip = wakeupSound;
                 _audioSource.Play();
-                _trackCooldown = 8;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "!",
                     new Color32(241, 230, 255, 255), 16, false);
             }
@@ -146,7 +146,7 @@ namespace Sprites.Ennemies.Slime
             // Beyond 15 units, or while attacking or dodging, the attack and dodge timers do not
             // advance.
             if (!(distance < 15) || _isAttacking) return;
-            _aipath.canMove = true;
+            _aipath.canMove = !_animator.GetCurrentAnimatorStateInfo(0).IsTag("Hit");
             _timeBetweenDodge -= Time.deltaTime;
 
             _aipath.canSearch = true;
@@ -163,9 +163,9 @@ namespace Sprites.Ennemies.Slime
                 _timeBetweenAttack -= Time.deltaTime * _animator.speed;
             }
 
-            // A dodge needs the dodge timer expired and a roll of 41–99 out of 0–99. That is about
-            // 59% per frame, so it fires almost as soon as it is ready.
-            if (Random.Range(0, 100) <= 40 || !(_timeBetweenDodge <= 0)) return;
+            // A dodge needs the dodge timer expired, no attack just started, and a roll of 41–99
+            // out of 0–99. That is about 59% per frame, so it fires almost as soon as it is ready.
+            if (Random.Range(0, 100) <= 40 || !(_timeBetweenDodge <= 0) || _isAttacking) return;
             StartCoroutine(InvisibilityPeriod());
         }
 
@@ -187,28 +187,29 @@ namespace Sprites.Ennemies.Slime
             var currentPosition = transform.position;
             Instantiate(dodgeParticle, currentPosition, Quaternion.identity);
             yield return new WaitForSeconds(0.5f);
-            // Linecasts check for walls 4 units to each side of the start point. The downward
-            // raycasts below check for floor under dodgeRightChecker and 4 units left of it.
+            // Linecasts check for walls 4 units ahead of and behind the start point. The downward
+            // raycasts below check for floor under dodgeRightChecker, ahead, and 4 units behind it.
+            var facing = transform.right.x > 0 ? 1 : -1;
             var hitL = Physics2D.Linecast(currentPosition,
-                new Vector2(currentPosition.x + 4, currentPosition.y), LayerMask.GetMask("Foreground"));
+                new Vector2(currentPosition.x + 4 * facing, currentPosition.y), LayerMask.GetMask("Foreground"));
             var hitR = Physics2D.Linecast(currentPosition,
-                new Vector2(currentPosition.x - 4, currentPosition.y), LayerMask.GetMask("Foreground"));
+                new Vector2(currentPosition.x - 4 * facing, currentPosition.y), LayerMask.GetMask("Foreground"));
 
 
             var position2 = dodgeRightChecker.position;
             var hitRight = Physics2D.Raycast(position2, Vector2.down, 1,
                 LayerMask.GetMask("Foreground"));
-            var hitLeft = Physics2D.Raycast(new Vector2(position2.x - 4, position2.y), Vector2.down, 1,
+            var hitLeft = Physics2D.Raycast(new Vector2(position2.x - 4 * facing, position2.y), Vector2.down, 1,
                 LayerMask.GetMask("Foreground"));
 
-            // It moves 3 units one way when that side has floor and no wall, else 3 units the
-            // other way under the same test. Otherwise it reappears where it vanished.
+            // It moves 3 units ahead when that side has floor and no wall, else 3 units back under
+            // the same test. Otherwise it reappears where it vanished.
             switch ((bool)hitRight.collider)
             {
                 case true when !hitL.collider:
                     currentPosition = new Vector3(
                         currentPosition.x +
-                        ((transform.rotation.y > -90f ? 1 : -1) * 3),
+                        (facing * 3),
                         currentPosition.y,
                         currentPosition.z);
                     break;
@@ -217,7 +218,7 @@ namespace Sprites.Ennemies.Slime
                     if (hitLeft.collider && !hitR.collider)
                         currentPosition = new Vector3(
                             currentPosition.x +
-                            ((transform.rotation.y > -90f ? 1 : -1) * -3),
+                            (facing * -3),
                             currentPosition.y,
                             currentPosition.z);
                     break;
