@@ -422,6 +422,35 @@ namespace Tests
             Assert.Null(FindObject("Giant Worm"));
         }
 
+        // B1: the Giant Worm's sideways sweep heads for a player who keeps 5 to its right.
+        [Fact]
+        public void GiantWormSweepsTowardThePlayer()
+        {
+            PlayerPrefs.SetFloat("PlayerX", 931);
+            PlayerPrefs.SetFloat("PlayerY", -144);
+            Load(SceneBuilders.Levels[1]);
+            var worm = Find<Level1Cinematics>().firstBoss.GetComponent<GiantWormIa>();
+            var sprite = worm.GetComponent<SpriteRenderer>();
+            EngineHost.Wait(3.5f);
+            RunTo(991, 507);
+            var sweep = 0f;
+            for (var t = 0f; t < 120 && Mathf.Abs(sweep) < 0.5f; t += EngineHost.FrameTime)
+            {
+                var idle = sprite.material != worm.attackMat;
+                Player.transform.position = new Vector3(worm.transform.position.x + 5, 507, 0);
+                EngineHost.Step();
+                var x = worm.transform.position.x;
+                if (idle && sprite.material == worm.attackMat)
+                {
+                    // Still attacking 0.2 s on: how far it went sideways in that time.
+                    EngineHost.Wait(0.2f);
+                    sweep = sprite.material == worm.attackMat ? worm.transform.position.x - x : 0;
+                }
+            }
+
+            Assert.True(sweep > 0.5f);
+        }
+
         // B2: spawned as a wave, the Running Blade wakes near the player, shoots (35) and slams the ground with two
         // shockwaves (25, 0.8 s), but never jumps into a wall 1.2 ahead; as a [BOSS] it dies through onBossDie with 800 XP.
         [Fact]

@@ -183,9 +183,9 @@ namespace Sprites.Ennemies.Giant_Worm
             // The base position advances linearly and the bob is added fresh each frame, so the
             // offset never accumulates.
             Vector3 pos = transform.localPosition;
-            // This is the quaternion's z component, not an angle. Its sign picks the sweep
-            // direction.
-            if (transform.rotation.z < 0)
+            // The head's local up points at the target (see Update), so the sweep goes the way
+            // the target lies.
+            if (transform.up.x > 0)
             {
                 var timer = 3f;
             
