@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
@@ -29,7 +30,7 @@ namespace Sprites.Ennemies
 
         public GameObject bloodEffect;
 
-        private float _oldLightIntensity;
+        private readonly Dictionary<Light2D, float> _oldLightIntensity = new Dictionary<Light2D, float>();
         private bool _alreadyDead;
 
         private Light2D[] _light2Ds;
@@ -57,7 +58,7 @@ namespace Sprites.Ennemies
 
             GlobalVariables = FindObjectOfType<GlobalVariables>();
 
-            // Every child Light2D is dimmed on a hit and restored in Update to the stored
+            // Every child Light2D is dimmed on a hit and restored in Update to its stored
             // intensity.
             _light2Ds = gameObject.GetComponentsInChildren<Light2D>();
             _animator = GetComponent<Animator>();
@@ -65,7 +66,7 @@ namespace Sprites.Ennemies
 
             foreach (var light2D in _light2Ds)
             {
-                _oldLightIntensity = light2D.intensity;
+                _oldLightIntensity[light2D] = light2D.intensity;
             }
 
             _currentHealth = maxHealth;
@@ -111,7 +112,7 @@ namespace Sprites.Ennemies
             {
                 foreach (var light2D in _light2Ds)
                 {
-                    light2D.intensity = _oldLightIntensity;
+                    light2D.intensity = _oldLightIntensity[light2D];
                 }
             }
         }
