@@ -302,13 +302,18 @@ namespace Tests
             Assert.False(robit);
         }
 
-        // E5: 10 s out of sight a robit shows "?" and patrols, "!" when it sees the player again; beyond 75 it does nothing.
+        // E5: 10 s out of sight a robit shows "?" and patrols (a glimpse of the player starts the 10 s again), "!" when it
+        // sees the player again; beyond 75 it does nothing.
         [Fact]
         public void RobitPatrolsWhenPlayerHiddenAndFreezesFarAway()
         {
             Level();
             var robit = Robit(20);
             var wall = Box("Wall", "Foreground", 10, 2, 1, 4, false);
+            EngineHost.Wait(6);
+            wall.SetActive(false);
+            EngineHost.Step();
+            wall.SetActive(true);
             EngineHost.Wait(9.9f);
             Assert.False(robit.GetComponent<PatrolScript>().enabled);
             EngineHost.Wait(0.2f);

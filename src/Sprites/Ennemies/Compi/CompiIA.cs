@@ -77,9 +77,9 @@ namespace Sprites.Ennemies.Compi
                 _patrolScript.enabled = true;
                 return;
             }
-            else if(_patrolScript.enabled)
+            _trackCooldown = 10;
+            if(_patrolScript.enabled)
             {
-                _trackCooldown = 10;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "!", new Color32(241, 230, 255, 255), 16);
             }
             

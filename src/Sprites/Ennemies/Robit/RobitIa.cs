@@ -84,11 +84,11 @@ namespace Sprites.Ennemies.Robit
                 return;
             }
 
-            // A patrol still on here means the player was just spotted again, so the "!" shows
-            // once and the cooldown resets.
+            // In sight, the cooldown resets. A patrol still on here means the player was just
+            // spotted again, so the "!" shows once.
+            _trackCooldown = 10f;
             if (_patrolScript.enabled)
             {
-                _trackCooldown = 10f;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "!", new Color32(241, 230, 255, 255), 16, false);
             }
 

@@ -94,9 +94,9 @@ namespace Sprites._Frosty.Valkyrie
                 _animator.speed = 1f;
             }
             
+            _trackCooldown = 10f;
             if (_patrolScript.enabled)
             {
-                _trackCooldown = 10f;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform,"!", new Color32(241, 230, 255, 255), 16, false);
             }
             

@@ -93,11 +93,11 @@ namespace Sprites._Frosty.Warrior
                 _animator.speed = 1f;
             }
             
-            // This only happens on the frame it switches from patrol to chase, so "!" shows once
-            // and the track cooldown resets.
+            // The track cooldown resets while the player is near. The "!" only shows on the frame
+            // it switches from patrol to chase.
+            _trackCooldown = 10f;
             if (_patrolScript.enabled)
             {
-                _trackCooldown = 10f;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform,"!", new Color32(241, 230, 255, 255), 16, false);
             }
             

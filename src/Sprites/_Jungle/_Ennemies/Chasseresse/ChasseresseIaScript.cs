@@ -92,10 +92,10 @@ namespace Sprites._Jungle._Ennemies.Chasseresse
                 _animator.speed = 1;
             }
             
+            // Seeing the player resets the tracking grace period to 7 seconds.
+            _trackCooldown = 7f;
             if (_patrolScript.enabled)
             {
-                // Seeing the player again resets the tracking grace period to 7 seconds.
-                _trackCooldown = 7f;
                 _ennemySystem.GlobalVariables.GetGameManager().ShowNewTextDamage(transform, "!", new Color32(241, 230, 255, 255), 16, false);
             }
             
