@@ -70,14 +70,14 @@ namespace Tests
             EngineHost.Step();
             Assert.Equal(("15/100", "0/100"), (hud.healthbarText.text, hud.shieldbarText.text));
             Assert.True(hud.GetComponent<AudioSource>().isPlaying);
-            // Two alarms run (TakeDamage calls the HUD twice): the exposure rises 0.4 a second for 10 s, falls, and rises again.
+            // One alarm runs, though TakeDamage calls the HUD twice: the exposure rises 0.2 a second for 10 s, falls, and rises again.
             Find<StoneSystem>().cvs.m_Profile.TryGet(out ColorAdjustments colors);
             EngineHost.Wait(1);
-            Assert.Equal(0.6f, colors.postExposure.value, 1);
+            Assert.Equal(0.4f, colors.postExposure.value, 1);
             EngineHost.Wait(13);
             Assert.Equal(1.4f, colors.postExposure.value, 1);
             EngineHost.Wait(7);
-            Assert.Equal(0.6f, colors.postExposure.value, 1);
+            Assert.Equal(0.4f, colors.postExposure.value, 1);
             Assert.True(hud.GetComponent<AudioSource>().isPlaying);
             player.GetHealth(50);
             EngineHost.Step(2);
@@ -110,6 +110,17 @@ namespace Tests
             Assert.Equal("first", hud.messageBox.GetComponent<TMPro.TextMeshProUGUI>().text);
         }
     
+        // P9: a game saved at low health sounds the alarm at the first hit once the level start overview has shown the HUD.
+        [Fact]
+        public void LowLifeAlarmSoundsAfterOverviewAtSavedLowHealth()
+        {
+            PlayerPrefs.SetInt("PlayerHealth", 15);
+            var player = Play();
+            player.TakeDamage(1);
+            EngineHost.Step();
+            Assert.True(Find<HudScript>().GetComponent<AudioSource>().isPlaying);
+        }
+
         // P10: a floating text rises from the object and goes after 2 s; a dialog shows 2.5 above the speaker.
         [Fact]
         public void FloatingTextRisesAndGoesDialogShowsAboveSpeaker()

@@ -77,6 +77,7 @@ namespace UI_Elements.HUD
         private SpriteRenderer _spriteRenderer;
         private AudioSource _audioSource;
         private float _messageCooldown;
+        private bool _isLowLifeRunning;
 
         private void Awake()
         {
@@ -88,6 +89,9 @@ namespace UI_Elements.HUD
 
         private void OnEnable()
         {
+            // Deactivating the HUD stopped its coroutines, so a low life alarm starts again on the
+            // next update.
+            _isLowLifeRunning = false;
             overviewObject.text = _globalVariables.GetGlyphText("View") + "  toggle view ";
         }
 
@@ -156,8 +160,8 @@ namespace UI_Elements.HUD
         public void ShieldHurt()
         {
             shieldbar.GetComponent<Animator>().SetTrigger(Hurt);
-            healthbarText.text = _globalVariables.GetPlayerSystem().WhatIsCurrentHealth() + "/" +
-                                 _globalVariables.GetPlayerSystem().maxHealth;
+            shieldbarText.text = _globalVariables.GetPlayerSystem().WhatIsCurrentShield() + "/" +
+                                 _globalVariables.GetPlayerSystem().maxShield;
             StartCoroutine(UpdateShield());
             UpdateLife();
         }
@@ -201,14 +205,14 @@ namespace UI_Elements.HUD
 
             if (_globalVariables.GetPlayerSystem().WhatIsCurrentHealth() > 0)
             {
-                // At 20 health or less, each call starts another LowLife coroutine, so several can
-                // run together while health stays low.
+                // At 20 health or less, a call starts the LowLife coroutine unless one is already
+                // running while health stays low.
                 if (_globalVariables.GetPlayerSystem().WhatIsCurrentHealth() <= 20)
                 {
                     fillHealthSlider.enabled = true;
                     // StartCoroutine fails on an inactive or disabled behaviour, so this runs only
-                    // when the HUD is enabled.
-                    if (enabled)
+                    // when the HUD is active and enabled.
+                    if (isActiveAndEnabled && !_isLowLifeRunning)
                     {
                         StartCoroutine(LowLife());
                     }
@@ -268,6 +272,7 @@ namespace UI_Elements.HUD
 
         private IEnumerator LowLife()
         {
+            _isLowLifeRunning = true;
             _audioSource.Play();
             _globalVariables.GetStoneSystem().cvs.m_Profile.TryGet(out ColorAdjustments ca);
             ca.postExposure.value = 0.2f;
@@ -281,19 +286,24 @@ namespace UI_Elements.HUD
                     // second phase.
                     if (ca.postExposure.value < 3) ca.postExposure.value += Time.deltaTime / 5;
                     timer -= Time.deltaTime;
-                    var currentColor = _spriteRenderer.color;
                     if (_spriteRenderer != null)
+                    {
+                        var currentColor = _spriteRenderer.color;
                         _spriteRenderer.color = new Color(currentColor.r + 2, currentColor.g,
                             currentColor.b, currentColor.a);
+                    }
                     yield return null;
                 }
                 else if (timer > -10)
                 {
                     if (ca.postExposure.value > 0.2f) ca.postExposure.value -= Time.deltaTime / 5;
                     timer -= Time.deltaTime;
-                    var currentColor = _spriteRenderer.color;
-                    _spriteRenderer.color = new Color(currentColor.r - 2, currentColor.g, currentColor.b,
-                        currentColor.a);
+                    if (_spriteRenderer != null)
+                    {
+                        var currentColor = _spriteRenderer.color;
+                        _spriteRenderer.color = new Color(currentColor.r - 2, currentColor.g, currentColor.b,
+                            currentColor.a);
+                    }
                     yield return null;
                 }
                 else
@@ -304,6 +314,7 @@ namespace UI_Elements.HUD
             // Restores the exposure and stops the alarm once health is above 20.
             ca.postExposure.value = 0.2f;
             _audioSource.Stop();
+            _isLowLifeRunning = false;
             yield return null;
         }
     }
