@@ -211,6 +211,40 @@ namespace Tests
             Assert.True(Screen.width == 1920 && Screen.fullScreen);
         }
 
+        // F3: vsync turned off stays off when the graphics panel opens again and in the next scene; a saved resolution
+        // past the end of the display's shorter list shows the first one.
+        [Fact]
+        public void OptionsKeepVSyncAndFitSavedResolutionToDisplay()
+        {
+            PlayerPrefs.SetInt("hasGame", 1);
+            Load("Start Menu");
+            Find<MainMenuScript>().ShowOptionsMenu();
+            var options = Find<NewOptionsScript>();
+            options.ChangeActivePanel("graphics");
+            options.vsyncToggle.GetComponent<Toggle>().isOn = false;
+            options.SetPreviousResolution();
+            options.ApplyChanges();
+            options.ChangeActivePanel("graphics");
+            Assert.False(options.vsyncToggle.GetComponent<Toggle>().isOn);
+
+            var resolutions = Screen.resolutions;
+            Screen.resolutions = new[] { resolutions[0], resolutions[1] };
+            try
+            {
+                Load("Start Menu");
+                Find<MainMenuScript>().ShowOptionsMenu();
+                options = Find<NewOptionsScript>();
+                Assert.Equal(("1280x720", false, 0), (options.resolutionText.text,
+                    options.vsyncToggle.GetComponent<Toggle>().isOn, QualitySettings.vSyncCount));
+                options.ChangeActivePanel("graphics");
+                Assert.Equal("1280x720", options.resolutionText.text);
+            }
+            finally
+            {
+                Screen.resolutions = resolutions;
+            }
+        }
+
         // F3: the glyphs follow the bindings; closing the remap screen saves them, the next scene loads them.
         [Fact]
         public void RemappedControlsAreSavedAndLoadedInNextScene()

@@ -68,9 +68,10 @@ namespace UI_Elements.Options
             fullScreenToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("fullscreen") == 1;
             vsyncToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("vsync") == 1;
             _resolutions = Screen.resolutions;
-            // The stored index is used unchecked; if Screen.resolutions is shorter than when it
-            // was saved, the lookup below throws.
+            // A stored index past the end of a shorter Screen.resolutions than when it was saved
+            // falls back to the first resolution.
             _currentResolutionIndex = PlayerPrefs.GetInt("resolution", 0);
+            if (_currentResolutionIndex >= _resolutions.Length) _currentResolutionIndex = 0;
             SetResolutionText(_resolutions[_currentResolutionIndex]);
             // Quality defaults to level 2, which is also the highest tier the buttons show.
             SetQuality(PlayerPrefs.GetInt("quality", 2));
@@ -81,9 +82,9 @@ namespace UI_Elements.Options
         {
             PlayerPrefs.SetInt("quality", index);
             QualitySettings.SetQualityLevel(index);
-            // Changing the quality level can change vSyncCount, so the vsync pref and toggle are
-            // resynced from the new level.
-            SetVSync(QualitySettings.vSyncCount != 0);
+            // Changing the quality level can change vSyncCount, so the saved vsync choice is
+            // applied again (on by default, as GameManager applies it) and the toggle resynced.
+            SetVSync(PlayerPrefs.GetInt("vsync", 1) == 1);
             vsyncToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("vsync") == 1;
             switch (index)
             {
@@ -134,6 +135,7 @@ namespace UI_Elements.Options
                     vsyncToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("vsync") == 1;
                     _resolutions = Screen.resolutions;
                     _currentResolutionIndex = PlayerPrefs.GetInt("resolution", 0);
+                    if (_currentResolutionIndex >= _resolutions.Length) _currentResolutionIndex = 0;
                     SetResolutionText(_resolutions[_currentResolutionIndex]);
                     SetQuality(PlayerPrefs.GetInt("quality", 2));
                     audioPanel.SetActive(false);

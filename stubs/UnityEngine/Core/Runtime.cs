@@ -83,7 +83,12 @@ namespace UnityEngine
         public static int asyncUploadBufferSize { get; set; } = 4;
         public static bool asyncUploadPersistentBuffer { get; set; }
 
-        public static void SetQualityLevel(int index) => _level = index;
+        /// <summary>As in Unity, the level brings its own settings: each level here syncs every vertical blank.</summary>
+        public static void SetQualityLevel(int index)
+        {
+            _level = index;
+            vSyncCount = 1;
+        }
 
         public static int GetQualityLevel() => _level;
     }
