@@ -65,8 +65,8 @@ namespace SimpleCheatSystem
                 _typedLetters = _typedLetters.Substring(_typedLetters.Length - _longestCombo);
             }
 
-            // Searched from the end: CheatFactory adds its cheats again on each scene load, and the
-            // last ones are those of the scene that is loaded.
+            // Searched from the end, so of two cheats with the same combo the last one added is
+            // the one invoked.
             for (var i = _cheats.Count - 1; i >= 0; i--)
             {
                 var cheat = _cheats[i];

@@ -15,7 +15,7 @@ namespace Simple_Cheat_System.Scripts
     {
         /// <summary>
         /// Static, so it is shared by every instance and kept across scene loads; AddAllCheckpoints
-        /// appends to it and never clears it.
+        /// clears it before adding the cheats bound to this instance's events.
         /// </summary>
         public static List<Cheat> CheatCodes = new List<Cheat>();
         /// <summary>
@@ -94,6 +94,7 @@ namespace Simple_Cheat_System.Scripts
         /// </summary>
         private static void AddAllCheckpoints()
         {
+            CheatCodes.Clear();
             CheatCodes.Add(new Cheat { name = "checkpoint 00", combo = "checkpoint 0 0", isPersistent = true , onCheatActivated = CheckpointsEvents[0]});
             CheatCodes.Add(new Cheat { name = "checkpoint 01", combo = "checkpoint 0 1", isPersistent = true ,onCheatActivated = CheckpointsEvents[1]});
             CheatCodes.Add(new Cheat { name = "checkpoint 02", combo = "checkpoint 0 2", isPersistent = true ,onCheatActivated = CheckpointsEvents[2]});

@@ -223,7 +223,6 @@ namespace Sprites._Main_character.Scripts
             _globalVariables.GetHud().stoneImage.color = new Color32(149, 190, 255, 255);
             globalLight.color = new Color32(149, 190, 255, 255);
             StartCoroutine(StoneEffect(time));
-            CheckForStoneReward();
         }
 
         public void IceStone_start(float time, Sprite stoneImg, bool isReward = false)
