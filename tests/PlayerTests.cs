@@ -188,6 +188,9 @@ namespace Tests
             EngineHost.Step(2);
             Assert.Equal(60, first.WhatIsCurrentHealth());
             Assert.Contains("?", Popups());
+            // The dash touches the one enemy in reach, not the one the earlier attack found.
+            Assert.All(Object.FindObjectsOfType<TextMeshPro>().Where(t => t.text == "?"),
+                t => Assert.InRange(t.transform.position.x, -5, 8));
         }
 
         // P3: the firestone doubles melee damage with its own attack; no attack in the Hit state.
