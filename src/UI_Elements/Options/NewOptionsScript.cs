@@ -63,10 +63,10 @@ namespace UI_Elements.Options
         private void Awake()
         {
             _globalVariables = FindObjectOfType<GlobalVariables>();
-            // PlayerPrefs.GetInt returns 0 for a missing key, so fullscreen and vsync start
-            // unchecked until they are first saved.
+            // PlayerPrefs.GetInt returns 0 for a missing key, so fullscreen starts unchecked until
+            // it is first saved; vsync starts checked, as GameManager applies it.
             fullScreenToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("fullscreen") == 1;
-            vsyncToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("vsync") == 1;
+            vsyncToggle.GetComponent<Toggle>().isOn = PlayerPrefs.GetInt("vsync", 1) == 1;
             _resolutions = Screen.resolutions;
             // A stored index past the end of a shorter Screen.resolutions than when it was saved
             // falls back to the first resolution.
