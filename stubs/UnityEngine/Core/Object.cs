@@ -184,7 +184,7 @@ namespace UnityEngine
                 {
                     EngineHost.Activate(go);
                 }
-                else if (!isActive && go._activeSelf)
+                else if (!isActive && (go == this || go._activeSelf))
                 {
                     EngineHost.Deactivate(go);
                 }
